@@ -1,0 +1,179 @@
+using CommunityToolkit.Mvvm.Input;
+using Fleck;
+using ValleVia.API.Object.Normal.Keycloak;
+using ValleVia.API.Object.Normal.Workflow;
+using ValleVia.Configurations;
+using ValleVia.Configurations.Database.SQLLite;
+using ValleVia.Configurations.OAuth;
+using ValleVia.Enums;
+using ValleVia.Helpers;
+using ValleVia.Models.Controls.Auth.Verify;
+using ValleVia.Models.Controls.Setting;
+using ValleVia.Services;
+using ValleVia.ViewModels.Bases;
+using ValleVia.ViewModels.Controls.Auth.Logout;
+using ValleVia.ViewModels.MMessageBoxes;
+using ValleVia.ViewModels.MMessageBoxes.Messages;
+using GoPaperlessAgentShareLibrary.Database.Databases.SQLLite.DAO;
+using ValleVia.ViewModels.MMessageBoxes.Messages.Auth;
+using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.CVSObjects;
+using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.TextObjects;
+using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.TextObjects.TrackerObject;
+using Hardcodet.Wpf.TaskbarNotification;
+using log4net;
+using NameParser;
+using System;
+using System.Collections.Concurrent;
+using System.Net.Mime;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Text.Json;
+using System.IdentityModel.Tokens.Jwt;
+using static ValleVia.Services.GPABrowserService;
+using Windows.Security.Authentication.Web.Core;
+using Windows.Storage;
+using System.Security.Claims;
+using System.Net.NetworkInformation;
+using GoPaperlessAgentShareLibrary.Api.Workflow.File;
+
+#pragma warning disable IDE0300
+#pragma warning disable IDE0090
+#pragma warning disable IDE0028
+#pragma warning disable IDE0059
+#pragma warning disable CS8602
+#pragma warning disable CS8605
+
+namespace ValleVia.ViewModels.Controls.Auth.Login
+{
+    public partial class GPAMainLoginViewModel
+    {
+        /// <summary>
+        /// Windows Hello sign-in: verifies the user, loads the saved session and identity, then
+        /// either asks for an ID card number or logs in with the stored tokens. The window is
+        /// re-enabled and focused on every path, including errors.
+        /// </summary>
+        [RelayCommand]
+        private async Task RelayFaceLogin(object obj)
+        {
+            try
+            {
+                // Build 10240 is the first Windows 10 release; older systems skip Windows Hello
+                // and simply get the window back.
+                if (OperatingSystem.IsWindowsVersionAtLeast(10, 0, 10240))
+                {
+                    var loUserConsentVerifierAvailability = await Windows.Security.Credentials.UI.UserConsentVerifier.CheckAvailabilityAsync();
+
+                    if (loUserConsentVerifierAvailability == Windows.Security.Credentials.UI.UserConsentVerifierAvailability.Available)
+                    {
+                        var loUserConsentVerificationResult = await Windows.Security.Credentials.UI.UserConsentVerifier.RequestVerificationAsync("GoPaperless Agent passowrd manager and digital wallett");
+
+                        switch (loUserConsentVerificationResult)
+                        {
+                            case Windows.Security.Credentials.UI.UserConsentVerificationResult.Verified:
+                                await GPAHelper.ShowLoadingAsync();
+                                await GPASessionService.Instance.LoadSession(false);
+
+                                // Without a navigation service or shared data, the identity fetch
+                                // is skipped and nothing further happens after verification.
+                                if (_navigationService != null && SharedDataModel != null)
+                                {
+                                    SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+
+                                    if (SharedKeycloakUserInfo.IsSuccess == true)
+                                    {
+                                        if (string.IsNullOrEmpty(SharedKeycloakUserInfo.Identity?.CitizenPid))
+                                        {
+                                            // With no citizen ID on file, the user is sent to
+                                            // enter one instead of logging in.
+                                            AddIdCardNumberCommand.Execute(null);
+                                        }
+                                        else
+                                        {
+                                            if (GPASessionService.Instance.SessionLoaded != null)
+                                            {
+                                                if (_keycloakTokenObj == null)
+                                                {
+                                                    _keycloakTokenObj = new GPAKeycloakTokenObj();
+                                                }
+
+                                                // Missing token fields fall back to empty strings,
+                                                // zero expiry and the "Bearer" type, so the token
+                                                // object never holds nulls.
+                                                _keycloakTokenObj.AccessToken = GPASessionService.Instance.SessionLoaded.Token?.AccessToken ?? string.Empty;
+                                                _keycloakTokenObj.RefreshToken = GPASessionService.Instance.SessionLoaded.Token?.RefreshToken ?? string.Empty;
+                                                _keycloakTokenObj.ExpiresIn = GPASessionService.Instance.SessionLoaded.Token?.ExpiresIn ?? 0;
+                                                _keycloakTokenObj.TokenType = GPASessionService.Instance.SessionLoaded.Token?.TokenType ?? "Bearer";
+                                                _keycloakTokenObj.IdToken = GPASessionService.Instance.SessionLoaded.Token?.IdToken ?? string.Empty;
+                                            }
+
+                                            // Runs even when no session was loaded, in which case
+                                            // the token object keeps whatever values it already
+                                            // held, or stays null.
+                                            LoginCommand.Execute(obj);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // An expired refresh token shows no error balloon here.
+                                        // Other failures show one only when the machine is online,
+                                        // so an offline failure stays silent.
+                                        if (!SharedKeycloakUserInfo.IsExpiredRefreshToken)
+                                        {
+                                            if (await GPAHelper.HasInternetAsync())
+                                            {
+                                                GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgSystemError"], BalloonIcon.Error);
+                                            }
+                                        }
+                                    }
+                                }
+                                break;
+
+                            // A user cancelling the prompt is not treated as an error, so no
+                            // notification is shown.
+                            case Windows.Security.Credentials.UI.UserConsentVerificationResult.Canceled:
+                                break;
+
+                            // Any other result (device busy, not configured, retries exhausted and
+                            // so on) shows a generic Windows Hello failure balloon.
+                            default:
+                                GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgLoginWindowHelloFailed"], BalloonIcon.Error);
+                                break;
+                        }
+                    }
+                    else
+                    {
+                        GPAHelper.EnableWindow();
+                        GPAHelper.WindowFocus();
+                    }
+                }
+                else
+                {
+                    GPAHelper.EnableWindow();
+                    GPAHelper.WindowFocus();
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Logger.Error(ex);
+                // The one-second pause lets the window settle before it is re-enabled; the finally
+                // block then enables and focuses it again.
+                await Task.Delay(1000);
+
+                GPAHelper.EnableWindow();
+                GPAHelper.WindowFocus();
+            }
+            finally
+            {
+                GPAHelper.EnableWindow();
+                GPAHelper.WindowFocus(true);
+                
+                // The loading overlay is closed here only when the refresh token is known to be
+                // expired; on other paths it stays open for the command that runs next.
+                if (GPASessionService.Instance.RefreshTokenExpired.HasValue == true && GPASessionService.Instance.RefreshTokenExpired.Value == true)
+                {
+                    await GPAHelper.CloseLoadingAsync();
+                }
+            }
+        }
+    }
+}
