@@ -23,7 +23,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsItemEnum.GetItems,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_TIEMS,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -238,7 +238,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsBankAccountEnum.GetBankAccounts,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_BANK_ACCOUNTS,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -509,7 +509,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsCustomerEnum.GetCustomer,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_CUSTOMER,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -599,7 +599,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsCustomerEnum.CreateCustomer,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.CREATE_CUSTOMER,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -881,7 +881,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsBillEnum.GetBills,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_BILLS,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -1087,7 +1087,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPAAPIEnum.TrustedBillingsBillEnum.CreateBill,
+                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.CREATE_BILL,
                         GPAAPIEnum.UrlParamMode.SLASH);
                     string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;

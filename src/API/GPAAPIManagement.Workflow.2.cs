@@ -196,9 +196,9 @@ namespace ValleVia.API
                 {
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
 
-                    // The endpoint is looked up by the GET_ENTERPRISE_ROLES key. The pageNo and
+                    // The endpoint is looked up by the GET_ENTERPRISE_ROLE key. The pageNo and
                     // recordPerPage arguments are not added to it.
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_ENTERPRISE_ROLES);
+                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_ENTERPRISE_ROLE);
 
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     var accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -353,7 +353,7 @@ namespace ValleVia.API
 
                     // Paging is sent as URL parameters, with start and end dates passed as empty
                     // strings. Any filtering travels in filterData instead.
-                    endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.CONSUME_HISTORY_LIST, urlParams:
+                    endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_CONSUME_HISTORY, urlParams:
                         new(string, string)[]
                     {
                         (GPAAPIConstants.Params.PageNo, pageNo),

@@ -72,7 +72,7 @@ namespace ValleVia.API
                 {
                     // Any language other than Vietnamese is sent to the backend as English.
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(GPAAPIEnum.ConfigAPIConfigTypes.INFO_SERVICE, GPAAPIEnum.UrlParamMode.SLASH);
+                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_INFO_SERVICE, GPAAPIEnum.UrlParamMode.SLASH);
 
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
                     var accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
@@ -277,7 +277,7 @@ namespace ValleVia.API
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
                     // The page and row count are passed through as strings without validation and
                     // become URL parameters.
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(GPAAPIEnum.ConfigAPIConfigTypes.HISTORY_SIGNED_LIST, GPAAPIEnum.UrlParamMode.SLASH,
+                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.SIGNING_TRANSACTIONS, GPAAPIEnum.UrlParamMode.SLASH,
                         ("page", pageNo), ("rows", recordPerPage));
 
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
@@ -335,7 +335,7 @@ namespace ValleVia.API
                 try
                 {
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(GPAAPIEnum.ConfigAPIConfigTypes.HISTORY_CERTIFICATE_LIST, GPAAPIEnum.UrlParamMode.SLASH,
+                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.CERTIFICATE_TRANSACTIONS, GPAAPIEnum.UrlParamMode.SLASH,
                         ("page", pageNo), ("rows", recordPerPage));
 
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;

@@ -30,7 +30,7 @@ namespace ValleVia.API
             {
                 try
                 {
-                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPATrustedBillsAPIEnum.UpdateBill.ToString(), GPAAPIEnum.UrlParamMode.SLASH);
+                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.UPDATE_BILL, GPAAPIEnum.UrlParamMode.SLASH);
 
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
@@ -149,7 +149,7 @@ namespace ValleVia.API
                         return new GPATrustedBillingsBaseObj { IsSuccess = false };
                     }
 
-                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPATrustedBillsAPIEnum.DeleteBills.ToString(), GPAAPIEnum.UrlParamMode.SLASH);
+                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.DELETE_BILLS, GPAAPIEnum.UrlParamMode.SLASH);
 
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
@@ -244,7 +244,7 @@ namespace ValleVia.API
                         return new GPATrustedBillingCurrentPlanDataResp { IsSuccess = false };
                     }
 
-                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(GPATrustedBillsAPIEnum.GetCurrentPlan.ToString(), GPAAPIEnum.UrlParamMode.SLASH);
+                    var enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_CURRENT_PLAN, GPAAPIEnum.UrlParamMode.SLASH);
 
                     var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
                     var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;

@@ -20,6 +20,17 @@ namespace ValleVia.Constants
             public const string KEY_HEAER_TRANSACTION_ID = "x-transaction-id";
         }
 
+        /// <summary>
+        /// URL parameter names of the paged history lists; StartDate and EndDate are the date range.
+        /// </summary>
+        public static class Params
+        {
+            public const string PageNo = WorkflowEndpoints.KEY_PAGE_NO;
+            public const string PerPage = WorkflowEndpoints.KEY_RECORD_PER_PAGE;
+            public const string StartDate = "startDate";
+            public const string EndDate = "endDate";
+        }
+
         public class KeycloakEndpoints
         {
             /// <summary>

@@ -39,11 +39,14 @@ namespace ValleVia.Enums {
         }
 
         /// <summary>
-        /// SLASH and QUERY select how URL parameters are attached to a request.
+        /// SLASH and QUERY select how URL parameters are attached to a request; every mode but
+        /// SLASH appends the parameters that fill no placeholder as a query.
         /// </summary>
         public enum UrlParamMode {
             SLASH,
-            QUERY
+            QUERY,
+            NONE,
+            Mode_0
         }
 
         #endregion

@@ -2,7 +2,7 @@ using ValleVia.Helpers;
 using System.ComponentModel;
 
 namespace ValleVia.Enums {
-    public class GPAAuthEnum {
+    public partial class GPAAuthEnum {
         /// <summary>
         /// The attribute arguments are language resource keys used for display text, not the
         /// displayed text itself.

@@ -1,4 +1,3 @@
-using ValleVia.Common;
 using ValleVia.Enums;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using ValleVia.Common;
 
 namespace ValleVia.Configurations.Log4Net
 {

@@ -1,5 +1,5 @@
 using ValleVia.API.Object.TrustedBillings.Normal;
-using ValleVia.Constants.GPAAPIConstants;
+using static ValleVia.Constants.GPAAPIConstants;
 using ValleVia.Helpers;
 using Newtonsoft.Json;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using ValleVia.Constants.GPAAPIConstants;
+using static ValleVia.Constants.GPAAPIConstants;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using Newtonsoft.Json;
@@ -138,7 +138,7 @@ namespace ValleVia.API.Object.Normal.Workflow
 
             /// <summary>
             /// Derived from Status and never written to JSON. An empty Status counts as ACTIVE, a
-            /// parsed ACTIVE stays ACTIVE, and every other result, DEACTIVE included, becomes
+            /// parsed ACTIVE stays ACTIVE, and every other result, INACTIVE included, becomes
             /// DEACTIVE.
             /// </summary>
             [JsonIgnore]
@@ -161,7 +161,7 @@ namespace ValleVia.API.Object.Normal.Workflow
                             {
                                 return GPAPlanBillingV2Enum.PlanStatus.ACTIVE;
                             }
-                        case WorkflowEndpoints.PlanStatus.DEACTIVE:
+                        case WorkflowEndpoints.PlanStatus.INACTIVE:
                         default:
                             {
                                 return GPAPlanBillingV2Enum.PlanStatus.DEACTIVE;

@@ -1,4 +1,4 @@
-using ValleVia.Constants.GPAAPIConstants;
+using static ValleVia.Constants.GPAAPIConstants;
 using ValleVia.Helpers;
 using Newtonsoft.Json;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using ValleVia.API.Object.TrustedBillings.Normal;
-using ValleVia.Constants.GPAAPIConstants;
+using static ValleVia.Constants.GPAAPIConstants;
 using ValleVia.Enums.GPAPlanBillingV2Enum;
 using ValleVia.Enums.GPAAuthEnum;
 using ValleVia.Helpers;
