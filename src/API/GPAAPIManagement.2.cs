@@ -1,7 +1,6 @@
 using ValleVia.API.Connection.Normal;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Response.Normal.Workflow;
-using ValleVia.API.Response.SignDigital;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Services;
@@ -84,7 +83,7 @@ namespace ValleVia.API
 					//
 
 					//API
-					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.Json, GPAAPIEnum.HttpMethod.Get, body, headers);
+					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.GET, body, headers);
 					if (result.IsSuccess)
 					{
 						// The total count comes from the "x-total-records" response header, not
@@ -176,7 +175,7 @@ namespace ValleVia.API
 					//
 
 					//API
-					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.Json, GPAAPIEnum.HttpMethod.Get, body, headers);
+					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.GET, body, headers);
 					if (result.IsSuccess)
 					{
 						if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
@@ -211,80 +210,6 @@ namespace ValleVia.API
 				{
 					GPAAPIManagement.Logger.Error(ex);
 					return new GPAWorkflowGetEnterpriseInvitationDataResp
-					{
-						IsSuccess = false,
-					};
-				}
-			}
-
-			/// <summary>
-			/// Lấy data danh sách vai trò trong doanh nghiệp
-			/// </summary>
-			/// <param name="showLoading"></param>
-			/// <param name="pageNo"></param>
-			/// <param name="recordPerPage"></param>
-			/// <returns></returns>
-			public async Task<GPAWorkflowEnterpriseRolesDataResp> GetEnterpriseRolesAsync(bool showLoading, string pageNo, string recordPerPage)
-			{
-				// Gets one page of company roles; there is no search text, so only token and
-				// language headers go out, and showLoading is not read.
-				try
-				{
-					var langName = GPAHelper.IsVNLang() ? "vi" : "en";
-
-					//URI
-					var uri = GPAAPIConfigurationsHelper.Workflow("EnterpriseRoles", GPAAPIEnum.UrlParamMode.Mode_0, ("pageNo", pageNo), ("recordPerPage", recordPerPage));
-					//
-
-					//Header
-					var token = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-					var tokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-					token = token.Replace($"{tokenType} ", string.Empty);
-					var headers = new Dictionary<string, string>
-					{
-						{ "Authorization", token },
-						{ "x-language-name", langName }
-					};
-					//
-
-					//Body
-					string? body = null;
-					//
-
-					//API
-					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowEnterpriseRolesDataResp>(uri, GPAAPIEnum.ContentType.Json, GPAAPIEnum.HttpMethod.Get, body, headers);
-					if (result.IsSuccess)
-					{
-						if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
-						{
-							if (result.Data != null)
-							{
-								result.Data.TotalRecords = long.Parse(totalRecords);
-							}
-						}
-						else
-						{
-							GPAAPIManagement.Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
-						}
-
-						result.Data.IsSuccess = true;
-						return result.Data;
-					}
-					else
-					{
-						return new GPAWorkflowEnterpriseRolesDataResp
-						{
-							IsSuccess = false,
-							IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-							IsDisconnectedInternet = result.IsDisconnectedInternet,
-						};
-					}
-					//
-				}
-				catch (Exception ex)
-				{
-					GPAAPIManagement.Logger.Error(ex);
-					return new GPAWorkflowEnterpriseRolesDataResp
 					{
 						IsSuccess = false,
 					};
@@ -351,8 +276,8 @@ namespace ValleVia.API
 					var result = await GPAConnectionNormal.Instance.CallApiAsync<
 						GPAWorkflowHistoryCertificateDataResp>(
 						uri,
-						GPAAPIEnum.ContentType.Json,
-						GPAAPIEnum.HttpMethod.Post,
+						GPAAPIEnum.ContentType.JSON,
+						GPAAPIEnum.HttpMethod.POST,
 						body,
 						headers
 						);

@@ -1,7 +1,6 @@
 using ValleVia.API.Connection.Normal;
 using ValleVia.API.Response.Normal.TaxInfo;
 using ValleVia.Enums;
-using ValleVia.Exceptions.Normal;
 using ValleVia.Helpers;
 using ValleVia.Services;
 using log4net;
@@ -93,7 +92,7 @@ namespace ValleVia.API
                         .Instance
                         .CallApiAsync<Response.Normal.TrustedBillings.GPATrustedBillingCustomerDataResp>(
                             url,
-                            ContentType.JSON_WITHOUT_CHARSET,
+                            ContentType.JSON,
                             HttpMethod.GET,
                             headers: header
                         );
@@ -323,7 +322,7 @@ namespace ValleVia.API
                         .Instance
                         .CallApiAsync<Response.Normal.TrustedBillings.GPATrustedBillingsGetItemDataResp>(
                             url,
-                            ContentType.JSON_WITHOUT_CHARSET,
+                            ContentType.JSON,
                             HttpMethod.GET,
                             headers: header
                         );

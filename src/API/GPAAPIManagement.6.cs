@@ -1,12 +1,8 @@
 using ValleVia.API.Connection.Normal;
 using ValleVia.API.Object.Normal.TrustedSIC;
-using ValleVia.API.Request.Normal.Upload;
-using ValleVia.API.Request.Normal.User;
 using ValleVia.API.Response.Normal.TaxInfo;
 using ValleVia.API.Response.Normal.TrustedBillings;
 using ValleVia.API.Response.Normal.TrustedSIC;
-using ValleVia.API.Response.Normal.Upload;
-using ValleVia.API.Response.Normal.User;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using log4net;
@@ -26,7 +22,7 @@ namespace ValleVia.API
             /// comes back as a GPATaxInfoDataResp, so callers check IsSuccess and the expiry and
             /// connectivity flags instead of catching.
             /// </summary>
-            public async Task<GPATaxInfoDataResp> GetTaxInfoAysnc(string taxCode)
+            public async Task<GPATaxInfoDataResp> GetTaxInfoAsync(string taxCode)
             {
                 try
                 {
@@ -157,7 +153,7 @@ namespace ValleVia.API
                         { "Authorization", "Basic <BASIC_AUTH_CREDENTIALS>" }
                     };
 
-                    var resultAuthLoginSimulator = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedBillingBillDataResp>(enpoint, headers: headers, contentType: GPAAPIEnum.ContentType.JSON, httpMethod: GPAAPIEnum.HttpMethod.POST);
+                    var resultAuthLoginSimulator = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedBillingBillDataResp>(enpoint, headers: headers, contentType: GPAAPIEnum.ContentType.JSON, method: GPAAPIEnum.HttpMethod.POST);
                     if (resultAuthLoginSimulator is null || !resultAuthLoginSimulator.IsSuccess)
                     {
                         return new GPATrustedSICBaseObj { IsSuccess = false };
@@ -213,7 +209,7 @@ namespace ValleVia.API
                     };
 
                     var result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedSICGetCredentialsDataResp>(enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON, httpMethod: GPAAPIEnum.HttpMethod.POST, body: dataReq,
+                        contentType: GPAAPIEnum.ContentType.JSON, method: GPAAPIEnum.HttpMethod.POST, body: dataReq,
                         headers: headers, isShowLoading: isShowLoading);
                     // The same result mapping is used by every call in this class. Success with a
                     // payload returns that payload marked as successful, and failure with a
@@ -269,9 +265,8 @@ namespace ValleVia.API
             }
 
             /// <summary>
-            /// Creates the management page for the documents in
-            /// Model.MyTrustedSIC.ListCreatedDocumentIdsSuccessUploaded. That list has to be filled
-            /// by the upload step before this call.
+            /// Creates the TrustedSIC management page of the signed-in user, in the program's
+            /// language.
             /// </summary>
             public async Task<GPATrustedSICCreateViewManagementDataResp> CreateManagementUrlAysnc(bool isShowLoading = false)
             {
@@ -299,16 +294,13 @@ namespace ValleVia.API
                         { "x-language-name" , langAPI }
                     };
 
-                    // DeviceId is always sent empty, and IsAutoInitClaim is always true.
                     var dataReq = new Request.Normal.TrustedSIC.GPATrustedSICCreateViewManagementDataReq
                     {
-                        DocumentId = Model.MyTrustedSIC.ListCreatedDocumentIdsSuccessUploaded,
-                        DeviceId = "",
-                        IsAutoInitClaim = true
+                        View = new GPATrustedSICCreateViewManagementDataObj { Lang = langAPI }
                     };
 
                     var result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedSICCreateViewManagementDataResp>(enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON, httpMethod: GPAAPIEnum.HttpMethod.POST, body: dataReq,
+                        contentType: GPAAPIEnum.ContentType.JSON, method: GPAAPIEnum.HttpMethod.POST, body: dataReq,
                         headers: headers, isShowLoading: isShowLoading);
                     if (result.IsSuccess)
                     {
@@ -419,7 +411,7 @@ namespace ValleVia.API
                     // sensitive inside them.
                     Logger.Debug($"TRUSTED SIC AUTHORIZE URL WEBVIEW REQ\n{JsonConvert.SerializeObject(dataReq, Formatting.Indented)}");
                     var result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedSICAuthorizeDataResp>(enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON, httpMethod: GPAAPIEnum.HttpMethod.POST, body: dataReq,
+                        contentType: GPAAPIEnum.ContentType.JSON, method: GPAAPIEnum.HttpMethod.POST, body: dataReq,
                         headers: headers, isShowLoading: isShowLoading);
                     Logger.Debug($"TRUSTED SIC AUTHORIZE URL WEBVIEW RESP\n{JsonConvert.SerializeObject(result, Formatting.Indented)}");
                     if (result.IsSuccess)
@@ -501,7 +493,7 @@ namespace ValleVia.API
 
                     Logger.Debug($"TRUSTED SIC SIGN HASH REQ\n{JsonConvert.SerializeObject(dataReq, Formatting.Indented)}");
                     var result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedSICSignHashDataResp>(enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON, httpMethod: GPAAPIEnum.HttpMethod.POST, body: dataReq,
+                        contentType: GPAAPIEnum.ContentType.JSON, method: GPAAPIEnum.HttpMethod.POST, body: dataReq,
                         headers: headers, isShowLoading: isShowLoading);
                     if (result.IsSuccess)
                     {

@@ -75,7 +75,7 @@ namespace ValleVia.API
                     {
                         // The full response body is written to the console, so anything the server
                         // returns for items appears in the debug output.
-                        Console.WriteLine($"[DEBUG] API Data: {BytesHelper.ObjectToJson(result.Data)}");
+                        Console.WriteLine($"[DEBUG] API Data: {Newtonsoft.Json.JsonConvert.SerializeObject(result.Data)}");
                     }
                     else
                     {
@@ -502,96 +502,6 @@ namespace ValleVia.API
                 };
             }
             /// <summary>
-            /// Fetches one customer by tax id and citizen id. Either may be empty, and both are
-            /// still sent.
-            /// </summary>
-            public async Task<GPATrustedBillingCustomerDataResp> GetCustomerAysnc(string taxId, string citizenId)
-            {
-                try
-                {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.GET_CUSTOMER,
-                        GPAAPIEnum.UrlParamMode.SLASH);
-                    string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-                    string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-                    string langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-
-                    accessToken = accessToken.Replace(accessTokenType + " ", string.Empty);
-
-                    if (string.IsNullOrEmpty(accessToken))
-                    {
-                        Logger.Error("CAN'T GET CUSTOMER CAUSE BEARER TOKEN IS NULL");
-                        return new GPATrustedBillingCustomerDataResp()
-                        {
-                            IsSuccess = false,
-                        };
-                    }
-
-                    // The customer is looked up by tax id and citizen id, and x-customer-id is
-                    // always sent empty here. The server is therefore expected to resolve the
-                    // record from the other two headers.
-                    Dictionary<string, string> headers = new Dictionary<string, string>
-                    {
-                        { "Authorization", accessToken },
-                        { "x-language-name", langAPI },
-                        { "x-customer-id", string.Empty },
-                        { "x-tax-id", taxId },
-                        { "x-citizen-id", citizenId },
-                    };
-
-                    GPAConnectionNormalResult<GPATrustedBillingCustomerDataResp> result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedBillingCustomerDataResp>(
-                        enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON,
-                        method: GPAAPIEnum.HttpMethod.GET,
-                        headers: headers
-                    );
-
-                    if (result.IsSuccess)
-                    {
-                        if (result.Data != null)
-                        {
-                            result.Data.IsSuccess = true;
-                            return result.Data;
-                        }
-                        else
-                        {
-                            return new GPATrustedBillingCustomerDataResp()
-                            {
-                                IsSuccess = true,
-                                IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                                IsDisconnectedInternet = result.IsDisconnectedInternet,
-                            };
-                        }
-                    }
-                    else
-                    {
-                        if (result.Data != null)
-                        {
-                            result.Data.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
-                            result.Data.IsDisconnectedInternet = result.IsDisconnectedInternet;
-                            return result.Data;
-                        }
-                        else
-                        {
-                            return new GPATrustedBillingCustomerDataResp()
-                            {
-                                IsSuccess = false,
-                                IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                                IsDisconnectedInternet = result.IsDisconnectedInternet,
-                            };
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex);
-                }
-
-                return new GPATrustedBillingCustomerDataResp()
-                {
-                    IsSuccess = false,
-                };
-            }
-            /// <summary>
             /// Creates a customer from reqData, posted as JSON, and returns the base result
             /// carrying only status flags and any server fields.
             /// </summary>
@@ -636,7 +546,7 @@ namespace ValleVia.API
                         enpoint,
                         contentType: GPAAPIEnum.ContentType.JSON,
                         method: GPAAPIEnum.HttpMethod.POST,
-                        data: reqData,
+                        body: reqData,
                         headers: headers
                     );
 
@@ -738,7 +648,7 @@ namespace ValleVia.API
                         enpoint,
                         contentType: GPAAPIEnum.ContentType.JSON,
                         method: GPAAPIEnum.HttpMethod.PATCH,
-                        data: reqData,
+                        body: reqData,
                         headers: headers
                     );
 
@@ -1029,102 +939,6 @@ namespace ValleVia.API
                         enpoint,
                         contentType: GPAAPIEnum.ContentType.JSON,
                         method: GPAAPIEnum.HttpMethod.GET,
-                        headers: headers,
-                        noSignalR: false
-                    );
-
-                    if (result.IsSuccess)
-                    {
-                        if (result.Data != null)
-                        {
-                            result.Data.IsSuccess = true;
-                            return result.Data;
-                        }
-                        else
-                        {
-                            return new GPATrustedBillingBillDataResp()
-                            {
-                                IsSuccess = true,
-                                IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                                IsDisconnectedInternet = result.IsDisconnectedInternet,
-                            };
-                        }
-                    }
-                    else
-                    {
-                        if (result.Data != null)
-                        {
-                            result.Data.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
-                            result.Data.IsDisconnectedInternet = result.IsDisconnectedInternet;
-                            return result.Data;
-                        }
-                        else
-                        {
-                            return new GPATrustedBillingBillDataResp()
-                            {
-                                IsSuccess = false,
-                                IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                                IsDisconnectedInternet = result.IsDisconnectedInternet,
-                            };
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex);
-                }
-
-                return new GPATrustedBillingBillDataResp()
-                {
-                    IsSuccess = false,
-                };
-            }
-            /// <summary>
-            /// Creates a bill from reqData and returns the created bill, or status flags only when
-            /// the body is empty.
-            /// </summary>
-            public async Task<GPATrustedBillingBillDataResp> CreateBillAysnc(GPATrustedBillingBilllDataObj reqData)
-            {
-                try
-                {
-                    string enpoint = GPAAPIConfigurationsHelper.TrustedBillings(Constants.GPAAPIConstants.TrustedBillingsEndpoints.CREATE_BILL,
-                        GPAAPIEnum.UrlParamMode.SLASH);
-                    string accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-                    string accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-                    string langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-
-                    accessToken = accessToken.Replace(accessTokenType + " ", string.Empty);
-
-                    if (string.IsNullOrEmpty(accessToken))
-                    {
-                        Logger.Error("CAN'T CREATE BILL CAUSE BEARER TOKEN IS NULL");
-                        return new GPATrustedBillingBillDataResp()
-                        {
-                            IsSuccess = false,
-                        };
-                    }
-
-                    Dictionary<string, string> headers = new Dictionary<string, string>
-                    {
-                        { "Authorization", accessToken },
-                        { "x-language-name", langAPI },
-                    };
-
-                    // The target folder for the new bill is passed in a header. The bill itself is
-                    // posted as the JSON body, and no folder header is sent when BillFolderId is
-                    // empty.
-                    if (!string.IsNullOrEmpty(reqData?.BillFolderId))
-                    {
-                        headers.Add("x-bill-folder-id", reqData.BillFolderId);
-                    }
-
-                    // POST with a JSON body, and the created bill is parsed into the bill response
-                    // type.
-                    GPAConnectionNormalResult<GPATrustedBillingBillDataResp> result = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedBillingBillDataResp>(
-                        enpoint,
-                        contentType: GPAAPIEnum.ContentType.JSON,
-                        method: GPAAPIEnum.HttpMethod.POST,
-                        data: reqData,
                         headers: headers
                     );
 

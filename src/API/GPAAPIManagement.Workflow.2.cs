@@ -22,10 +22,6 @@ namespace ValleVia.API
         /// </summary>
         public partial class Workflow
         {
-            /// <summary>
-            /// A single Workflow instance is created lazily, the first time it is needed.
-            /// </summary>
-            private static readonly Lazy<Workflow> _instance = new(() => new Workflow());
             #region METHODS
             /// <summary>
             /// GetEnterpriseInvitationPendingList
@@ -45,7 +41,7 @@ namespace ValleVia.API
                     // requested.
                     if (!string.IsNullOrEmpty(invitaionId))
                     {
-                        endpoint = GPAAPIConfigurationsHelper.Workflow("GetInvitaionPendingWithId", urlParams:
+                        endpoint = GPAAPIConfigurationsHelper.Workflow("GetInvitaionPendingWithId", parameters:
                             new(string, string)[]
                         {
                             ("invitationId", invitaionId)
@@ -188,54 +184,75 @@ namespace ValleVia.API
             }
 
             /// <summary>
-            /// GetEnterpriseRolesAsync
+            /// Lấy data danh sách vai trò trong doanh nghiệp
             /// </summary>
-            public async Task<GPAWorkflowEnterpriseRolesDataResp?> GetEnterpriseRolesAsync(bool showLoading = false, string pageNo = "1", string recordPerPage = "10")
+            /// <param name="showLoading"></param>
+            /// <param name="pageNo"></param>
+            /// <param name="recordPerPage"></param>
+            /// <returns></returns>
+            public async Task<GPAWorkflowEnterpriseRolesDataResp> GetEnterpriseRolesAsync(bool showLoading, string pageNo, string recordPerPage)
             {
+                // Gets one page of company roles; there is no search text, so only token and
+                // language headers go out, and showLoading is not read.
                 try
                 {
-                    var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
+                    var langName = GPAHelper.IsVNLang() ? "vi" : "en";
 
-                    // The endpoint is looked up by the GET_ENTERPRISE_ROLE key. The pageNo and
-                    // recordPerPage arguments are not added to it.
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_ENTERPRISE_ROLE);
+                    //URI
+                    var uri = GPAAPIConfigurationsHelper.Workflow("EnterpriseRoles", GPAAPIEnum.UrlParamMode.Mode_0, ("pageNo", pageNo), ("recordPerPage", recordPerPage));
+                    //
 
-                    var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-                    var accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-
-                    accessToken = accessToken.Replace(accessTokenType + " ", string.Empty);
-
+                    //Header
+                    var token = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
+                    var tokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
+                    token = token.Replace($"{tokenType} ", string.Empty);
                     var headers = new Dictionary<string, string>
                     {
-                        { "Authorization", accessToken },
-                        { "x-language-name", langAPI }
+                        { "Authorization", token },
+                        { "x-language-name", langName }
                     };
+                    //
 
-                    var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowEnterpriseRolesDataResp>(endpoint,
-                                                                                                                                 contentType: GPAAPIEnum.ContentType.JSON,
-                                                                                                                                 method: GPAAPIEnum.HttpMethod.GET,
-                                                                                                                                 headers: headers,
-                                                                                                                                 isShowLoading: true);
+                    //Body
+                    string? body = null;
+                    //
 
+                    //API
+                    var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowEnterpriseRolesDataResp>(uri, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.GET, body, headers);
                     if (result.IsSuccess)
                     {
+                        if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
+                        {
+                            if (result.Data != null)
+                            {
+                                result.Data.TotalRecords = long.Parse(totalRecords);
+                            }
+                        }
+                        else
+                        {
+                            GPAAPIManagement.Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
+                        }
+
                         result.Data.IsSuccess = true;
                         return result.Data;
                     }
-
-                    return new GPAWorkflowEnterpriseRolesDataResp()
+                    else
                     {
-                        IsSuccess = false,
-                        IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                        IsDisconnectedInternet = result.IsDisconnectedInternet
-                    };
+                        return new GPAWorkflowEnterpriseRolesDataResp
+                        {
+                            IsSuccess = false,
+                            IsExpiredRefreshToken = result.IsExpiredRefreshToken,
+                            IsDisconnectedInternet = result.IsDisconnectedInternet,
+                        };
+                    }
+                    //
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(ex);
-                    return new GPAWorkflowEnterpriseRolesDataResp()
+                    GPAAPIManagement.Logger.Error(ex);
+                    return new GPAWorkflowEnterpriseRolesDataResp
                     {
-                        IsSuccess = false
+                        IsSuccess = false,
                     };
                 }
             }
@@ -255,7 +272,7 @@ namespace ValleVia.API
 
                     // An empty parameter array is passed, so no URL parameters are added to the
                     // endpoint.
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow("CreateCompany", urlParams:
+                    var endpoint = GPAAPIConfigurationsHelper.Workflow("CreateCompany", parameters:
                             new(string, string)[]
                         {
 
@@ -353,7 +370,7 @@ namespace ValleVia.API
 
                     // Paging is sent as URL parameters, with start and end dates passed as empty
                     // strings. Any filtering travels in filterData instead.
-                    endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_CONSUME_HISTORY, urlParams:
+                    endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.GET_CONSUME_HISTORY, parameters:
                         new(string, string)[]
                     {
                         (GPAAPIConstants.Params.PageNo, pageNo),

@@ -135,7 +135,7 @@ namespace ValleVia.API
                         GPAConnectionNormal.Instance?.ShowMsgCheckInternet = false;
 						// Uses a single retry and a 60 second timeout, so an unreachable service
 						// fails in bounded time.
-						resp = await GPAConnectionNormal.Instance.GetAsync(enpoint, null, GPAAPIEnum.ContentType.FORM_URL_ENCODED, maxRetries: 1, timeout: TimeSpan.FromSeconds(60));
+						resp = await GPAConnectionNormal.Instance.GetAsync(enpoint, null, GPAAPIEnum.ContentType.FORM_URL_ENCODED, retryCount: 1, timeout: TimeSpan.FromSeconds(60));
 					}
                     finally
                     {

@@ -15,14 +15,8 @@ namespace ValleVia.API
         /// This wraps the workflow API calls. Every method catches its own exceptions and returns a
         /// response object with IsSuccess set, instead of throwing.
         /// </summary>
-        public class Workflow
+        public partial class Workflow
         {
-            /// <summary>
-            /// This is a single shared instance. The methods keep no per-call state on it, but
-            /// SwitchAccountAsync changes the shared connection's ShowLoading.
-            /// </summary>
-            public static Workflow Instance { get; } = new Workflow();
-
             /// <summary>
             /// Hàm lấy các thông tin thiết lập cho người dùng
             /// </summary>
@@ -559,8 +553,8 @@ namespace ValleVia.API
                     {
                         // Empty or null filters are left out of the query entirely, rather than
                         // sent as empty values.
-                        if (!string.IsNullOrEmpty(filterData.FilterName))
-                            dicQueryParams.Add("filterName", filterData.FilterName);
+                        if (!string.IsNullOrEmpty(filterData.SearchText))
+                            dicQueryParams.Add("filterName", filterData.SearchText);
 
                         if (!string.IsNullOrEmpty(filterData.FilterProductCode))
                             dicQueryParams.Add("filterProductCode", filterData.FilterProductCode);
@@ -793,8 +787,8 @@ namespace ValleVia.API
                     {
                         // This filter set matches the invitation list but has no product-code
                         // filter, so FilterProductCode is ignored for members.
-                        if (!string.IsNullOrEmpty(filterData.FilterName))
-                            dicQueryParams.Add("filterName", filterData.FilterName);
+                        if (!string.IsNullOrEmpty(filterData.SearchText))
+                            dicQueryParams.Add("filterName", filterData.SearchText);
 
                         if (!string.IsNullOrEmpty(filterData.FilterBudgetId))
                             dicQueryParams.Add("filterBudgetId", filterData.FilterBudgetId);

@@ -1,8 +1,6 @@
 using ValleVia.API.Connection.Normal;
-using ValleVia.API.Object.Normal.Catalog;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Request.Normal.Workflow;
-using ValleVia.API.Response.Normal.Catalog;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.Constants;
 using ValleVia.Enums;
@@ -22,7 +20,7 @@ using static ValleVia.Constants.GPAAPIConstants;
 
 namespace ValleVia.API
 {
-    public class GPAAPIManagement
+    public partial class GPAAPIManagement
     {
         // Logger instance
         private static readonly ILog Logger = LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPAAPIManagement)));
@@ -36,7 +34,7 @@ namespace ValleVia.API
         /// Lazy singleton: there is one instance per process, and it is created on first access to
         /// Instance.
         /// </summary>
-        public class Workflow
+        public partial class Workflow
         {
             // Singleton instance
             private static readonly Lazy<Workflow> _instance = new Lazy<Workflow>(() => new Workflow());
@@ -270,122 +268,6 @@ namespace ValleVia.API
                 }
             }
 
-            public async Task<GPAWorkflowHistorySingedDataResp> GetHistorySignedListAsync(string pageNo, string recordPerPage, GPAWorkflowHistoryDataObj filterData = null)
-            {
-                try
-                {
-                    var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-                    // The page and row count are passed through as strings without validation and
-                    // become URL parameters.
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.SIGNING_TRANSACTIONS, GPAAPIEnum.UrlParamMode.SLASH,
-                        ("page", pageNo), ("rows", recordPerPage));
-
-                    var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-                    var accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-                    accessToken = accessToken.Replace(accessTokenType + " ", string.Empty);
-
-                    var dataReq = new GPAWorkflowHistorySingedDataReq
-                    {
-                        ConnectorName = GPAEnumExtension.GetDescription(GPAAPIEnum.WorkflowConnector.CONNECTOR_VNEID),
-                        IsPage = true
-                    };
-
-                    // Without a filter, only the connector and paging are sent, so the date and
-                    // status fields keep their defaults.
-                    if (filterData != null)
-                    {
-                        dataReq.FromDate = filterData.FromDateFormatted;
-                        dataReq.ToDate = filterData.ToDateFormatted;
-                        dataReq.Status = filterData.StatusCode;
-                    }
-
-                    var headers = new Dictionary<string, string>
-                    {
-                        {"Authorization", accessToken},
-                        {"x-connector-name", GPAEnumExtension.GetDescription( GPAAPIEnum.WorkflowConnector.CONNECTOR_VNEID) },
-                        {"x-language-name", langAPI}
-                    };
-
-                    var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowHistorySingedDataResp>(
-                        endpoint, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.POST,
-                        body: dataReq, headers: headers);
-
-                    if (result.IsSuccess)
-                    {
-                        result.Data.IsSuccess = true;
-                        return result.Data;
-                    }
-
-                    return new GPAWorkflowHistorySingedDataResp
-                    {
-                        IsSuccess = false,
-                        IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                        IsDisconnectedInternet = result.IsDisconnectedInternet
-                    };
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex);
-                    return new GPAWorkflowHistorySingedDataResp { IsSuccess = false };
-                }
-            }
-
-            public async Task<GPAWorkflowHistoryCertificateDataResp> GetHistoryCertificateListAsync(string pageNo, string recordPerPage, GPAWorkflowHistoryDataObj filterData = null)
-            {
-                try
-                {
-                    var langAPI = GPAHelper.IsVNLang() ? "vi" : "en";
-                    var endpoint = GPAAPIConfigurationsHelper.Workflow(WorkflowEndpoints.CERTIFICATE_TRANSACTIONS, GPAAPIEnum.UrlParamMode.SLASH,
-                        ("page", pageNo), ("rows", recordPerPage));
-
-                    var accessToken = GPASessionService.Instance.SessionLoaded?.Token?.AccessToken;
-                    var accessTokenType = GPASessionService.Instance.SessionLoaded?.Token?.TokenType;
-                    accessToken = accessToken.Replace(accessTokenType + " ", string.Empty);
-
-                    var dataReq = new GPAWorkflowHistoryCertificateDataReq()
-                    {
-                        ConnectorName = GPAEnumExtension.GetDescription(GPAAPIEnum.WorkflowConnector.CONNECTOR_VNEID),
-                        IsPage = true
-                    };
-
-                    // The certificate history filter sends only dates; there is no status filter
-                    // here, unlike the signed history.
-                    if (filterData != null)
-                    {
-                        dataReq.FromDate = filterData.FromDateFormatted;
-                        dataReq.ToDate = filterData.ToDateFormatted;
-                    }
-
-                    var headers = new Dictionary<string, string>
-                    {
-                        {"Authorization", accessToken},
-                        {"x-language-name", langAPI}
-                    };
-
-                    var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowHistoryCertificateDataResp>(
-                        endpoint, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.POST,
-                        body: dataReq, headers: headers);
-
-                    if (result.IsSuccess)
-                    {
-                        result.Data.IsSuccess = true;
-                        return result.Data;
-                    }
-
-                    return new GPAWorkflowHistoryCertificateDataResp
-                    {
-                        IsSuccess = false,
-                        IsExpiredRefreshToken = result.IsExpiredRefreshToken,
-                        IsDisconnectedInternet = result.IsDisconnectedInternet
-                    };
-                }
-                catch (Exception ex)
-                {
-                    Logger.Error(ex);
-                    return new GPAWorkflowHistoryCertificateDataResp { IsSuccess = false };
-                }
-            }
-
             public async Task<GPAWorkflowCertificateProfileDataResp> GetCertificateProfileListAsync()
             {
                 try
@@ -514,7 +396,7 @@ namespace ValleVia.API
 
                     var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowRegisterCertDataResp>(
                         endpoint, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.POST,
-                        body: finishRegisterCertDataReq, headers: headers, totalAttempts: 2, perCallTimeout: TimeSpan.FromSeconds(330));
+                        body: finishRegisterCertDataReq, headers: headers, retryCount: 1, timeout: TimeSpan.FromSeconds(330));
 
                     if (result.IsSuccess)
                     {

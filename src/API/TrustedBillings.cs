@@ -104,10 +104,10 @@ namespace ValleVia.API
                     // The request is a GET with no body, so every filter and paging value travels
                     // as a request header.
                     GPAConnectionNormalResult<GPATrustedBillingGetBillDataResp> _apiRespData = await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedBillingGetBillDataResp>(
-                        url: _route,
-                        httpMethod: GPAAPIEnum.HttpMethod.GET,
-                        contentType: GPAAPIEnum.ContentType.NONE,
-                        queryHeaders: _headers
+                        _route,
+                        method: GPAAPIEnum.HttpMethod.GET,
+                        contentType: GPAAPIEnum.ContentType.JSON,
+                        headers: _headers
                     );
 
                     if (_apiRespData.IsSuccess)

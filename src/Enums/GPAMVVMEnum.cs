@@ -226,6 +226,29 @@ namespace ValleVia.Enums
             /// Sau khi nhận đủ $appId, appState, cancelable object <see cref="Models.ClientAppInfor"/> và confirm user close signing
             /// </summary>
             TRUSTED_SIC_CONFIRMED_CLOSE_SIGNING,
+
+            // Sent and handled across the program: the session, the account, the web portal and payments.
+            SESSION_LOADED,
+            SHOW_SESSION_EXPIRED,
+            RenewalSessionAccessToken,
+            RenewalSessionAccessTokenFailed,
+            UPDATE_ACCOUNT_HEADER,
+            UPDATE_ACCOUNT_KEYCLOAK,
+            KEYCLOAK_AUTH_INFO_TRIGGED,
+            KEYCLOAK_AUTH_INFO_USER_CREATED,
+            ISPOP_LOGIN_NEUID_OVER,
+            GO_TO_DASHBOARD,
+            LOGIN_WINDOWS_HELLO,
+            ACCOUNT_NO_PERMISSION,
+            NOTIFY_ADD_EMPLOYEE,
+            NOTIFY_REMOVE_EMPLOYEE,
+            GOV_EVENT_APP_SIGN_INITIAL,
+            GOV_EVENT_APP_SIGN_STATUS,
+            GOV_SIGN_CANCLE_BY_GOV,
+            GOV_LOGOUT,
+            PLAN_BILLING_PAID,
+            PLAN_BILLING_TOP_UP_PAID,
+            SettingSocialGoBack
         }
 
 

@@ -19,9 +19,6 @@ using static ValleVia.Enums.GPAGUIEnum;
 using static ValleVia.Enums.GPAHelperEnum;
 using System.Windows;
 using ValleVia.ViewModels.Dialogs.Certificate;
-using ValleVia.ViewModels.Dialogs.ScanDocument;
-using ValleVia.Enums.WPFKeyWordEnum;
-using ValleVia.Models.Dialogs.ScanDocument;
 
 namespace ValleVia.Helpers
 {

@@ -1,16 +1,11 @@
 using ValleVia.Configurations.Api;
 using ValleVia.Helpers;
 using ValleVia.Interfaces;
-using ValleVia.Models.Configurations;
 using ValleVia.Views.Controls;
-using ValleVia.Views.Dialogs.DialogResults.Certificate;
-using ValleVia.Views.Dialogs.DialogResults.STSelect;
-using ValleVia.Properties;
 using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
 using Microsoft.Win32;
 using System.Windows;
-using Wpf.Ui.Abstractions;
 using Wpf.Ui.Controls;
 using WpfApplication = System.Windows.Application;
 

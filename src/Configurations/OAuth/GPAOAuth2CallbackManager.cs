@@ -1,5 +1,4 @@
 using ValleVia.Enums;
-using ValleVia.Objects.OAuth;
 using System;
 using System.Threading.Tasks;
 

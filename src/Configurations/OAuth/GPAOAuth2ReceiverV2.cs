@@ -458,7 +458,7 @@ namespace ValleVia.Configurations.OAuth
             {
                 GPAConnectionNormal.Instance.ShowMsgCheckInternet = false;
 
-                var response = await GPAConnectionNormal.Instance.GetAsync(GPAOAuthConstants.GET_SYSTEM_INFO, maxRetries: 1, timeout: TimeSpan.FromSeconds(60));
+                var response = await GPAConnectionNormal.Instance.GetAsync(GPAOAuthConstants.GET_SYSTEM_INFO, retryCount: 1, timeout: TimeSpan.FromSeconds(60));
                 if (response == null)
                 {
                     this.Logger.Error("CAN'T GET SYSTEM INFO CAUSE RESP IS NULL");
@@ -753,7 +753,7 @@ namespace ValleVia.Configurations.OAuth
                 }
 
                 var endpoint = GPAAPIConfigurationsHelper.Keycloak("Logout", UrlParamMode.QUERY, ("id_token_hint", tokenID));
-                var taskLogout = await GPAConnectionNormal.Instance.PostAsync(endpoint);
+                var taskLogout = await GPAConnectionNormal.Instance.PostAsync(endpoint, null);
                 if (taskLogout != null)
                 {
                     try

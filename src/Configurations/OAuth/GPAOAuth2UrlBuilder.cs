@@ -1,6 +1,5 @@
 using ValleVia.Configurations.OAuth;
 using ValleVia.Helpers;
-using ValleVia.Objects.OAuth;
 using ValleVia.Services;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Models.Bases;
-using GPALibraryCS.Exceptions;
-using GPALibraryCS.Types;
-using GPAWebApiHelper.Clients.Providers;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -42,7 +42,7 @@ public partial class GPAQuitAppViewModel : GPABaseDialogViewModel
     #endregion
 
     #region Commands
-    [RelayCommand(AllowConcurrentExecutions: false)]
+    [RelayCommand(AllowConcurrentExecutions = false)]
     public async Task QuitBak()
     {
         try
@@ -86,7 +86,7 @@ public partial class GPAQuitAppViewModel : GPABaseDialogViewModel
         }
     }
 
-    [RelayCommand(AllowConcurrentExecutions: false)]
+    [RelayCommand(AllowConcurrentExecutions = false)]
     public async Task Quit()
     {
         try

@@ -62,7 +62,7 @@ public partial class GPAUpdateAppViewModel : GPABaseDialogViewModel
 
     #region Commands
 
-    [RelayCommand(AllowConcurrentExecutions: true)]
+    [RelayCommand(AllowConcurrentExecutions = true)]
     public async Task Update()
     {
         try

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
+using Calendar = System.Windows.Controls.Calendar;
 
 namespace ValleVia.Views.General;
 /// <summary>

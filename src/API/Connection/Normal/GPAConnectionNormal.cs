@@ -269,14 +269,14 @@ namespace ValleVia.API.Connection.Normal
 
         public async Task<GPAConnectionNormalResult<TResponse>> CallApiAsync<TResponse>(
             string endpoint,
-            ContentType contentType,
-            GPAAPIEnum.HttpMethod httpMethod,
-            object? requestBody = null,
+            ContentType contentType = ContentType.JSON,
+            GPAAPIEnum.HttpMethod method = GPAAPIEnum.HttpMethod.GET,
+            object? body = null,
             Dictionary<string, string>? headers = null,
             Dictionary<string, string>? queryParams = null,
             int? retryCount = null,
             TimeSpan? timeout = null,
-            bool? showLoadingInput = null) where TResponse : class, new()
+            bool? isShowLoading = null) where TResponse : class, new()
         {
             bool IsRepeatAPI = false;
 
@@ -290,11 +290,11 @@ namespace ValleVia.API.Connection.Normal
                 };
             }
 
-            // An explicit showLoadingInput overrides the ShowLoading property, so false suppresses
+            // An explicit isShowLoading overrides the ShowLoading property, so false suppresses
             // the indicator even when ShowLoading is true.
-            if (showLoadingInput.HasValue)
+            if (isShowLoading.HasValue)
             {
-                if (showLoadingInput == true)
+                if (isShowLoading == true)
                     await GPAHelper.ShowLoadingAsync();
             }
             else
@@ -302,6 +302,10 @@ namespace ValleVia.API.Connection.Normal
                 if (ShowLoading)
                     await GPAHelper.ShowLoadingAsync();
             }
+
+            // The query parameters join the endpoint once, before the first attempt.
+            if (queryParams != null && queryParams.Count > 0)
+                endpoint += (endpoint.Contains('?') ? "&" : "?") + string.Join("&", queryParams.Select(kv => $"{Uri.EscapeDataString(kv.Key)}={Uri.EscapeDataString(kv.Value)}"));
 
 
             while (true)
@@ -369,30 +373,30 @@ namespace ValleVia.API.Connection.Normal
                 {
                     GPAConnectionNormalResp? response;
 
-                    switch (httpMethod)
+                    switch (method)
                     {
                         case GPAAPIEnum.HttpMethod.GET:
-                            response = await GetAsync(endpoint, requestBody, contentType,
+                            response = await GetAsync(endpoint, body, contentType,
                                 http_Headers, retryCount, timeout);
                             break;
 
                         case GPAAPIEnum.HttpMethod.POST:
-                            response = await PostAsync(endpoint, requestBody, contentType,
+                            response = await PostAsync(endpoint, body, contentType,
                                 http_Headers, retryCount, timeout);
                             break;
 
                         case GPAAPIEnum.HttpMethod.PUT:
-                            response = await PutAsync(endpoint, requestBody, contentType,
+                            response = await PutAsync(endpoint, body, contentType,
                                 http_Headers, retryCount, timeout);
                             break;
 
                         case GPAAPIEnum.HttpMethod.PATCH:
-                            response = await PatchAsync(endpoint, requestBody, contentType,
+                            response = await PatchAsync(endpoint, body, contentType,
                                 http_Headers, retryCount, timeout);
                             break;
 
                         case GPAAPIEnum.HttpMethod.DELETE:
-                            response = await DeleteAsync(endpoint, requestBody,
+                            response = await DeleteAsync(endpoint, body,
                                 http_Headers, retryCount, timeout);
                             break;
 
@@ -421,9 +425,9 @@ namespace ValleVia.API.Connection.Normal
                         try
                         {
                             if (!string.IsNullOrEmpty(billCode))
-                                Logger.Debug($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}");
+                                Logger.Debug($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}");
                             else
-                                Logger.Debug($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}");
+                                Logger.Debug($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}");
 
                             if (!string.IsNullOrEmpty(response.RawResponse))
                             {
@@ -473,18 +477,18 @@ namespace ValleVia.API.Connection.Normal
                         if (!string.IsNullOrEmpty(response.RawResponse))
                         {
                             if (!string.IsNullOrEmpty(billCode))
-                                Logger.Error($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}\n{response.RawResponse}");
+                                Logger.Error($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}\n{response.RawResponse}");
                             else
-                                Logger.Error($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}\n{response.RawResponse}");
+                                Logger.Error($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}\n{response.RawResponse}");
                             resultError = response.RawResponse;
 
                         }
                         else
                         {
                             if (!string.IsNullOrEmpty(billCode))
-                                Logger.Error($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}");
+                                Logger.Error($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}/{billCode}");
                             else
-                                Logger.Error($"CALLED <{httpMethod}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}");
+                                Logger.Error($"CALLED <{method}> {endpoint} - {response.StatusCode}/{(int)response.StatusCode}");
                         }
                     }
 

@@ -356,7 +356,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                 // API call, trả về response có Results + TotalItems
                 GPAWorkflowHistoryCertificateDataResp response =
-                    await GPAAPIManagement.Workflow.Instance.GetHistoryCertificateListAsync((page).ToString(), PageSize.ToString(), filterData);
+                    await GPAAPIManagement.Workflow.GetCertificateTransactionsAsync((page).ToString(), PageSize.ToString(), filterData);
 
                 // On success, the counts and the current page are updated before the list is
                 // rebuilt, so numbering uses the new page.

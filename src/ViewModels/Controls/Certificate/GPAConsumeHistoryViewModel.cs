@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using ValleVia.API.GPAAPIManagement;
+using static ValleVia.API.GPAAPIManagement;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.Enums;

@@ -22,7 +22,7 @@ using Newtonsoft.Json;
 using ValleVia.Interfaces;
 using ValleVia.PipeServer.Handle.VCSP;
 using ValleVia.PipeServer.Payload.Request.Vcsp;
-using ValleVia.VCSP.VcspUtils;
+using static ValleVia.VCSP.VcspUtils;
 
 namespace ValleVia.ViewModels.Controls.Certificate;
 

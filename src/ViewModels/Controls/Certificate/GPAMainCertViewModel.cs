@@ -1,26 +1,20 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using ValleVia.Enums.GPAApi;
-using ValleVia.Enums.GPAGUIEnum;
+using static ValleVia.Enums.GPAGUIEnum;
 using ValleVia.Interfaces;
 using ValleVia.Models;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.Certificate;
 using ValleVia.Models.Controls.PlanBilling;
 using ValleVia.Models.Controls.Setting;
-using ValleVia.Models.Controls.Setting.SettingConfig;
-using ValleVia.Models.Controls.Setting.SettingConfig.SigningOptionSettingData;
 using ValleVia.Services;
-using ValleVia.Services.ApiServices;
-using ValleVia.Utils;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.Auth;
 using ValleVia.ViewModels.Controls.Setting;
 using ValleVia.ViewModels.Controls.TrustedSIC;
 using ValleVia.Views.Controls.Certificate;
 using ValleVia.Views.Controls.PlanBilling;
-using ValleVia.Views.Windows.Main;
 using log4net;
 using System.CodeDom.Compiler;
 using System.Net.Http.Json;
@@ -58,6 +52,36 @@ public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMess
 
     [ObservableProperty]
     private bool _isPaneOpen;
+
+    /// <summary>
+    /// Pay-as-you-sign accounts show a balance; all others show remaining days. Enterprise
+    /// pay-as-you-sign accounts with a user type other than OWNER, USER or ADMIN fall to the days
+    /// branch.
+    /// </summary>
+    partial void OnIsPaneOpenChanged(bool value)
+    {
+        if (AuthSharedDataModel?.CurrentAccount is ({ UserRoleLevel: 
+                    GPAAuthEnum.UserRoleLevel.PERSONAL_PAY_AS_YOU_SIGN }
+                or { UserRoleLevel: GPAAuthEnum.UserRoleLevel.ENTERPRISE_PAY_AS_YOU_SIGN, EnterpriseUserType: 
+                    GPAAuthEnum.EnterpriseUserType.OWNER or GPAAuthEnum.EnterpriseUserType.USER }
+                or {UserRoleLevel: GPAAuthEnum.UserRoleLevel.ENTERPRISE_PAY_AS_YOU_SIGN, EnterpriseUserType: 
+                GPAAuthEnum.EnterpriseUserType.ADMIN}))
+        {
+            // The balance appears only while the pane is open; with the pane closed, nothing is
+            // shown for these accounts.
+            IsShowRemainingBalance = value;
+            IsShowRemainingDay = false;
+            IsShowRemainingDayValueWithPane = false;
+        }
+        else
+        {
+            IsShowRemainingBalance = false;
+            // For day-based accounts exactly one of the two day flags is true. The full day
+            // display is used with the pane open, and the compact value with the pane closed.
+            IsShowRemainingDay = value;
+            IsShowRemainingDayValueWithPane = !value;
+        }
+    }
 
     [ObservableProperty]
     private GPABaseViewModel _currentScreenCert;

@@ -298,7 +298,7 @@ public partial class GPASingingHistoryCertViewModel : GPABaseViewModel, IRecipie
             // page one.
             if (page < 1) page = 1;
 
-            var historySignedDataResp = await API.GPAAPIManagement.Workflow.Instance.GetHistorySignedListAsync(page: page.ToString(), perpage: PageSize.ToString(), filterData: filterData);
+            var historySignedDataResp = await API.GPAAPIManagement.Workflow.Instance.SPManualLoadLocationHistoryDataAsync(page.ToString(), PageSize.ToString(), filterData);
 
             if (!historySignedDataResp.IsSuccess)
             {

@@ -6,7 +6,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.API;
-using ValleVia.API.GPAAPIManagement;
+using static ValleVia.API.GPAAPIManagement;
 using ValleVia.API.Object.Normal.TrustedSIC;
 using ValleVia.API.Request.Normal.TrustedSIC;
 using ValleVia.API.Response.Normal.TrustedSIC;
@@ -21,7 +21,6 @@ using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.Certificate;
 using ValleVia.ViewModels.Dialogs;
 using ValleVia.ViewModels.General;
-using ValleVia.ViewModels.General.MainWindow;
 using ValleVia.Views.Dialogs;
 using log4net;
 

@@ -32,7 +32,6 @@ using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.Certificate;
 using ValleVia.ViewModels.Windows;
-using Wpf.Ui.Appearance;
 using ValleVia.PipeServer.Handle.VCSP;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using System.Text;

@@ -2,8 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.Enums;
-using ValleVia.Enums.Commands;
-using ValleVia.Enums.Commands.Core.Constants;
 using ValleVia.Extensions;
 using ValleVia.Helpers;
 using ValleVia.Services;

@@ -7,19 +7,11 @@ using ValleVia.Services;
 using ValleVia.Helpers;
 using ValleVia.Constants;
 using ValleVia.Enums;
-using ValleVia.API.Request.Normal.System;
-using ValleVia.Models.System;
-using ValleVia.Cores;
-using ValleVia.Models.ClientManager;
-using ValleVia.ViewModels.Pages;
 using ValleVia.ViewModels.Bases;
 using ValleVia.Models.Dialogs.Certificate;
-using ValleVia.Enums.GPAGUIEnum;
-using ValleVia.Models.Response;
-using ValleVia.API.Response.System;
+using static ValleVia.Enums.GPAGUIEnum;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.API.Request.Normal.Workflow;
-using ValleVia.API.Response.Normal.User;
 using ValleVia.Models.Payment;
 
 namespace ValleVia.ViewModels.Dialogs.Certificate

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ValleVia.Events.Modules;
 using ValleVia.Helpers;
 using ValleVia.Models.Controls.PlanBilling;
 using ValleVia.Services;

@@ -15,7 +15,6 @@ using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.PlanBilling;
 using ValleVia.Views.Dialogs.PlanBilling;
 using log4net;
-using Wpf.Ui;
 using Wpf.Ui.Controls;
 
 namespace ValleVia.ViewModels.Dialogs.PlanBilling

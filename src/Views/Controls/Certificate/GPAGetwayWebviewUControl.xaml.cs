@@ -3,7 +3,6 @@ using ValleVia.Helpers;
 using ValleVia.Models.Controls.Certificate;
 using ValleVia.Services;
 using ValleVia.ViewModels.Controls.Certificate;
-using ValleVia.Views.Windows.Certificate;
 using log4net;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;

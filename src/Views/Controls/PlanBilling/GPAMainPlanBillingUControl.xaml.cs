@@ -1,5 +1,4 @@
 using ValleVia.Helpers;
-using ValleVia.Models.EsignatureHistory;
 using ValleVia.Services;
 using System;
 using System.Windows.Controls;

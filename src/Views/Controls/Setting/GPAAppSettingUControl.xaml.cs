@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
-using ValleVia.ViewModels.Dialogs.Common;
 using ValleVia.Services;
 using ValleVia.API.Object.Normal.Keycloak;
 using ValleVia.ViewModels.Windows;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Wpf.Ui.Controls;
-using Wpf.Ui.Input;
 
 namespace ValleVia.Views.Controls.Setting
 {

@@ -1,5 +1,3 @@
-using ValleVia.Resources;
-using ValleVia.Services.Interfaces;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Net.Http.Headers;

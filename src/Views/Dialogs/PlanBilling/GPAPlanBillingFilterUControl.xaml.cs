@@ -1,4 +1,3 @@
-using ValroZoWPF.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 

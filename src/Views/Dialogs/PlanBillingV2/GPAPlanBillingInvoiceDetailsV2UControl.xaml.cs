@@ -1,8 +1,5 @@
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.ViewModels.Dialogs.GoogleCloud;
-using ValleVia.ViewModels.Dialogs.Setting.FileLocation;
-using ValleVia.ViewModels.Dialogs.Setting.ServerAddress;
 using log4net;
 using System.CodeDom;
 using System.Windows;

@@ -1,5 +1,4 @@
 using ValleVia.Constants;
-using ValleVia.Delegates;
 using ValleVia.Helpers;
 using ValleVia.Services;
 using ValleVia.ViewModels.Dialogs.PlanBillingV2;
@@ -10,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Wpf.Ui.Appearance;
 
 namespace ValleVia.Views.Dialogs.PlanBillingV2
 {

@@ -1,7 +1,5 @@
 using ValleVia.Constants;
 using ValleVia.Helpers;
-using ValleVia.Models.API;
-using ValleVia.Views.General.ChooseEnterpriseRole;
 using System;
 using System.Windows;
 using System.Windows.Controls;

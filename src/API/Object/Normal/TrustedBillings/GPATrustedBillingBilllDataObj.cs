@@ -135,6 +135,12 @@ namespace ValleVia.API.Object.Normal.TrustedBillings
         [JsonProperty("bill_folder_id")]
         public string BillFolderId { get; set; }
 
+        /// <summary>
+        /// A search on the bill's document id, sent as a header of the bill list.
+        /// </summary>
+        [JsonIgnore]
+        public string? DocumentIdSearch { get; set; }
+
         [JsonProperty("item_id")]
         public string ItemId { get; set; }
 

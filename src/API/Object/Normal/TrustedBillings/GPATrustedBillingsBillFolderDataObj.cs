@@ -16,5 +16,14 @@ namespace ValleVia.API.Object.Normal.TrustedBillings
 
         [JsonProperty("name")]
         public string Name { get; set; } = string.Empty;
+
+        [JsonProperty("status")]
+        public string? Status { get; set; }
+
+        [JsonProperty("folder_type")]
+        public string? FolderType { get; set; }
+
+        [JsonProperty("is_selected")]
+        public bool IsSelected { get; set; } = false;
     }
 }

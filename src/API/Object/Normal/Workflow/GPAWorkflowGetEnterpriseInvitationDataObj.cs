@@ -20,6 +20,17 @@ namespace ValleVia.API.Object.Normal.Workflow
         public long InvitationId { get; set; } = -1;
         [JsonIgnore]
         public string? SearchText { get; set; }
+        /// <summary>
+        /// Further filters of the member and invitation lists, sent as query parameters when set.
+        /// </summary>
+        [JsonIgnore]
+        public string? FilterProductCode { get; set; }
+        [JsonIgnore]
+        public string? FilterBudgetId { get; set; }
+        [JsonIgnore]
+        public string? FilterRegistrationFormDateFrom { get; set; }
+        [JsonIgnore]
+        public string? FilterRegistrationFormDateTo { get; set; }
         [JsonProperty("role_id")]
         public long RoleId { get; set; } = -1;
         [JsonProperty("created_at")]

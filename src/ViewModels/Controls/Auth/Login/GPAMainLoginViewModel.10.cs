@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.API.Connection.Normal;
-using ValleVia.API.GPAAPIManagement;
+using static ValleVia.API.GPAAPIManagement;
 using ValleVia.API.Object.Normal.Keycloak;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Request.Normal.Keycloak;

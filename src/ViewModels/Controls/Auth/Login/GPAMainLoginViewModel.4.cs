@@ -1,41 +1,31 @@
 using System.Diagnostics;
 using System.Web;
 using CommunityToolkit.Mvvm.Input;
-using ValleVia.Crypto;
-using ValleVia.DbHelpers.Generals;
 using ValleVia.Enums;
-using ValleVia.IPCService;
 using ValleVia.Models;
 using ValleVia.Models.Generals;
-using ValleVia.Resources.Languages;
 using ValleVia.Services;
 using ValleVia.Views;
-using ValleVia.Views.Generals.NotificationPopups;
 using log4net;
 using Hardcodet.Wpf.TaskbarNotification;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Claims;
 using ValleVia.Models.Certificates;
-using ValleVia.VCSP.VcspUtils;
+using static ValleVia.VCSP.VcspUtils;
 using System.Windows;
 using System.Security.Cryptography;
-using ValleVia.TLV;
 using System.Windows.Controls;
 using ValleVia.API;
 using ValleVia.Helpers;
 using ValleVia.Models.PlanBilling;
 using ValleVia.VCSP;
 using ValleVia.API.Response.Normal.TrustedSIC;
-using ValleVia.API.Response.SignServer;
 using ValleVia.Models.Auth;
 using ValleVia.ViewModels.Bases;
 using ValleVia.Models.Controls.Certificate;
-using ValleVia.Models.Generals.ConfigFile;
 using ValleVia.API.Object.Normal.TrustedSIC;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.API.Object.Normal.Workflow;
-using ValleVia.Models.Notifications.Data;
-using ValleVia.Models.Controls.Login;
 
 namespace ValleVia.ViewModels.Controls.Auth.Login
 {

@@ -2,20 +2,14 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ValleVia.API.Object.Normal.TrustedSIC;
 using ValleVia.API.Object.Normal.Workflow;
-using ValleVia.API.Request.Auth.Normal;
-using ValleVia.API.Response.Auth.Normal;
-using ValleVia.API.Response.Error;
 using ValleVia.API.Response.Normal.TrustedSIC;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Helpers;
-using ValleVia.Managements;
 using ValleVia.Models.Certificates;
 using ValleVia.Models.Controls.Certificate;
-using ValleVia.Models.Controls.Navigation;
 using ValleVia.Models.Generals;
-using ValleVia.Resources.UserControls.Auth.LoginControl.Normal;
 using ValleVia.Services;
 using ValleVia.VCSP;
 using ValleVia.ViewModels.Bases;
@@ -30,7 +24,7 @@ using static ValleVia.Enums.GPAMVVMEnum;
 
 namespace ValleVia.ViewModels.Controls.Auth.Login
 {
-    public class GPAMainLoginViewModel : GPABaseViewModel
+    public partial class GPAMainLoginViewModel : GPABaseViewModel
     {
         /// <summary>
         /// Returns true when the certificates loaded or the list was empty, and false when the

@@ -3,25 +3,15 @@ using Fleck;
 using ValleVia.API.Object.Normal.Keycloak;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.Configurations;
-using ValleVia.Configurations.Database.SQLLite;
 using ValleVia.Configurations.OAuth;
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.Models.Controls.Auth.Verify;
 using ValleVia.Models.Controls.Setting;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.Auth.Logout;
-using ValleVia.ViewModels.MMessageBoxes;
-using ValleVia.ViewModels.MMessageBoxes.Messages;
-using GoPaperlessAgentShareLibrary.Database.Databases.SQLLite.DAO;
-using ValleVia.ViewModels.MMessageBoxes.Messages.Auth;
-using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.CVSObjects;
-using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.TextObjects;
-using GoPaperlessAgentShareLibrary.Objects.FlyCoreObjects.TextObjects.TrackerObject;
 using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
-using NameParser;
 using System;
 using System.Collections.Concurrent;
 using System.Net.Mime;
@@ -29,12 +19,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Text.Json;
 using System.IdentityModel.Tokens.Jwt;
-using static ValleVia.Services.GPABrowserService;
 using Windows.Security.Authentication.Web.Core;
 using Windows.Storage;
 using System.Security.Claims;
 using System.Net.NetworkInformation;
-using GoPaperlessAgentShareLibrary.Api.Workflow.File;
 
 #pragma warning disable IDE0300
 #pragma warning disable IDE0090

@@ -11,7 +11,6 @@ using ValleVia.Models.Windows;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.Auth.Login;
-using ValleVia.ViewModels.Widgets;
 using ValleVia.ViewModels.Windows;
 using ValleVia.Views.Windows;
 using log4net;

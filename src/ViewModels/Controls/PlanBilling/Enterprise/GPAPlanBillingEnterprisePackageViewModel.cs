@@ -5,7 +5,6 @@ using System;
 using log4net;
 using ValleVia.Views.Dialogs;
 using ValleVia.ViewModels.Bases;
-using ValleVia.ViewModels.Dialogs.Notifications;
 using ValleVia.Services;
 using ValleVia.Helpers;
 using ValleVia.Enums;

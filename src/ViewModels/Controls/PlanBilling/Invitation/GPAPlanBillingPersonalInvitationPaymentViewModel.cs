@@ -4,7 +4,6 @@ using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Helpers;
 using ValleVia.Models.PlanBilling;
-using ValleVia.Resources;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.General;

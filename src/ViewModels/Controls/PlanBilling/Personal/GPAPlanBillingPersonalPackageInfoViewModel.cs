@@ -8,7 +8,6 @@ using ValleVia.Models.Controls.PlanBilling;
 using ValleVia.Models.PlanBilling;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
-using ValleVia.ViewModels.Controls.PlanBilling.Signing;
 using ValleVia.ViewModels.General;
 using System;
 using System.Collections;

@@ -10,7 +10,6 @@ using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Dialogs;
 using ValleVia.ViewModels.Dialogs.PlanBilling;
-using ValleVia.ViewModels.Pages;
 using ValleVia.Views.Dialogs;
 using log4net;
 using System;

@@ -6,18 +6,11 @@ using ValleVia.Extensions;
 using ValleVia.Helpers;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;
-using ValleVia.Models.FolderPath;
 using ValleVia.Models.PlanBilling;
-using ValleVia.Properties;
 using ValleVia.Services;
-using ValleVia.Services.Bases;
-using ValleVia.Services.IO.Launcher;
 using ValleVia.ViewModels.Bases;
-using ValleVia.ViewModels.ContentWindow;
 using ValleVia.ViewModels.Controls.Auth;
-using ValleVia.ViewModels.Controls.Dashboard;
 using ValleVia.ViewModels.General;
-using ValleVia.ViewModels.MainWindow;
 using log4net;
 
 namespace ValleVia.ViewModels.Controls.PlanBilling.Personal

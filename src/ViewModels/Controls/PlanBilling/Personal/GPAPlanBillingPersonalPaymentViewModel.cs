@@ -6,8 +6,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Helpers;
-using ValleVia.Main;
-using ValleVia.Messages;
 using ValleVia.Models;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;

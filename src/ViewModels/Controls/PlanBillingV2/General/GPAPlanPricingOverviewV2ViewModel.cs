@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.Enums;
-using ValleVia.Enums.GlobalConfig;
 using ValleVia.Helpers;
 using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
@@ -22,7 +21,6 @@ using log4net;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using WpfUI.ApplicationDesktop.Lib.Helpers;
 
 namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
 {

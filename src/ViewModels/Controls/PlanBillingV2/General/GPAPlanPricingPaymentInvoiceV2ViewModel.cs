@@ -1,13 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel; // Thư viện hỗ trợ MVVM
 using CommunityToolkit.Mvvm.Input; // Thư viện hỗ trợ Command trong MVVM
-using ValleVia.Constants.Models; // Hằng số được dùng trong ứng dụng
 using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Helpers; // Hỗ trợ thao tác giao diện
-using ValleVia.Models.Controls.Common; // Định nghĩa các kiểu dữ liệu dùng chung
-using ValleVia.Models.Controls.Common.Event; // Định nghĩa các sự kiện liên quan đến giao diện
 using ValleVia.Models.Controls.PlanBilling; // Mô hình dữ liệu cho PlanBilling
-using ValleVia.Models.Controls.Verification; // Mô hình dữ liệu cho Verification
 using ValleVia.Models.Settings; // Mô hình dữ liệu liên quan đến Settings
 using ValleVia.Models.Windows;
 using ValleVia.Services; // Dịch vụ hỗ trợ ứng dụng

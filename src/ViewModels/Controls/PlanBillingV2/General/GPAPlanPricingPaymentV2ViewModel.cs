@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ValleVia.API.GPAAPIManagement;
+using static ValleVia.API.GPAAPIManagement;
 using ValleVia.API.Object.Normal.TrustedBillings;
 using ValleVia.Enums;
 using ValleVia.Extensions;

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ValleVia.API;
-using ValleVia.API.Object.Error;
 using ValleVia.API.Object.TrustedBillings.Normal;
 using ValleVia.API.Response.Normal.TrustedBillings;
 using ValleVia.Constants;

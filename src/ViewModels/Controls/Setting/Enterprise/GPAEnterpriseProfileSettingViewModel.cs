@@ -14,8 +14,6 @@ using ValleVia.ViewModels.Dialogs.Setting.Personal;
 using ValleVia.Views.Dialogs;
 using log4net;
 using System;
-using Wpf.Ui.Abstractions.Controls;
-using Wpf.Ui.ViewManagement;
 
 namespace ValleVia.ViewModels.Controls.Setting.Enterprise
 {

@@ -5,7 +5,6 @@ using ValleVia.Constants;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Interfaces;
-using ValleVia.Models.API;
 using ValleVia.Models.Controls.Setting;
 using ValleVia.Models.Dialogs.Certificate;
 using ValleVia.Services;

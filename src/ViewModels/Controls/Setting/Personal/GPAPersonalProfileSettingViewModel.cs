@@ -19,8 +19,6 @@ using log4net;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
-using Wpf.Ui;
-using Wpf.Ui.Abstractions;
 
 namespace ValleVia.ViewModels.Controls.Setting.Personal
 {

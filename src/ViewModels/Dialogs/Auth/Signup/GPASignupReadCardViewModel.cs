@@ -1,14 +1,11 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using ValleVia.API.Object.Instance.Normal.FileAttachment;
 using ValleVia.API.Object.Normal.Keycloak;
-using ValleVia.API.Response.Normal.File;
 using ValleVia.API.Response.Normal.Keycloak;
 using ValleVia.Configurations.OAuth;
 using ValleVia.Helpers;
 using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
-using ValleVia.RealtimeMessages.SignalR;
 using ValleVia.Services;
 using ValleVia.ViewModels.Dialogs.Setting.Personal;
 using ValleVia.ViewModels.Bases;

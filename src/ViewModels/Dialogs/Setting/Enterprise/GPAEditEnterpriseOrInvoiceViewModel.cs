@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using ValleVia.API.GPAAPIManagement;
+using static ValleVia.API.GPAAPIManagement;
 using ValleVia.API.Object.Normal.TaxInfo;
 using ValleVia.API.Response.Normal.TaxInfo;
 using ValleVia.Enums;

@@ -3,14 +3,10 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.Models.Apis.Entities;
-using ValleVia.Models.Configs;
 using ValleVia.Models.Controls.Setting;
 using ValleVia.Models.Windows;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
-using ValleVia.ViewModels.Pages;
-using ValleVia.ViewModels.Pages.Setting;
 using ValleVia.ViewModels.Windows;
 using Hardcodet.Wpf.TaskbarNotification;
 

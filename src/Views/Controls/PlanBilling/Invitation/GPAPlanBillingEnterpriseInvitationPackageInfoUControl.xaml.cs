@@ -1,5 +1,4 @@
 using ValleVia.Services;
-using ValleVia.ViewModels.Controls.ManagaDocument;
 using ValleVia.ViewModels.Controls.PlanBilling.Invitation;
 using System.Windows;
 using System.Windows.Controls;

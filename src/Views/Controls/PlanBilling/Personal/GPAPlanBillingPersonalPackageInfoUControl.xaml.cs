@@ -1,4 +1,3 @@
-using ValleVia.Views.Admin.Controls.EmploySerialOrg;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,9 +1,7 @@
-using ValleVia.Configs;
 using ValleVia.Helpers;
 using ValleVia.Services;
 using System.Windows;
 using System.Windows.Controls;
-using Wpf.Ui.Input;
 
 namespace ValleVia.Views.Controls.Setting.Enterprise
 {

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using ValleVia.Configs;
 using ValleVia.Helpers;
 using ValleVia.Services;
 using ValleVia.ViewModels.Controls.Setting.Enterprise;

@@ -1,4 +1,3 @@
-using ValleVia.Configs;
 using ValleVia.Helpers;
 using ValleVia.Services;
 using log4net;

@@ -4,7 +4,6 @@ using ValleVia.ViewModels.Dialogs.Setting.Enterprise;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static ValleVia.Enums.GPAIEnum;
 
 namespace ValleVia.Views.Dialogs.Setting.Enterprise
 {

@@ -1,9 +1,6 @@
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.ViewModels.Dialogs.GoogleCloud;
-using ValleVia.ViewModels.Dialogs.Setting.FileLocation;
 using ValleVia.ViewModels.Dialogs.Setting.Personal;
-using ValleVia.ViewModels.Dialogs.Setting.ServerAddress;
 using log4net;
 using System.Windows;
 using System.Windows.Controls;

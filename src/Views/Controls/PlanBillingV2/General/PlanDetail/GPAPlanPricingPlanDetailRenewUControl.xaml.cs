@@ -3,7 +3,6 @@ using ValleVia.Extensions;
 using ValleVia.Helpers;
 using ValleVia.Languages;
 using ValleVia.Services;
-using ValleVia.ViewModels.Controls.PlanBillingV2.General.Plan;
 using ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail;
 using log4net;
 using Microsoft.Extensions.DependencyInjection;

@@ -1,12 +1,12 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.VCSP.VcspUtils;
+using static ValleVia.VCSP.VcspUtils;
 using WorkflowEndpoints = ValleVia.Constants.GPAAPIConstants.WorkflowEndpoints;
 
 namespace ValleVia.Models.Certificates
 {
-    public partial class OBVOBEXCertInfoModel : ObservableObject
+    public partial class GPACertInfoModel : ObservableObject
     {
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ValleVia.Models.Certificates
                 // Parsing is case-insensitive (third argument true), so "success" and "SUCCESS"
                 // map the same; a string that matches no member falls back to
                 // HistorySigningStatus.UNKNOWN rather than throwing.
-                var status = OBVOBEXHelper.ToEnum(HistorySigningStatus, WorkflowEndpoints.HistorySigningStatus.UNKNOWN, true);
+                var status = GPAHelper.ToEnum(HistorySigningStatus, WorkflowEndpoints.HistorySigningStatus.UNKNOWN, true);
                 switch (status)
                 {
                     case WorkflowEndpoints.HistorySigningStatus.SUCCESS:
@@ -180,7 +180,7 @@ namespace ValleVia.Models.Certificates
                 // Case-insensitive parse with HistoryCertStatus.UNKNOWN as the fallback, so an
                 // unrecognised status from the server shows as UNKNOWN instead of failing the
                 // binding.
-                var status = OBVOBEXHelper.ToEnum(HistoryCertStatus, WorkflowEndpoints.HistoryCertStatus.UNKNOWN, true);
+                var status = GPAHelper.ToEnum(HistoryCertStatus, WorkflowEndpoints.HistoryCertStatus.UNKNOWN, true);
                 switch (status)
                 {
                     // DONE on the server side is shown as SUCCESS; every other member maps to the

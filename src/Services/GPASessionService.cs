@@ -1,0 +1,84 @@
+using log4net;
+using Newtonsoft.Json;
+using ValleVia.API.Object.Normal.Keycloak;
+using ValleVia.Constants;
+using ValleVia.Helpers;
+
+namespace ValleVia.Services
+{
+    /// <summary>
+    /// The signed-in session of the current user: the tokens from Keycloak, kept in the session
+    /// file of the application's folder and loaded back into SessionLoaded.
+    /// </summary>
+    public class GPASessionService
+    {
+        private static readonly ILog Logger = LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPASessionService)));
+
+        private static readonly Lazy<GPASessionService> _instance = new(() => new GPASessionService());
+        public static GPASessionService Instance => _instance.Value;
+
+        private readonly string _sessionFilePath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), GPALogConstants.ROOT_LOG_DIRECTORY_NAME, "session.json");
+
+        public GPAKeycloakSessionObj? SessionLoaded { get; private set; }
+
+        /// <summary>
+        /// The access token as the Authorization header takes it: the receiver stores it already
+        /// prefixed by its type, as in "Bearer abc".
+        /// </summary>
+        public string? AccessTokenWithType => SessionLoaded?.Token?.AccessToken;
+
+        /// <summary>
+        /// Whether the loaded refresh token has lapsed; null while no session is loaded.
+        /// </summary>
+        public bool? RefreshTokenExpired { get; private set; }
+
+        public void SaveSession(string session)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(_sessionFilePath)!);
+            File.WriteAllText(_sessionFilePath, session);
+        }
+
+        /// <summary>
+        /// Reads the session file into SessionLoaded. A first load (not a token renewal) tells the
+        /// login screen through SESSION_LOADED whether the refresh token has expired.
+        /// </summary>
+        public async Task LoadSession(bool isRenewalToken)
+        {
+            try
+            {
+                SessionLoaded = File.Exists(_sessionFilePath)
+                    ? JsonConvert.DeserializeObject<GPAKeycloakSessionObj>(await File.ReadAllTextAsync(_sessionFilePath))
+                    : null;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                SessionLoaded = null;
+            }
+
+            try
+            {
+                RefreshTokenExpired = SessionLoaded == null ? null : GPAJwtHelper.Parse(SessionLoaded.Token?.RefreshToken ?? string.Empty)?.IsExpiredBak ?? true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                RefreshTokenExpired = true;
+            }
+
+            if (!isRenewalToken)
+            {
+                CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(
+                    new GPAMessageViewModelService(Enums.GPAMVVMEnum.MessageType.SESSION_LOADED, RefreshTokenExpired == true));
+            }
+        }
+
+        public void DeleteSession()
+        {
+            File.Delete(_sessionFilePath);
+            SessionLoaded = null;
+            RefreshTokenExpired = null;
+        }
+    }
+}
