@@ -236,7 +236,7 @@ namespace ValleVia
                             if (!activeUser)
                             {
                                 // BLOCK ALL INTERACTION UNTIL WH AUTHENTICATION IS DONE
-                                loginViewModel.LoginWindowHelloCommand.Execute(null);
+                                loginViewModel.RelayFaceLoginCommand.Execute(null);
                                 GPAHelper.DiableWindow();
                             }
                             // References to the token and view model are dropped once the check is

@@ -551,6 +551,16 @@ namespace ValleVia.Constants
                 ALL = 6
             }
 
+            /// <summary>
+            /// Names of the sub-quotas a service plan allows, matched without regard to case.
+            /// </summary>
+            public enum Sub
+            {
+                UNKNOWN = 0,
+                SIGN_CERT_PERMONTH = 1,
+                DIGISIGN_STANDARD = 2
+            }
+
             public enum IndustryType
             {
                 [System.ComponentModel.Description("HEALTHCARE")]

@@ -69,7 +69,9 @@ namespace ValleVia.Enums {
             [GPALangDescriptionAttributeHelper("AccountTypeOwner")]
             OWNER,
             [GPALangDescriptionAttributeHelper("AccountTypeAdmin")]
-            ADMIN
+            ADMIN,
+            INVITEE_OWNER,
+            INVITEE_MANAGER
         }
 
         /// <summary>

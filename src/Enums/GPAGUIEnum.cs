@@ -31,6 +31,7 @@ namespace ValleVia.Enums
             /// </summary>
             [GPALangDescriptionAttributeHelper("Update")]
             UPDATE,
+            NONE,
         }
 
         /// <summary>
@@ -679,6 +680,21 @@ namespace ValleVia.Enums
             TIMEOUT,
             QUIT,
             LOGOUT,
+        }
+
+        /// <summary>
+        /// Ids of the bank options whose icon is shown at 0.6 scale on the payment screens.
+        /// </summary>
+        public enum BankOptionsPaid
+        {
+            MomoWalletName = 1,
+            ZalopayWalletName = 2,
+            InternetBankingName = 5,
+            ATMCardName = 8,
+            CreditCardName = 12,
+            ACBIBName = 16,
+            VisaMasterCardName = 23,
+            VisaMastercardJcbName = 25
         }
     }
 }

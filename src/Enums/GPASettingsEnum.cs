@@ -21,9 +21,11 @@ namespace ValleVia.Enums
         public enum NotifiationsDataType
         {
             /// <summary>
-            /// Single member; BALANCE is also the default value 0.
+            /// What a notification's data is; BALANCE is also the default value 0.
             /// </summary>
             [GPALangDescriptionAttributeHelper ("BALANCE")] BALANCE = 0,
+            PLAN,
+            NEW_NOTIFICATIONS,
         }
 
         /// <summary>

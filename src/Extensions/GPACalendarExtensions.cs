@@ -18,7 +18,7 @@ public static class GPACalendarExtensions
             typeof(GPACalendarExtensions),
             new FrameworkPropertyMetadata(null));
 
-    public static void SetDate(DependencyObject element, DateTime? value) => element.SetValue(DateProperty, value);
+    public static void SetDate(this DependencyObject element, DateTime? value) => element.SetValue(DateProperty, value);
 
     public static DateTime? GetDate(DependencyObject element) => (DateTime?)element.GetValue(DateProperty);
 
@@ -32,7 +32,7 @@ public static class GPACalendarExtensions
 
     public static bool GetIsInRange(DependencyObject obj) => (bool)obj.GetValue(IsInRangeProperty);
 
-    public static void SetIsInRange(DependencyObject obj, bool value) => obj.SetValue(IsInRangeProperty, value);
+    public static void SetIsInRange(this DependencyObject obj, bool value) => obj.SetValue(IsInRangeProperty, value);
 
 
     public static readonly DependencyProperty BindableSelectedDatesProperty =

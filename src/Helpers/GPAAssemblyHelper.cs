@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace ValleVia.Helpers;
 
-public class GPAAssemblyHelper
+public static class GPAAssemblyHelper
 {
     private static ILog Logger = LogManager.GetLogger(RemoveNamespaceFromType(typeof(GPAAssemblyHelper)));
 
@@ -111,7 +111,7 @@ public class GPAAssemblyHelper
     /// <summary>
     /// Used as a short logger name, e.g. "A.B.Foo" gives "Foo"; nested types keep their "+" form.
     /// </summary>
-    public static string RemoveNamespaceFromType(Type typeIn)
+    public static string RemoveNamespaceFromType(this Type typeIn)
     {
         return typeIn.ToString().Replace(typeIn.Namespace + ".", string.Empty);
     }

@@ -131,7 +131,7 @@ internal class GPADateTimeHelper
         }
     }
 
-    public static DateTime? Parse(string input, GPAHelperEnum.DateTimePattern pattern, GPAHelperEnum.DateTimeDelimiter delimiter = GPAHelperEnum.DateTimeDelimiter.Slash, string customFormat = null)
+    public static DateTime? Parse(string input, GPAHelperEnum.DateTimePattern pattern = GPAHelperEnum.DateTimePattern.DateTimeFull, GPAHelperEnum.DateTimeDelimiter delimiter = GPAHelperEnum.DateTimeDelimiter.Slash, string customFormat = null)
     {
         try
         {

@@ -3,8 +3,12 @@ using System.Globalization;
 using System.Net.NetworkInformation;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Collections.ObjectModel;
 using ValleVia.Constants;
 using ValleVia.Enums;
+using ValleVia.Models.Auth;
+using ValleVia.Models.PlanBilling;
+using ValleVia.Models.Settings;
 using ValleVia.Services;
 
 namespace ValleVia.Helpers
@@ -89,6 +93,14 @@ namespace ValleVia.Helpers
         }
 
         /// <summary>
+        /// Runs the action on the value, as in value?.Let(it => it.IsDropDownOpen = false).
+        /// </summary>
+        public static void Let<T>(this T value, Action<T> action)
+        {
+            action(value);
+        }
+
+        /// <summary>
         /// A number with thousands separators, e.g. 15000 becomes "15,000"; a value that is not a
         /// number comes back as its text.
         /// </summary>
@@ -101,11 +113,11 @@ namespace ValleVia.Helpers
         }
 
         /// <summary>
-        /// How many signatures an amount buys at the price of one, rounded; null without a price.
+        /// How many signatures an amount buys at the price of one, rounded; 0 without a price.
         /// </summary>
-        public static int? CalculateSigRound(double amount, double pricePerSignature)
+        public static int CalculateSigRound(double amount, double pricePerSignature)
         {
-            return pricePerSignature == 0 ? null : (int)Math.Round(amount / pricePerSignature, MidpointRounding.AwayFromZero);
+            return pricePerSignature == 0 ? 0 : (int)Math.Round(amount / pricePerSignature, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
@@ -190,6 +202,51 @@ namespace ValleVia.Helpers
                 "86" or "87" or "88" => GPAHelperEnum.IndustryType.HEALTHCARE,
                 _ => GPAHelperEnum.IndustryType.OTHER
             };
+        }
+
+        #endregion
+
+        #region Generated lists
+
+        /// <summary>
+        /// The plan of a role level, with no dates or amounts yet.
+        /// </summary>
+        public static GPAPlanInfoModel PlanInfoGenerator(GPAAuthEnum.UserRoleLevel roleLevel)
+        {
+            return new GPAPlanInfoModel { PlanPackage = roleLevel };
+        }
+
+        /// <summary>
+        /// Numbered rows for the member list, before the members are loaded.
+        /// </summary>
+        public static class MemberGenerator
+        {
+            public static ObservableCollection<GPASettingManageMemberInfoModel> GenerateMembers(int count)
+            {
+                return new(Enumerable.Range(1, count).Select(i => new GPASettingManageMemberInfoModel { NumericalOrder = i }));
+            }
+        }
+
+        /// <summary>
+        /// Numbered rows for the billing history, before the bills are loaded.
+        /// </summary>
+        public static class BillingGenerator
+        {
+            public static ObservableCollection<GPABillingInfoModel> GenerateBillings(int count)
+            {
+                return new(Enumerable.Range(1, count).Select(i => new GPABillingInfoModel { NumericalOrder = i }));
+            }
+        }
+
+        /// <summary>
+        /// Card details with a random document number, where no card reader gave any.
+        /// </summary>
+        public static class GPAReadCardInformationGenerator
+        {
+            public static GPAReadCardInformationModel CreateRandom()
+            {
+                return new GPAReadCardInformationModel { DocumentNumber = string.Concat(Enumerable.Range(0, 12).Select(_ => Random.Shared.Next(10))) };
+            }
         }
 
         #endregion

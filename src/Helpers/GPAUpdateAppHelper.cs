@@ -37,7 +37,7 @@ namespace ValleVia.Helpers
         public string NewVersion { get; private set; }
         private GPAUpdateAppHelper()
         {
-            string currentVersion = GPAAssemblyHelper.GetAppInfoVersion(isBeta: true);
+            string currentVersion = GPAAssemblyHelper.GetAppInfoVersion(getWithSuffix: true);
             if (currentVersion.Contains("Beta"))
             {
                 _url = "https://download.vendor.example/download/GoPaperlessAgent/Beta/";

@@ -17,5 +17,7 @@ namespace ValleVia.Services
         public GPAMVVMEnum.MessageType MessageType { get; }
 
         public object Payload { get; }
+
+        public string? ActionHandlerParam { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using log4net;
 using Newtonsoft.Json;
 using ValleVia.API.Object.Normal.Keycloak;
@@ -69,7 +70,7 @@ namespace ValleVia.Services
 
             if (!isRenewalToken)
             {
-                CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(
+                WeakReferenceMessenger.Default.Send(
                     new GPAMessageViewModelService(Enums.GPAMVVMEnum.MessageType.SESSION_LOADED, RefreshTokenExpired == true));
             }
         }

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
+using ValleVia.Constants;
 
 namespace ValleVia.Services
 {
@@ -52,7 +53,7 @@ namespace ValleVia.Services
                 // The INI value must be exactly "Light", "Dark" or "System", matched
                 // case-sensitively. Empty or unknown values fall back to dark and are not written
                 // back to the INI.
-                var themeToUseFromIni = GPAIniService.Instance.GetValue(GPAGUIEnum.IniSection.APP, GPAGUIEnum.IniKey.THEME);
+                var themeToUseFromIni = GPAIniService.Instance.GetValue(GPAIniConstants.AppSession.KEY_SESSION, GPAIniConstants.AppSession.Key.THEME);
                 if (String.IsNullOrEmpty(themeToUseFromIni))
                 {
                     Logger.Error("THEME FROM INI IS NULL. USE DEFAULT DARK THEME.");
@@ -99,7 +100,7 @@ namespace ValleVia.Services
                 _ => throw new ArgumentOutOfRangeException(nameof(themeKind), themeKind, "Unsupported theme kind.")
             };
 
-            GPAIniService.Instance.SetValue(GPAGUIEnum.IniSection.APP, GPAGUIEnum.IniKey.THEME, themeValue);
+            GPAIniService.Instance.SetValue(GPAIniConstants.AppSession.KEY_SESSION, GPAIniConstants.AppSession.Key.THEME, themeValue);
 
             if (!isInit)
             {

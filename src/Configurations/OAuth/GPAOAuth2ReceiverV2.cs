@@ -23,6 +23,7 @@ using System.Windows;
 using ContentType = ValleVia.Enums.GPAAPIEnum.ContentType;
 using UrlParamMode = ValleVia.Enums.GPAAPIEnum.UrlParamMode;
 using MessageType = ValleVia.Enums.GPAMVVMEnum.MessageType;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace ValleVia.Configurations.OAuth
 {

@@ -37,9 +37,20 @@ namespace ValleVia.Models.Bases
         private ObservableCollection<GPANotificationModel> _notifications = GPANotificationsService.Instance.Notifications;
 
         [ObservableProperty]
+        private bool _isShowValueBadgeNotify;
+
+        [ObservableProperty]
         private bool _needToSignGov;
 
         [ObservableProperty]
         private GPAWebSocketGovBaseReq? _webSocketGovBaseReq;
+
+        /// <summary>
+        /// The badge shows while a notification is still unread.
+        /// </summary>
+        public void RefreshValueBadgeNotify()
+        {
+            IsShowValueBadgeNotify = Notifications.Any(notification => notification.IsNew);
+        }
     }
 }

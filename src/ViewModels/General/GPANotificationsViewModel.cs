@@ -392,6 +392,26 @@ namespace ValleVia.ViewModels.General
             if (string.IsNullOrEmpty(cert.CertData)) return;
             GPAHelper.ShowCertFromBase64(cert.CertData);
         }
+
+        /// <summary>
+        /// Opens the details of the invoice that a notification is about.
+        /// </summary>
+        private void ShowInvoiceDetail(GPAPlanInvoicesV2Model invoice)
+        {
+            var mainDialogVM = new GPAMainDigalogViewModel(_navigationService, GPAGUIEnum.DialogAction.HISTORY_INVOICES_DETAIL);
+            var generalDialog = new GPAGeneralDialog(GPAHelper.GetDialogStackService())
+            {
+                DataContext = mainDialogVM,
+                Owner = System.Windows.Application.Current.MainWindow
+            };
+            generalDialog.TitleBar.ShowClose = true;
+
+            mainDialogVM.NavigateToDialog(new ViewModels.Dialogs.PlanBillingV2.GPAPlanBillingInvoiceDetailsV2ViewModel(_navigationService, new Models.Dialogs.PlanBilling.GPADialogPlanBillingSharedDataModel { SelectedBilling = invoice })
+            {
+                CloseAction = () => generalDialog.Close()
+            });
+            generalDialog.ShowDialog();
+        }
         private void ShowInvitations(GPAWorkflowGetEnterpriseInvitationDataObj invitationData)
         {
             var dialogAuthSharedDataModel = new GPADialogAuthharedDataModel();

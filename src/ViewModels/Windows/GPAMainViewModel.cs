@@ -95,6 +95,29 @@ namespace ValleVia.ViewModels.Windows
         public bool IsOverlayVisible => IsDialogOverlayVisible || IsLoadingVisible;
 
         /// <summary>
+        /// The shell: the tray, the dialog overlay, the navigation service's screen mirrored
+        /// here, and the login screen first, cached under "MainLoginClass".
+        /// </summary>
+        public GPAMainViewModel(GPAAuthSharedDataModel sharedDataModel, GPANavigationService navigationService, GPAIDialogStackService? dialogStackService)
+        {
+            SharedControlAuthhDataModel = sharedDataModel;
+            NavigationService = navigationService;
+            _dialogStackService = dialogStackService;
+            SwitchRoleSVGLogoName = GPAGUIEnum.SvgIconName.SWITCH_ROLE.GetDescription();
+            SystemtrayViewModel = new GPASystemtrayViewModel();
+            SharedSystemtray = SystemtrayViewModel;
+            CacheServiceMainLoginClass = App.ServiceProvider?.GetRequiredKeyedService<GPAISelectionCacheService>(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS)!;
+            NavigationService.PropertyChanged += OnServicesInitialized;
+            if (_dialogStackService is not null)
+                _dialogStackService.OverlayChanged += OnHideOverlayRequested;
+            IsActive = true;
+
+            var loginViewModel = new GPAMainLoginViewModel(NavigationService, sharedDataModel, this);
+            CacheServiceMainLoginClass?.Set(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS, loginViewModel);
+            NavigateTo(loginViewModel);
+        }
+
+        /// <summary>
         /// Keeps the static copy in step with every change, for code that has no instance at hand.
         /// </summary>
         partial void OnCurrentViewModelChanged(GPABaseViewModel value)
@@ -163,7 +186,7 @@ namespace ValleVia.ViewModels.Windows
                     var mainLoginVMCache = CacheServiceMainLoginClass?.Get<GPAMainLoginViewModel>("MainLoginClass");
                     if (mainLoginVMCache is not null)
                     {
-                        var isCheckPendingInviteList = await mainLoginVMCache.GetInvitationsPendingAsync(string.Empty, true);
+                        var isCheckPendingInviteList = await mainLoginVMCache.GetPendingInvitationList(string.Empty, true);
                         if (isCheckPendingInviteList)
                         {
                             await GPAHelper.CheckAndPushEnterpriseToNotifications();
@@ -461,8 +484,8 @@ namespace ValleVia.ViewModels.Windows
                         
                         EnterpriseIndustry = obj.IndustryTypeConvertedEnum switch
                         {
-                            IndustryType.BH_TC => GPAAuthEnum.EnterpriseIndustry.TC_BH,
-                            IndustryType.GD_YT => GPAAuthEnum.EnterpriseIndustry.YT_GD,
+                            IndustryType.FINANCE or IndustryType.INSURANCE => GPAAuthEnum.EnterpriseIndustry.TC_BH,
+                            IndustryType.HEALTHCARE or IndustryType.EDUCATION => GPAAuthEnum.EnterpriseIndustry.YT_GD,
                             _ => GPAAuthEnum.EnterpriseIndustry.TC_BH
                         }
                     };

@@ -33,6 +33,7 @@ using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
 using Newtonsoft.Json;
 using Wpf.Ui.Controls;
+using ValleVia.Constants;
 
 
 namespace ValleVia.ViewModels.Windows;
@@ -451,7 +452,7 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
         // The watcher is turned off before an explicit theme is applied. Otherwise a later OS
         // theme change could override the user's choice.
         if (IsSystemTheme) GPAThemeManagerService.DisableSystemThemeWatcher();
-        GPAThemeManagerService.SetDarkTheme(updateColorAccent: false);
+        GPAThemeManagerService.SetDarkTheme();
         IsDarkTheme = true;
         IsLightTheme = false;
         IsSystemTheme = false;
@@ -461,7 +462,7 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
     public void LightAppearance()
     {
         if (IsSystemTheme) GPAThemeManagerService.DisableSystemThemeWatcher();
-        GPAThemeManagerService.SetLightTheme(updateColorAccent: false);
+        GPAThemeManagerService.SetLightTheme();
         IsDarkTheme = false;
         IsLightTheme = true;
         IsSystemTheme = false;
@@ -470,9 +471,8 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
     [RelayCommand]
     public void SystemAppearance()
     {
-        // With applyNow false, the current look stays until the watcher next reports a system
-        // change.
-        GPAThemeManagerService.EnableSystemThemeWatcher(applyNow: false);
+        // The watcher applies the system's theme now and follows its later changes.
+        GPAThemeManagerService.EnableSystemThemeWatcher();
         IsDarkTheme = false;
         IsLightTheme = false;
         IsSystemTheme = true;
@@ -764,7 +764,7 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
         {
             // The balloon goes through the shared tray instance, and if that instance is null
             // nothing is shown.
-            string? message = GPALanguageService.Instance.GetValue(nameof(GPALanguagesConfigModel.AppIsRunning));
+            string? message = GPALanguageService.Instance.GetValue(GPALanguagesConstants.KEY_APP_IS_RUNNING);
 
             GPAMainViewModel.SharedSystemtray?.ShowCustomBalloon(new GPASystemTrayDataModel()
             {

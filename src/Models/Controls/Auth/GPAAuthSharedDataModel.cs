@@ -38,6 +38,11 @@ namespace ValleVia.Models.Controls.Auth
         [ObservableProperty]
         private bool? _isEnterpriseInvitation = false;
 
+        // Values kept under a name during sign-in, such as the type name of a pending request.
+        private readonly System.Collections.Generic.Dictionary<string, string> _values = [];
+
+        public string GetValue(string? key) => key is not null && _values.TryGetValue(key, out var value) ? value : string.Empty;
+
 
 
 

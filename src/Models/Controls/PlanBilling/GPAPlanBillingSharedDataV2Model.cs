@@ -193,7 +193,7 @@ namespace ValleVia.Models.Controls.PlanBilling
             try
             {
                 var termsOfServiceUrl = GPAAPIConfigurations.Instance.TermsOfPolicyUrl;
-                var respGetTemrs = await API.GPAAPIManagement.Workflow.Instance.GetTermsOfServiceAsync(provideName: false);
+                var respGetTemrs = await API.GPAAPIManagement.Workflow.Instance.GetTermsOfServiceAsync(false);
                 if (respGetTemrs != null)
                 {
                     if (respGetTemrs.TermsOfService != null && respGetTemrs.TermsOfService.Count > 0)

@@ -20,6 +20,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using log4net;
+using ValleVia.API;
 
 namespace ValleVia.ViewModels.Controls.Certificate
 {

@@ -77,7 +77,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     ObservableCollection<GPACertInfoModel> certs = new ObservableCollection<GPACertInfoModel>();
                     ObservableCollection<GPACertInfoModel> filteredCerts = new ObservableCollection<GPACertInfoModel>();
 
-                    GPAWorkflowCredentialsCertDataResp workflowCredentials = await Workflow.Instance.GetCredentialListAsync(fullCert: true);
+                    GPAWorkflowCredentialsCertDataResp workflowCredentials = await Workflow.Instance.GetCredentialListAsync(true);
                     if (!workflowCredentials.IsSuccess)
                     {
                         // An expired refresh token gives no system-error hint. The refresh still
@@ -155,7 +155,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     }
 
                     // TRUSTED SIC
-                    GPATrustedSICGetCredentialsDataResp trustedSICCredentials = await TrustedSIC.Instance.GetCredentialsAysnc(signingTime: false);
+                    GPATrustedSICGetCredentialsDataResp trustedSICCredentials = await API.GPAAPIManagement.TrustedSIC.Instance.GetCredentialsAysnc(false);
                     if (!trustedSICCredentials.IsSuccess)
                     {
                         if (!trustedSICCredentials.IsExpiredRefreshToken)

@@ -108,7 +108,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     string? status = statusElement.GetString();
                     // The default text is the generic sign error. It is used by the default
                     // branch, and it stays unchanged when SUCCESS fails to download.
-                    string msg = GPALanguagesHelper.Instance.Text[GPALanguageEnum.MsgBoxSignError.ToString()]!;
+                    string msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignError.ToString()]!;
                     if (!string.IsNullOrEmpty(status))
                     {
                         string linkDownload;
@@ -140,11 +140,11 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                         else
                                         {
                                             Logger.Debug($"DOWNLOAD SUCCESS - SIZE: {bytes.Length} BYTES");
-                                            msg = GPALanguagesHelper.Instance.Text[GPALanguageEnum.MsgBoxSignSuccess.ToString()]!;
+                                            msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignSuccess.ToString()]!;
                                             //kêt quả file ký
                                             var govBaseResp = new GPAWebSocketGovBaseResp
                                             {
-                                                Code = GPAWSEnums.CodeRespGov.SUCCESS.GetHashCode(),
+                                                Code = GPAWebSocketEnum.GovErrorCode.SUCCESS.GetHashCode(),
                                                 Error = msg ?? "",
                                                 Data = Convert.ToBase64String(bytes)
                                             };
@@ -158,12 +158,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                 }
                                 break;
                             case STATUS_SIGN_FAILED:
-                                msg = GPALanguagesHelper.Instance.Text[GPALanguageEnum.MsgBoxSignFailed.ToString()]!;
+                                msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignFailed.ToString()]!;
                                 {
                                     //kêt quả file ký
                                     var govBaseResp = new GPAWebSocketGovBaseResp
                                     {
-                                        Code = GPAWSEnums.CodeRespGov.SIGN_FAILED.GetHashCode(),
+                                        Code = GPAWebSocketEnum.GovErrorCode.SIGN_FAILED.GetHashCode(),
                                         Error = msg ?? "",
                                         Data = ""
                                     };
@@ -175,12 +175,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
                             case STATUS_SIGN_EXPIRED:
                                 // EXPIRED sends the same SIGN_FAILED code as FAILED. Only the
                                 // message text and the warning icon differ.
-                                msg = GPALanguagesHelper.Instance.Text[GPALanguageEnum.MsgBoxSignExpired.ToString()]!;
+                                msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignExpired.ToString()]!;
                                 {
                                     //kêt quả file ký
                                     var govBaseResp = new GPAWebSocketGovBaseResp
                                     {
-                                        Code = GPAWSEnums.CodeRespGov.SIGN_FAILED.GetHashCode(),
+                                        Code = GPAWebSocketEnum.GovErrorCode.SIGN_FAILED.GetHashCode(),
                                         Error = msg ?? "",
                                         Data = ""
                                     };
@@ -194,12 +194,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
                              case STATUS_SIGN_REJECTED:
                              case STATUS_SIGN_CANCEL:
 
-                                msg = GPALanguagesHelper.Instance.Text[GPALanguageEnum.MsgBoxSignRejected.ToString()]!;
+                                msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignRejected.ToString()]!;
                                 {
                                     //kêt quả file ký
                                     var govBaseResp = new GPAWebSocketGovBaseResp
                                     {
-                                        Code = GPAWSEnums.CodeRespGov.USER_CANCEL.GetHashCode(),
+                                        Code = GPAWebSocketEnum.GovErrorCode.CANCELED_SIGN.GetHashCode(),
                                         Error = msg ?? "",
                                         Data = ""
                                     };

@@ -25,13 +25,14 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using static ValleVia.Enums.GPAGUIEnum;
+using ValleVia.Configurations.Api;
 
 namespace ValleVia.ViewModels.Controls.Certificate
 {
     public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMessageViewModelService>, GPAITrustedSICGuardContext
     {
         /// <summary>
-        /// Opens the gateway page at GPACommons.GetwayFullUrl with the given path appended. Errors
+        /// Opens the gateway page at the Getway section's BaseUrlFullLive with the given path appended. Errors
         /// are logged and never thrown, and the returned task is always already completed.
         /// </summary>
         public Task RequestGuardedGetwayAsync(string getway, bool isAutoRedirect)
@@ -42,7 +43,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
             try
             {
-                string fullUrlGetway = GPACommons.GetwayFullUrl + getway;
+                string fullUrlGetway = GPAAPIConfigurations.Instance.Getway.BaseUrlFullLive + getway;
 
                 void doUpdateContent()
                 {

@@ -112,7 +112,7 @@ public async Task OnPipeMessageReceived(Guid clientId, string? request)
 
                         // When no certificate matches, SelectedCertTitle keeps its value from the
                         // previous request.
-                        var selectedModel = SharedDataModel?.Certificates?.FirstOrDefault(x => x.CertificateId == credentialId);
+                        var selectedModel = SharedDataModel?.Certificates?.FirstOrDefault(x => x.CredentialId == credentialId);
                         if (selectedModel != null)
                         {
                             if (SharedDataModel?.TrustedSICShareDataModel != null)
@@ -155,8 +155,8 @@ public async Task OnPipeMessageReceived(Guid clientId, string? request)
                             // Show and Activate touch the window, so they run on the UI thread
                             // through the dispatcher. This brings the main window forward for the
                             // user to confirm signing.
-                            GetMainWindow()!.Show();
-                            GetMainWindow()!.Activate();
+                            Application.Current.MainWindow!.Show();
+                            Application.Current.MainWindow!.Activate();
                         });
                     }
                 }

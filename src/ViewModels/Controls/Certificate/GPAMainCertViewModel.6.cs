@@ -24,6 +24,8 @@ using Hardcodet.Wpf.TaskbarNotification;
 using Newtonsoft.Json;
 using System.Windows;
 using static ValleVia.Enums.GPAAuthEnum;
+using ButtonType = System.Windows.MessageBoxButton;
+using MsgBoxImage = System.Windows.MessageBoxImage;
 
 namespace ValleVia.ViewModels.Controls.Certificate
 {
@@ -352,7 +354,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                                     FileContent = payload.Args[0],
                                                 },
                                             };
-                                            var uploadFileResponse = await Getway.Instance.UploadFileAsync(fileData);
+                                            var uploadFileResponse = await API.GPAAPIManagement.Getway.Instance.UploadFileAsync(fileData);
                                             if (uploadFileResponse is null)
                                             {
                                                 Logger.Error("CAN\'T SIGN GATEWAY CAUSE UPLOAD FILE RESP IS NULL");
@@ -383,7 +385,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                             // as failed.
                                             for (var i = 0; i < 36; i++)
                                             {
-                                                var checkUploadFileResponse = await Getway.Instance.CheckUploadFileAsync(fileToken);
+                                                var checkUploadFileResponse = await API.GPAAPIManagement.Getway.Instance.CheckUploadFileAsync(fileToken);
                                                 if (checkUploadFileResponse is null)
                                                 {
                                                     Logger.Error("CAN\'T SIGN GATEWAY CAUSE CHECK UPLOAD FILE RESP IS NULL");
@@ -485,7 +487,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                                     },
                                                 ],
                                             };
-                                            var createWorkflowResponse = await Getway.Instance.CreateWorkflowAsync(createWorkflowReq);
+                                            var createWorkflowResponse = await API.GPAAPIManagement.Getway.Instance.CreateWorkflowAsync(createWorkflowReq);
                                             if (createWorkflowResponse is null)
                                             {
                                                 Logger.Error("CAN\'T SIGN GATEWAY CAUSE CREATE WORKFLOW RESP ");

@@ -27,7 +27,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 		/// index 0 is the URL, and index 1 is read only in the WEBVIEW_AUTHORIZE case. Any
 		/// exception is logged, shown as a five-second tray error and closes the loading overlay.
 		/// </summary>
-		private async Task ShowTrustedSICView(object param)
+		[RelayCommand]
+		private async Task TrustedSIC(object param)
 		{
 			try
 			{
@@ -152,7 +153,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 		/// A new sign-info view model is built on each call, and the timeout is started as soon as
 		/// this screen is shown.
 		/// </summary>
-		private async Task ShowTrustedSICSignInfoView()
+		[RelayCommand]
+		private async Task TrustedSICSignInfo()
 		{
 			try
 			{
@@ -185,7 +187,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 		/// <summary>
 		/// The loading overlay is closed before the waiting screen appears.
 		/// </summary>
-		private async Task ShowTrustedSICSignWaitingView()
+		[RelayCommand]
+		private async Task TrustedSICSignWaiting()
 		{
 			try
 			{
@@ -239,7 +242,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 		/// Uses the given result view model when one is passed in, and otherwise builds a default
 		/// one. Unlike the waiting screen, no timer is started here.
 		/// </summary>
-		private async Task ShowTrustedSICSignResultView(GPATrustedSICSignResultViewModel? signResultViewModel)
+		[RelayCommand]
+		private async Task TrustedSICSignResult(GPATrustedSICSignResultViewModel? signResultViewModel)
 		{
 			try
 			{

@@ -442,56 +442,6 @@ public partial class GPAMainCertViewModel
     #region PipeServer
 
     /// <summary>
-    /// Pipe server message received Bak
-    /// </summary>
-    /// <param name="clientId"></param>
-    /// <param name="request"></param>
-    private async Task PipeServer_MessageReceivedBak(Guid clientId, string request)
-    {
-        try
-        {
-            Logger.Info($"[PipeServer] Request from {clientId}");
-
-            var messageType = IpcService.GetMessageTypeAsString(request);
-
-            Logger.Info($"[PipeServer] Msg Type: {messageType}");
-
-            // Direct mutex access
-            await _presenceConnectedService.Mutex.WaitAsync();
-
-            switch (messageType)
-            {
-                case "LocalFileToTldSignV3":
-                {
-                    var filePath = IpcService.LocalFileToTldSignV3FileName(request);
-
-                    Logger.Info($"{filePath}");
-                    GPADesktopRMAgentPipeMessagesControl.Instance.SignFileV2(filePath);
-                    break;
-                }
-
-                default:
-                    Logger.Info("[PipeServer] Unknown command type");
-                    break;
-            }
-        }
-        catch (Exception e)
-        {
-            Logger.Error(e);
-            // The overlay task is not awaited, so the finally block releases the mutex without
-            // waiting for the error overlay to show.
-            _ = GPADesktopRMAgentPipeMessagesControl.Instance.ShowLoadingOverlayAsync(
-                GPAGUIEnum.LoadingMode.ERROR,
-                errorMessage: GPALanguageService.Instance.GetValue("ErrorOpeningNewDocument"));
-        }
-        finally
-        {
-            // Direct mutex release
-            _presenceConnectedService.Mutex.Release();
-        }
-    }
-
-    /// <summary>
     /// Pipe server message received
     /// </summary>
     /// <param name="clientId"></param>
@@ -506,16 +456,14 @@ public partial class GPAMainCertViewModel
         {
             Logger.Info($"[PipeServer] Request from {clientId}");
 
-            await GPAPipeCommunicationHandler.Instance.HandleCommunicationAsync(request);
+            await TrustedSICAppApiGetDataToBeSignByPipeAsync(clientId, request);
         }
         catch (Exception e)
         {
             Logger.Error(e);
-            // The overlay is fired without awaiting, so the semaphore is released right away and
-            // the next request is not held up behind the error display.
-            _ = GPADesktopRMAgentPipeMessagesControl.Instance.ShowLoadingOverlayAsync(
-                GPAGUIEnum.LoadingMode.ERROR,
-                errorMessage: GPALanguageService.Instance.GetValue("ErrorOpeningNewDocument"));
+            // The hint is not awaited, so the semaphore is released right away and the next request
+            // is not held up behind the error display.
+            GPAHelper.ShowHintSystemtray(GPALanguageService.Instance.GetValue("ErrorOpeningNewDocument"), Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error);
         }
         finally
         {
@@ -528,51 +476,11 @@ public partial class GPAMainCertViewModel
     #region TrustedSIC v2
     
     /// <summary>
-    /// Cancel trusted SIC signing
+    /// Cancels the signing session for the guard, the sign-info screen and the time-out.
     /// </summary>
-    /// <param name="cancelReason"></param>
-    /// <returns></returns>
     public async Task<bool> CancelTrustedSICSigningAsync(GPAGUIEnum.TrustedSICCancelReason cancelReason)
     {
-        var confirmPasswordDialog = new GPADisplayPaswordCardDialog(true);
-
-        // If the dialog's DataContext is not the password view model, no dialog is shown and the
-        // method returns false, so the signing session stays active.
-        if (confirmPasswordDialog.DataContext is GPAPasswordCartCertDialogViewModel vm)
-        {
-            // Set Labels Dialog
-            vm.SetTitle(GPALanguageService.Instance.GetValue("ConfirmPassword"));
-            vm.SetMessage(GPALanguageService.Instance.GetValue("EnterPasswordToCancel"));
-            vm.SetCancelButtonText(GPALanguageService.Instance.GetValue("Cancel"));
-            vm.SetOkButtonText(GPALanguageService.Instance.GetValue("Okay"));
-            vm.LabelConfirmPassword = GPALanguageService.Instance.GetValue("ConfirmPassword");
-
-            // Set Labels validation errors
-            vm.InvalidEnterPasswordWarning = GPALanguageService.Instance.GetValue("InvalidEnterPassword");
-            vm.EnterPasswordWarning = GPALanguageService.Instance.GetValue("YourPasswordRequired");
-
-            var isCancelTrustedSICResult = await confirmPasswordDialog.ShowAsync(this);
-            
-            // The dialog result alone never cancels the session: it also needs a valid password,
-            // either from this dialog or from one retry through the authentication dialog service.
-            // A dismissed dialog, or any cancel reason other than USER or TIMEOUT, returns false.
-            return isCancelTrustedSICResult switch
-            {
-                true when cancelReason == GPAGUIEnum.TrustedSICCancelReason.USER =>
-                    vm.IsPasswordValid ||
-                    await _userAuthenticationDialogService.RetryPasswordAsync(
-                        GPAGUIEnum.UserAuthenAndEnterpriseActiveAccountActionPageId.CONFIRM_PASSWORD_USER_CANCEL_TRUSTED_SIC,
-                        this),
-                true when cancelReason == GPAGUIEnum.TrustedSICCancelReason.TIMEOUT =>
-                    vm.IsPasswordValid ||
-                    await _userAuthenticationDialogService.RetryPasswordAsync(
-                        GPAGUIEnum.UserAuthenAndEnterpriseActiveAccountActionPageId.CONFIRM_PASSWORD_TIMEOUT_CANCEL_TRUSTED_SIC,
-                        this),
-                _ => false
-            };
-        }
-
-        return false;
+        return await PerformTrustedSICCancelAsync(cancelReason);
     }
 
     public async Task ReturnTrustedSICToManagementAsync()

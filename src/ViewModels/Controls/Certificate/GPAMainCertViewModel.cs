@@ -24,12 +24,14 @@ using System.Threading;
 using System.Windows;
 using Wpf.Ui.Controls;
 using MessageBox = System.Windows.MessageBox;
+using ValleVia.Enums;
+using ValleVia.Helpers;
 
 namespace ValleVia.ViewModels.Controls.Certificate;
 
 public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMessageViewModelService>, GPAITrustedSICGuardContext
 {
-    readonly log4net.ILog Logger = LogHelper.GetLogger();
+    readonly log4net.ILog Logger = log4net.LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPAMainCertViewModel)));
     public readonly GPANavigationService _navigationService;
 
     [ObservableProperty]
@@ -81,6 +83,20 @@ public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMess
             IsShowRemainingDay = value;
             IsShowRemainingDayValueWithPane = !value;
         }
+    }
+
+    /// <summary>
+    /// Recounts the signatures that a pay-as-you-sign balance buys, at 3000 a signature; with
+    /// isUpdateSignaturesLeft the signatures left on the screen follow the new count.
+    /// </summary>
+    public void CalculatorAmountAndSigPayAsSign(bool isUpdateSignaturesLeft)
+    {
+        if (SharedDataModel is null)
+            return;
+
+        SharedDataModel.PayAsSignSignaturesLeft = GPAHelper.CalculateSigRound(SharedDataModel.BalanceLeft, 3000);
+        if (isUpdateSignaturesLeft)
+            SharedDataModel.SignaturesLeft = (int)SharedDataModel.PayAsSignSignaturesLeft;
     }
 
     [ObservableProperty]
@@ -176,6 +192,7 @@ public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMess
     /// </summary>
     private readonly SemaphoreSlim _trustedSICCancelLock = new(1, 1);
     private readonly SemaphoreSlim _trustedSICRequestLock = new(1, 1);
+    private readonly SemaphoreSlim _semaphore = new(1, 1);
     private readonly GPATrustedSICSessionTimeoutService _trustedSICTimeoutService;
 
     [ObservableProperty]
@@ -184,6 +201,9 @@ public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMess
     [ObservableProperty]
     private string _trustedSICUrl;
     private GPATrustedSICWebviewViewModel _trustedSICWebviewVM;
+    private GPATrustedSICSignInfoViewModel? _trustedSICSignInfoVM;
+    private GPATrustedSICSignWaitingViewModel? _trustedSICSignWaitingVM;
+    private GPATrustedSICSignResultViewModel? _trustedSICSignResultVM;
 
     private NavigationViewAction? _lastActiveNaviItem;
     /// <summary>

@@ -330,7 +330,7 @@ public partial class GPASingingHistoryCertViewModel : GPABaseViewModel, IRecipie
                     var dateTime = GPADateTimeHelper.Parse(createdDateTime, GPAHelperEnum.DateTimePattern.IsoDateTime, GPAHelperEnum.DateTimeDelimiter.Slash);
                     if (dateTime is not null)
                     {
-                        createdDateTime = dateTime.Value.Format(GPAHelperEnum.DateTimePattern.DateMonthYearFull, GPAHelperEnum.DateTimeDelimiter.Slash);
+                        createdDateTime = GPADateTimeHelper.Format(dateTime.Value, GPAHelperEnum.DateTimePattern.DateMonthYearFull, GPAHelperEnum.DateTimeDelimiter.Slash);
                     }
                 }
 

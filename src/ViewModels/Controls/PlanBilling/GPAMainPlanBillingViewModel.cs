@@ -281,7 +281,7 @@ namespace ValleVia.ViewModels.Controls.PlanBilling
             // Pay-as-you-sign packages show the localized "NoLimit" text, while every other
             // package shows the numeric member count, which is why TotalMembers is typed as
             // object.
-            if (PlanBillingSharedDataModel?.PlanInfo.PlanPackage.HasValue == true &&
+            if (PlanBillingSharedDataModel?.PlanInfo != null &&
                 (PlanBillingSharedDataModel.PlanInfo.PlanPackage == GPAAuthEnum.UserRoleLevel.ENTERPRISE_PAY_AS_YOU_SIGN ||
                  PlanBillingSharedDataModel.PlanInfo.PlanPackage == GPAAuthEnum.UserRoleLevel.PERSONAL_PAY_AS_YOU_SIGN))
             {

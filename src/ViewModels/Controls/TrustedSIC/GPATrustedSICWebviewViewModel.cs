@@ -421,13 +421,13 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
 
                 switch (action)
                 {
-                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.MANAGEMENT:
+                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.OWNER_MANAGEMENT:
                         {
                             // The management action needs no handling here, but listing it keeps
                             // it out of the default branch, which throws.
                             break;
                         }
-                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.AUTHORIZE:
+                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.CREDENTIALS_AUTHORIZE:
                         {
                             // Data is required for authorize. A null here is reported to the
                             // client as INTERNAL_ERROR.
@@ -485,7 +485,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
 
                                         break;
                                     }
-                                case TrustedWebViewStatus.FAIL_TO_SIGN:
+                                case TrustedWebViewStatus.FAILED:
                                     {
                                         await HandleTrustedSicErrorAsync(
                                             mainCertViewModel,
@@ -495,7 +495,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
 
                                         break;
                                     }
-                                case TrustedWebViewStatus.CANCELED_SIGN:
+                                case TrustedWebViewStatus.CANCEL:
                                     {
                                         await HandleTrustedSicErrorAsync(
                                             mainCertViewModel,
@@ -505,7 +505,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
 
                                         break;
                                     }
-                                case TrustedWebViewStatus.TIMEOUT_SIGN:
+                                case TrustedWebViewStatus.TIMEOUT:
                                     {
                                         await HandleTrustedSicErrorAsync(
                                             mainCertViewModel,
@@ -525,7 +525,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
 
                             break;
                         }
-                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.REFRESH_CREDENTIAL:
+                    case GPATrustedSICWebviewActionDataObj.TrustedWebViewAction.CREDENTIALS_ISSUE:
                         {
                             ArgumentNullException.ThrowIfNull(obj.Data);
 

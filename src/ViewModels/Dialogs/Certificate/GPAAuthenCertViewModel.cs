@@ -316,12 +316,12 @@ namespace ValleVia.ViewModels.Dialogs.Certificate
                 if (DialogAddCertSharedDataModel != null)
                 {
                     // An ActionName that cannot be parsed, case-insensitively, falls back to enum
-                    // value 0. Only REGISTER_CERT sets the titles, so any other action leaves them
+                    // value 0. Only ADD sets the titles, so any other action leaves them
                     // as they were.
                     CertificateAction actionType = (CertificateAction)(Enum.TryParse<CertificateAction>(DialogAddCertSharedDataModel.ActionName, true, out var result) ? result : 0);
                     switch (actionType)
                     {
-                        case CertificateAction.REGISTER_CERT:
+                        case CertificateAction.ADD:
                             AuthTitle = GPALanguagesHelper.Instance.Text["AuthenticationAddCertContent"];
                             AuthSubTitle = GPALanguagesHelper.Instance.Text["AuthenticationAddCertTitleContent"];
                             break;

@@ -284,6 +284,8 @@ namespace ValleVia.API.Object.Normal.Workflow
             public PriceRuleObj? PriceRule { get; set; }
             [JsonProperty("price")]
             public decimal? Price { get; set; }
+            [JsonIgnore]
+            public WorkflowEndpoints.Sub Type => Name.ToEnum(WorkflowEndpoints.Sub.UNKNOWN);
         }
         /// <summary>
         /// Both members stay null when the rule omits them.

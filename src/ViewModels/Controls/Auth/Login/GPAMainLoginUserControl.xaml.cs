@@ -83,10 +83,10 @@ public partial class GPAMainLoginViewModel : GPABaseViewModel {
                 case ProfileRoleType.OWNER:
                     Logger.Warn($"OWNER PROFILE INDUSTRY TYPE {_workflowSettingProfileDataResp.AccountEnterprise.IndustryTypeConvertedEnum}");
                     #region OWNER
-                    // Industry NONE and YTDG both map to YT_GD, and every other industry maps to
+                    // Health care and education both map to YT_GD, and every other industry maps to
                     // TC_BH.
                     _SelectedAccountInfo.EnterpriseIndustry = _workflowSettingProfileDataResp.AccountEnterprise.IndustryTypeConvertedEnum switch {
-                        IndustryType.NONE or IndustryType.YTDG => EnterpriseIndustry.YT_GD,
+                        IndustryType.HEALTHCARE or IndustryType.EDUCATION => EnterpriseIndustry.YT_GD,
                         _ => EnterpriseIndustry.TC_BH
                     };
                     _SelectedAccountInfo.UserRole = UserRole.ENTERPRISE;
@@ -114,7 +114,7 @@ public partial class GPAMainLoginViewModel : GPABaseViewModel {
                     _SelectedAccountInfo.EnterpriseUserType = EnterpriseUserType.USER;
                     Logger.Warn($"USER PROFILE INDUSTRY TYPE {_workflowSettingProfileDataResp.AccountEnterprise.IndustryTypeConvertedEnum}");
                     _SelectedAccountInfo.EnterpriseIndustry = _workflowSettingProfileDataResp.AccountEnterprise.IndustryTypeConvertedEnum switch {
-                        IndustryType.NONE or IndustryType.YTDG => EnterpriseIndustry.YT_GD,
+                        IndustryType.HEALTHCARE or IndustryType.EDUCATION => EnterpriseIndustry.YT_GD,
                         _ => EnterpriseIndustry.TC_BH
                     };
                     #region customData
@@ -138,7 +138,7 @@ public partial class GPAMainLoginViewModel : GPABaseViewModel {
                         // WARN: ROLE ADMIN or PERSONAL
                         #region EX ADMIN
                         _SelectedAccountInfo.EnterpriseIndustry = _workflowSettingProfileDataResp.AccountEnterprise.IndustryTypeConvertedEnum switch {
-                            IndustryType.NONE or IndustryType.YTDG => EnterpriseIndustry.YT_GD,
+                            IndustryType.HEALTHCARE or IndustryType.EDUCATION => EnterpriseIndustry.YT_GD,
                             _ => EnterpriseIndustry.TC_BH
                         };
                         _SelectedAccountInfo.UserRole = UserRole.ENTERPRISE;
@@ -338,7 +338,7 @@ public partial class GPAMainLoginViewModel : GPABaseViewModel {
                     // Pay-as-you-sign and any unmatched package use the account's resolved
                     // UserRole. Only PERSONAL gets the personal level, and a null role counts as
                     // enterprise.
-                    case GPAPlanBillingV2Enum.PlanPackageDisplay.PAY_AS_YOU_SIGN:
+                    case GPAPlanBillingV2Enum.PlanPackageDisplay.PAYG:
                     default:
                         var _selectedAccountUserRoleConverted = _SelectedAccountInfo.UserRole;
                         if (_selectedAccountUserRoleConverted != null) {
@@ -400,7 +400,7 @@ public partial class GPAMainLoginViewModel : GPABaseViewModel {
                     InvoiceEmail = _profile.InvoiceEmail,
                 };
                 _enterpriseAccountInfoModel.EnterpriseIndustry = _profile.IndustryTypeConvertedEnum switch {
-                    IndustryType.NONE or IndustryType.YTDG => EnterpriseIndustry.YT_GD,
+                    IndustryType.HEALTHCARE or IndustryType.EDUCATION => EnterpriseIndustry.YT_GD,
                     _ => EnterpriseIndustry.TC_BH
                 };
                 //

@@ -27,6 +27,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
+using ValleVia.API;
 
 namespace ValleVia.ViewModels.Controls.Auth.Login
 {
@@ -76,7 +77,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                     // so any loading overlay is left for other code to close.
                                     return;
                                 }
-                                var pIsLoaded = await this.GetSettingAccountProfileAsync();
+                                var pIsLoaded = await this.GetAccountDataCombine(false, false);
                                 if (!pIsLoaded)
                                 {
                                     // A failed profile load combined with PlanNotAvailable is
@@ -114,7 +115,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 // Statistics are loaded only after the profile succeeds. If they
                                 // fail, the switch is undone both locally and on the server, so
                                 // the two stay in step.
-                                var pIsStatisticsLoaded = await this.GetAccountStatisticsAsync();
+                                var pIsStatisticsLoaded = await this.LoadAccountMoney(false);
                                 if (!pIsStatisticsLoaded)
                                 {
                                     this.Logger.Error($"CAN'T ACC STATISTICS");
@@ -363,10 +364,10 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             this.Logger.Debug("SYNC QUOTA STARTING...");
                             await GPAHelper.ShowLoadingAsync();
                             // There is a one-second pause before the quota refresh. Passing false
-                            // to GetAccountStatisticsAsync changes its behaviour, and its result
+                            // to LoadAccountMoney hides the loading indicator, and its result
                             // is ignored here.
                             await Task.Delay(1000);
-                            await this.GetAccountStatisticsAsync(false);
+                            await this.LoadAccountMoney(false);
                         }
                         catch (Exception pEx)
                         {

@@ -244,40 +244,37 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         }
         #endregion
 
-        #region Receiver
-        /// <summary>
-        /// async void, so exceptions thrown here are not observed by the sender. Only the
-        /// SignupCommand action is handled; other values are ignored.
-        /// </summary>
-        public async void Receive(Services.GPAMessageViewModelService messageViewModelService)
-        {
-            if (string.IsNullOrEmpty(messageViewModelService.ActionHandlerParam) is false)
-            {
-                switch (messageViewModelService.ActionHandlerParam)
-                {
-                    case nameof(SignupCommand):
-                        {
-                            SignupCommand.Execute(typeof(GPAMainLoginViewModel));
-                        }
-                        break;
-                }
-            }
-        }
-        #endregion
-
-        public void InitializeText()
+        [RelayCommand]
+        public async Task LoginWindowHello(object obj)
         {
             try
             {
-                Application.Current.Dispatcher.Invoke(() =>
+                if (_navigationService == null)
                 {
-                    #region TextCopyright
+                    return;
+                }
 
-                    TextCopyright = Helpers.GPALanguagesHelper.Instance.Text["Copyright"].Replace("{}", DateTime.Now.Year.ToString());
-                    OnPropertyChanged(nameof(TextCopyright));
+                // Without a citizen profile this falls back to the normal Login command with the
+                // same argument.
+                if (!_sharedDataModel.CheckIfHaveCitizenProfile())
+                {
+                    this.LoginCommand.Execute(obj);
+                    return;
+                }
 
-                    #endregion
-                });
+                // The Windows Hello screen is pushed only when this check returns false. When it
+                // returns true the method ends with nothing shown.
+                if (await GPAPassKeyManager.Instance.IsPublicKeyCredentialUserVerifyingPlatformAuthenticatorAvailable())
+                {
+                    return;
+                }
+
+                GPADisplayLoginViewModel updatedGPASendOTPViewModel = new GPADisplayLoginViewModel(_navigationService, GPAMVVMEnum.MessageType.LOGIN_WINDOWS_HELLO, _sharedDataModel, _certSharedDataModel);
+                // The pushed view gets no close or back callbacks.
+                updatedGPASendOTPViewModel.CloseAction = null;
+                updatedGPASendOTPViewModel.BackAction = null;
+
+                await _navigationService.PushViewModelAsync(updatedGPASendOTPViewModel);
             }
             catch (Exception ex)
             {
@@ -285,36 +282,225 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
             }
         }
 
-        #region Events
-
-        #region Event OnLanguageChanged
-        private void OnLanguageChanged(object? sender, EventArgs e)
+        public async Task<bool> GetInvitationsPendingAsync(string invitationId = "", bool isReload = false)
         {
             try
             {
-                #region Update EnumConverter Gender
-                if (SharedAuthDataModel is not null && SharedAuthDataModel.CurrentAccount is not null)
+                var identity = SharedAuthDataModel?.AccountProfile?.Identity;
+                var currentAccount = SharedAuthDataModel?.CurrentAccount;
+
+                // Personal numbers shorter than 9 characters are rejected before the request. A
+                // value of 8 characters returns false.
+                if (string.IsNullOrEmpty(currentAccount?.PersonalNumber) || SharedAuthDataModel.CurrentAccount.PersonalNumber.Length < 9)
                 {
-                    // Gender is computed twice, translated and untranslated, so the display text
-                    // follows the new language while the raw value stays unchanged.
-                    SharedAuthDataModel.CurrentAccount.Gender = Helpers.GPAHelper.ParseGenderByCode(code: SharedKeycloakUserInfo?.GenderCode, checkGenderTranslation: true);
+                    Logger.Error("GET INVITATION PENDING FAILED BECAUSE CCCD IS NULL OR EMPTY");
+                    return false; // else System.ArgumentException: 'Value cannot be null or empty. (Parameter 'citizenID')'
                 }
 
-                if (SharedAuthDataModel is not null && SharedAuthDataModel.CurrentAccount is not null)
+                if (string.IsNullOrEmpty(currentAccount?.PhoneNumber))
                 {
-                    SharedAuthDataModel.CurrentAccount.GenderNoTranslation = Helpers.GPAHelper.ParseGenderByCode(code: SharedKeycloakUserInfo?.GenderCode, checkGenderTranslation: false);
+                    Logger.Error("GET INVITATION PENDING FAILED BECAUSE PHONE IS NULL OR EMPTY");
+                    return false; // else System.ArgumentException: 'Value cannot be null or empty. (Parameter 'phoneNumber')'
                 }
-                #endregion
 
-                InitializeText();
+                var getInvitationsPendingResp = await GPAAPI.Instance.User.Invitation.GetInvitationsPendingAsync(
+                    owner_cccd: identity.CitizenPid,
+                    owner_phone_number: currentAccount.PhoneNumber
+                    );
+
+                if (getInvitationsPendingResp == null)
+                {
+                    Logger.Error("GET INVITATION PENDING FAILED RESPÓNE IS NULL");
+                    return false;
+                }
+
+                if (!getInvitationsPendingResp.IsSuccess)
+                {
+                    if (getInvitationsPendingResp.IsExpired)
+                    {
+                        Logger.Error("GET INVITATION PENDING FAILED BECAUSE TOKEN IS EXPIRED");
+                        return false;
+                    }
+                    else if (string.IsNullOrEmpty(getInvitationsPendingResp.MessageSystem))
+                    {
+                        Logger.Error("GET INVITATION PENDING FAILED");
+                        return false;
+                    }
+                    else
+                    {
+                        Logger.Error(getInvitationsPendingResp.MessageSystem + "\n" + getInvitationsPendingResp.Message);
+                        return false;
+                    }
+                }
+
+                if (getInvitationsPendingResp.Data == null
+                    || getInvitationsPendingResp.Data.Count == 0)
+                {
+                    Logger.Error("INVITATION DATA LIST COUNT == 0");
+                    return false;
+                }
+
+                // The match is by exact id equality. If ids repeat, only the first is used.
+                var invitationModel = getInvitationsPendingResp.Data.FirstOrDefault(d => d.InvitationId == invitationId);
+                if (invitationModel == null)
+                {
+                    Logger.Error("NOT FOUND INVITATION");
+                    return false;
+                }
+                
+
+                // The steps run in order: accept the invitation, load statistics, reset the daily
+                // sync count. A failure at any step returns false and skips the rest.
+                if (await ShouldAcceptInvitationAsync(invitationModel, isReload) == false)
+                {
+                    return false;
+                }
+
+                //gọi api GetAccountStatistics
+                if (await GetAccountStatisticsAsync() == false)
+                {
+                    return false;
+                }
+
+                // The daily sync count is reset to 0 on every successful pass, whatever the roles
+                // are.
+                this.AppModel.SyncSettings.SyncNumberOfFilesEveryday = 0;
+                //nếu user co role la chu thi ko phai sync
+                if (identity.Roles?.Count != 0)
+                {
+                    GPAGUIHelper.Instance.OnPropertyChanged(nameof(GPAGUIHelper.Instance.ShowIsAccepted));
+                }
+
+                Logger.Debug("POST => SendSecondarySync => StartSyncFiles");
+                return true;
             }
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                return false;
             }
         }
-        #endregion
 
-        #endregion
+        protected async Task<bool> GetSettingAccountProfileAsync(bool isShowLoading = false, bool skipShowBuyNewPlan = false)
+        {
+            try
+            {
+                Logger.Debug($"GET SETTING START {DateTimeOffset.Now.ToUnixTimeMilliseconds()}");
+
+                var getAccountSettingsResp = await GPAAPI.Instance.User.GetAccountSettingsProfileAysnc();
+                Logger.Debug($"GET SETTING END {DateTimeOffset.Now.ToUnixTimeMilliseconds()}");
+
+                if (getAccountSettingsResp == null)
+                {
+                    Logger.Error("GET SETTING PROFILE FAILED BECAUSE getAccountSettingsResp IS NULL");
+                    return false;
+                }
+
+                if (!getAccountSettingsResp.IsSuccess)
+                {
+                    if (getAccountSettingsResp.IsExpired)
+                    {
+                        // On an expired token this returns the result of the silent re-login. The
+                        // settings are not fetched again in this call, so true here does not mean
+                        // UpdateAppSettings or SetNewAccDataModel ran.
+                        return await GPAOAuth2ReceiverV2.Instance.LoginSilentOAuthAsync(isShowLoading);
+                    }
+
+                    Logger.Error("GET SETTING PROFILE FAILED RESPONE IS NULL");
+                    return false;
+                }
+
+                if (getAccountSettingsResp.Data == null)
+                {
+                    Logger.Error("GET SETTING PROFILE FAILED Data IS NULL");
+                    return false;
+                }
+
+                // update app model
+                Logger.Debug("GET SETTING UPDATE APP SETTINGS => START");
+                GPAGUIHelper.Instance.UpdateAppSettings(getAccountSettingsResp.Data);
+                Logger.Debug("GET SETTING UPDATE APP SETTINGS => END");
+
+                Logger.Debug("GET SETTING UPDATE ACCOUNT PROFILE MODEL => START");
+                GPAGUIHelper.Instance.SetNewAccDataModel(getAccountSettingsResp.Data);  // long update
+                Logger.Debug("GET SETTING UPDATE ACCOUNT PROFILE MODEL => END");
+
+                // The default from the app model fills only a missing value. It runs after
+                // SetNewAccDataModel, so a value set there is kept.
+                if (_sharedDataModel.AccountProfile.SyncSetting.NumberFilesToSyncEveryDay == null)
+                {
+                    _sharedDataModel.AccountProfile.SyncSetting.NumberFilesToSyncEveryDay = this.AppModel.SyncSettings.NumberOfFilesCanSyncEveryday;
+                }
+
+                // Cho phép chương tình sync được
+                GPAGUIHelper.Instance.ShowIsAccepted = "True";
+
+                // Chỉ Mua Bold Sign
+                if (skipShowBuyNewPlan == false && (await GPAAPITestingHelper.Instance.IsAccountNewAsync()))
+                {
+                    // The new-account check only logs and does not change the result.
+                    Logger.Debug(" ACCOUNT IS NEW");
+                }
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                return false;
+            }
+        }
+
+        protected async Task<bool> GetAccountStatisticsAsync(bool isShowLoading = false)
+        {
+            try
+            {
+                Logger.Debug($"GET STATISTIC START {DateTimeOffset.Now.ToUnixTimeMilliseconds()}");
+                var getAccountStatisticsResp = await GPAAPI.Instance.User.GetAccountStatisticsAysnc();
+
+                Logger.Debug($"GET STATISTIC END {DateTimeOffset.Now.ToUnixTimeMilliseconds()}");
+                if (getAccountStatisticsResp == null)
+                {
+                    Logger.Error("GET ACCOUNT STAT FAILED RESPÓNE IS NULL");
+                    return false;
+                }
+                else
+                {
+                    // Expiry is checked before IsSuccess, so an expired response returns the
+                    // silent re-login result and the statistics are left as they were.
+                    if (getAccountStatisticsResp.IsExpired)
+                    {
+                        return await GPAOAuth2ReceiverV2.Instance.LoginSilentOAuthAsync(isShowLoading);
+                    }
+
+                    if (!getAccountStatisticsResp.IsSuccess)
+                    {
+                        Logger.Error("GET ACCOUNT STAT FAILED RESPÓNE IS NULL");
+                        return false;
+                    }
+
+                    if (getAccountStatisticsResp.Data == null)
+                    {
+                        Logger.Error("GET ACCOUNT STAT FAILED Data IS NULL");
+                        return false;
+                    }
+
+                    // The shared model is updated first because SetStatistics reads its Statistics
+                    // right after.
+                    SharedAuthDataModel.UpdateStatisticsFromAccountStatistics(getAccountStatisticsResp.Data);
+                    GPAGUIHelper.Instance.SetStatistics(SharedAuthDataModel.Statistics);
+                }
+
+                // SUCCESSFULLY
+                return true;
+
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                return false;
+            }
+        }
+
     }
 }

@@ -59,7 +59,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     // failures are reported to the user this way.
                     if (!respCert.IsExpiredRefreshToken)
                     {
-                        GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxLoginLoadCertVNeIDFailed"], TaskbarNotification.BalloonIcon.Error, 5000);
+                        GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxLoginLoadCertVNeIDFailed"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error, 5000);
                     }
 
                     // PrepareConfig must run before RegisterCertToStore on every path, because
@@ -130,7 +130,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         // Remaining days are measured from server time rather than the local
                         // clock, so a wrong PC clock does not change the expired or expiring
                         // result.
-                        GPADateTimeHelper.DateRemainingResult result = GPADateTimeHelper.CheckRemainingDays(serverTime, certInfoModel.ValidTo);
+                        GPADateTimeHelper.DateCheckResult result = GPADateTimeHelper.CheckRemainingDays(serverTime, certInfoModel.ValidTo, 30);
 
                         // Expired and expiring are exclusive: an expired certificate produces only
                         // the expired notification, never both.
@@ -186,7 +186,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                 DateTime threshold = serverTimeCheck.Value.AddHours(-24);
                 // The copy is taken into a list first, so the flags are set on a stable snapshot
                 // of filteredCerts.
-                List<GPACertInfoModel> newCertItems = [.. filteredCerts.Where(c => c.ValidFrom >= threshold)];
+                List<GPACertInfoModel> newCertItems = [.. filteredCerts.Where(c => GPADateTimeHelper.Parse(c.ValidFrom, DateTimePattern.DateMonthYearFull, DateTimeDelimiter.Slash) >= threshold)];
 
                 foreach (var item in newCertItems)
                 {
@@ -217,7 +217,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                 // The exception is logged and replaced by a generic tray message. The store is
                 // then still reset to empty, matching the failure path above.
                 Logger.Error(ex);
-                GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgSystemError"], TaskbarNotification.BalloonIcon.Error, 5000);
+                GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgSystemError"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error, 5000);
                 GPAVCSPHelper.Instance.PrepareConfig(_keycloakTokenObj, SharedKeycloakUserInfo);
                 GPAVCSPHelper.Instance.RegisterCertToStore([]);
                 return false;
@@ -228,7 +228,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         /// Get pending invitation wraper
         /// </summary>
         /// <returns></returns>
-        private async Task<bool> GetPendingInvitationList(string? invitationId = null, bool isReload = false)
+        public async Task<bool> GetPendingInvitationList(string? invitationId = null, bool isReload = false)
         {
             try
             {

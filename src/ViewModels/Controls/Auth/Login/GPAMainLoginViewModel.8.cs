@@ -70,14 +70,14 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
 
                         // Pending invitations also force a refresh of the profile, statistics and
                         // certificates below, and a loading indicator is shown.
-                        bool hasInvitations = await GetInvitationsPendingAsync(invitationKey, false);
+                        bool hasInvitations = await GetPendingInvitationList(invitationKey, false);
                         if (hasInvitations)
                         {
                             await GPAHelper.ShowLoadingAsync(0);
                             isRefresh = true;
                         }
 
-                        bool isProfileLoaded = await GetSettingAccountProfileAsync(isRefresh, isEmployeeChanged);
+                        bool isProfileLoaded = await GetAccountDataCombine(isEmployeeChanged, isRefresh);
                         if (!isProfileLoaded)
                         {
                             // With the plan unavailable, the user picks an account type in a modal
@@ -96,7 +96,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 {
                                     PersonalAccounts = SharedAuthDataModel.PersonalAccounts,
                                     EnterpriseAccounts = SharedAuthDataModel.EnterpriseAccounts,
-                                    SwitchRoleType = ((SharedAuthDataModel.CacheAccount?.UserEntepriseKicked).GetValueOrDefault() ? AccountSwitchRoleType.ENTERPRISE_DUPLICATED : AccountSwitchRoleType.ENTERPRISE)
+                                    SwitchRoleType = ((SharedAuthDataModel.CacheAccount?.UserEntepriseKicked).GetValueOrDefault() ? AccountSwitchRoleType.SWITCH_ACCOUNT_CAUSE_KICKED : AccountSwitchRoleType.BY_NEW_PLAN)
                                 };
                                 GPAChooseAccountTypeViewModel chooseAccountTypeViewModel = new GPAChooseAccountTypeViewModel(_navigationService, dialogAuthSharedDataModel, SharedAuthDataModel)
                                 {
@@ -118,7 +118,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             return;
                         }
 
-                        bool isStatisticsLoaded = await GetAccountStatisticsAsync(isRefresh);
+                        bool isStatisticsLoaded = await LoadAccountMoney(isRefresh);
                         // A statistics or certificate failure clears the current account and the
                         // certificate data, so no half-loaded account is left shared.
                         if (!isStatisticsLoaded)
@@ -134,7 +134,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             return;
                         }
 
-                        bool isCertificatesLoaded = await GetCertificatesVNeIDAsync(isRefresh);
+                        bool isCertificatesLoaded = await LoadCertificates(isRefresh);
                         if (!isCertificatesLoaded)
                         {
                             this.Logger.Error("CAN'T GET CERTIFICATES");

@@ -49,15 +49,15 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                 // and simply get the window back.
                 if (OperatingSystem.IsWindowsVersionAtLeast(10, 0, 10240))
                 {
-                    var loUserConsentVerifierAvailability = await Windows.Security.Credentials.UI.UserConsentVerifier.CheckAvailabilityAsync();
+                    var loUserConsentVerifierAvailability = await global::Windows.Security.Credentials.UI.UserConsentVerifier.CheckAvailabilityAsync();
 
-                    if (loUserConsentVerifierAvailability == Windows.Security.Credentials.UI.UserConsentVerifierAvailability.Available)
+                    if (loUserConsentVerifierAvailability == global::Windows.Security.Credentials.UI.UserConsentVerifierAvailability.Available)
                     {
-                        var loUserConsentVerificationResult = await Windows.Security.Credentials.UI.UserConsentVerifier.RequestVerificationAsync("GoPaperless Agent passowrd manager and digital wallett");
+                        var loUserConsentVerificationResult = await global::Windows.Security.Credentials.UI.UserConsentVerifier.RequestVerificationAsync("GoPaperless Agent passowrd manager and digital wallett");
 
                         switch (loUserConsentVerificationResult)
                         {
-                            case Windows.Security.Credentials.UI.UserConsentVerificationResult.Verified:
+                            case global::Windows.Security.Credentials.UI.UserConsentVerificationResult.Verified:
                                 await GPAHelper.ShowLoadingAsync();
                                 await GPASessionService.Instance.LoadSession(false);
 
@@ -118,7 +118,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
 
                             // A user cancelling the prompt is not treated as an error, so no
                             // notification is shown.
-                            case Windows.Security.Credentials.UI.UserConsentVerificationResult.Canceled:
+                            case global::Windows.Security.Credentials.UI.UserConsentVerificationResult.Canceled:
                                 break;
 
                             // Any other result (device busy, not configured, retries exhausted and

@@ -60,7 +60,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Logout
                 // Local account state is already cleared at this point, so an exception from the
                 // provider sign-out leaves the user signed out locally, with the certificate, tray
                 // entry and messages not yet processed.
-                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(needConfirm: true, needRedirect: true);
+                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(isLogoutVneID: true);
                 // The login view model receives the same shared model and this instance, so it
                 // sees the already cleared accounts.
                 _navigationService?.NavigateTo(new GPAMainLoginViewModel(_navigationService, SharedDataModel, this));
@@ -123,7 +123,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Logout
                 SharedDataModel.CurrentAccount = null;
                 SharedDataModel.IsLoginWithWindowHello = false;
 
-                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(needConfirm: true, needRedirect: true);
+                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(isLogoutVneID: true);
                 _navigationService?.NavigateTo(new GPAMainLoginViewModel(_navigationService, SharedDataModel, this));
                 OnCloseResult?.Invoke(GPAGUIEnum.DialogResultType.CONFIRM);
 
@@ -199,7 +199,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Logout
                 SharedDataModel.IsLoginWithWindowHello = false;
 
                 // Execute logout
-                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(needConfirm: true, needRedirect: true);
+                await GPAOAuth2ReceiverV2.Instance.LogoutAsync(isLogoutVneID: true);
                 // A null navigation service skips navigation while every later step still runs.
                 _navigationService?.NavigateTo(new GPAMainLoginViewModel(_navigationService, SharedDataModel, this));
 

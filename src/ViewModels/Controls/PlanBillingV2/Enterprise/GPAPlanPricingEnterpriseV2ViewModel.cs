@@ -592,7 +592,7 @@ public partial class GPAPlanPricingEnterpriseV2ViewModel : ValleVia.ViewModels.B
                 // become a plan below. The price goes through an unsigned conversion before the
                 // cast to long, so a negative price throws here and the catch below reports a load
                 // failure.
-                this.PlanBillingSharedDataV2Model?.AmountOpttions?.Add(new GPAPlanBillingAmountSignatureOptionV2Model((long)Convert.ToUInt64(item.Price), item, defaultValue: false));
+                this.PlanBillingSharedDataV2Model?.AmountOpttions?.Add(new GPAPlanBillingAmountSignatureOptionV2Model((long)Convert.ToUInt64(item.Price), item, false));
                 
                 GPAPlanInfoV2Model plan = new GPAPlanInfoV2Model
                 {

@@ -25,6 +25,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using ValleVia.API;
 
 namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
 {
@@ -338,34 +339,34 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                     GPAPlanBillingV2Enum.PlanPackage planPackage = planInfo.Value;
                     switch (planPackage)
                     {
-                        case GPAPlanBillingV2Enum.PlanPackage.PERSONAL_BASIC:
+                        case GPAPlanBillingV2Enum.PlanPackage.BASIC:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.BASIC.GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.PERSONAL_PROFESSIONAL:
+                        case GPAPlanBillingV2Enum.PlanPackage.PRO:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.PROFESSIONAL
                                     .GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.ENTERPRISE_BASIC:
+                        case GPAPlanBillingV2Enum.PlanPackage.SMALL:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.BASIC.GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.ENTERPRISE_STANDARD:
+                        case GPAPlanBillingV2Enum.PlanPackage.MEDIUM:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.STANDARD
                                     .GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.ENTERPRISE_PROFESSIONAL:
+                        case GPAPlanBillingV2Enum.PlanPackage.LARGE:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.PROFESSIONAL
                                     .GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.ENTERPRISE_ENTERPRISE:
+                        case GPAPlanBillingV2Enum.PlanPackage.EX_LAGRE:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.ENTERPRISE.GetDescription();
                             break;
-                        case GPAPlanBillingV2Enum.PlanPackage.ON_DEMAND_SERVICE:
+                        case GPAPlanBillingV2Enum.PlanPackage.PAY_AS_YOU_GO:
                             billingPlanType =
                                 GPAPlanBillingV2Enum.PlanPackageDisplay.ON_DEMAND.GetDescription();
                             break;

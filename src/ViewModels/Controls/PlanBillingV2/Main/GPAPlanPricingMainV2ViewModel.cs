@@ -163,7 +163,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Main
                 {
                     // Always loads page 1 with no billing filter, whatever was loaded or filtered
                     // before.
-                    await invoicesV2VM.LoadPageAsync(pageIndex: 1, billingType: null);
+                    await invoicesV2VM.LoadPageAsync(1, null);
                 }
             }
             catch (Exception ex)
@@ -297,7 +297,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Main
                         await Task.Delay(3000);
                         // Reloads from page 1 but keeps the user's current billing filter.
                         // Invoices() instead always starts unfiltered with billingType null.
-                        await invoicesV2VM.LoadPageAsync(pageIndex: 1, billingType: invoicesV2VM.CurrentFilter);
+                        await invoicesV2VM.LoadPageAsync(1, invoicesV2VM.CurrentFilter);
                         break;
 
                     case GPAMVVMEnum.MessageType.PLAN_PRICING_TOPUP:

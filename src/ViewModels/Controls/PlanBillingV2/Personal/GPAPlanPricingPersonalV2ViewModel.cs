@@ -256,7 +256,7 @@ public partial class GPAPlanPricingPersonalV2ViewModel : GPABaseViewModel
             if (isSameName && !isSameMode)
             {
                 // Nếu đang ở Monthly muốn lên Yearly
-                return plan.Mode == BillingMode.YEARLY ? PlanActionChooseType.INCREASE_CYCLE : PlanActionChooseType.DECREASE_CYCLE;
+                return plan.Mode == BillingMode.YEARLY ? PlanActionChooseType.SWITCH_TO_YEAR : PlanActionChooseType.SWITCH_TO_MONTH;
             }
 
             // 3. Xét phân hạng gói: Basic (1) <-> Pro (2)

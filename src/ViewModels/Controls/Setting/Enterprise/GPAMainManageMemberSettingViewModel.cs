@@ -109,7 +109,7 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
                 // loading.
                 if (CurrentScreenManage is GPAManagerDetailMemberSettingViewModel memberSettingVM)
                 {
-                    await memberSettingVM.LoadPageAsync();
+                    await memberSettingVM.LoadPageAsync(1);
                 }
 
             }
@@ -139,7 +139,7 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
 
                 if (CurrentScreenManage is GPAManagerDetailInvitaionsSettingViewModel managerDetailInvitaionsSettingViewModel)
                 {
-                    await managerDetailInvitaionsSettingViewModel.LoadPageAsync();
+                    await managerDetailInvitaionsSettingViewModel.LoadPageAsync(1);
                 }
 
             }
