@@ -131,7 +131,7 @@ namespace ValleVia.Configurations.OAuth
 
                 reqBody.Add("redirect_uri", redirectUri);
 
-                var response = await GPAConnectionNormal.Instance.PostAsync(GPAOAuthConstants.TOKEN_ENPOINT, reqBody);
+                var response = await GPAConnectionNormal.Instance.PostAsync(GPAOAuthConstants.TOKEN_ENPOINT, reqBody, ContentType.FORM_URL_ENCODED);
                 if (response != null && !string.IsNullOrEmpty(response.RawResponse))
                 {
                     if (response.IsSuccess)
@@ -206,7 +206,7 @@ namespace ValleVia.Configurations.OAuth
                     { "refresh_token", refreshToken },
                 };
 
-                var response = await GPAConnectionNormal.Instance.PostAsync(GPAOAuthConstants.TOKEN_ENPOINT, reqBody);
+                var response = await GPAConnectionNormal.Instance.PostAsync(GPAOAuthConstants.TOKEN_ENPOINT, reqBody, ContentType.FORM_URL_ENCODED);
                 if (response != null && !string.IsNullOrEmpty(response.RawResponse))
                 {
                     if (response.IsSuccess)

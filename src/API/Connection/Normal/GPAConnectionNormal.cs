@@ -32,6 +32,10 @@ namespace ValleVia.API.Connection.Normal
         public bool ShowMsgCheckInternet { get; set; } = true;
         public bool IsCheckToken { get; set; } = true;
 
+        // The token check asks the server's time through this same method; that inner call skips
+        // the check, or every check would start another one.
+        private static readonly AsyncLocal<bool> _isCheckingToken = new();
+
         /// <summary>
         /// The constructor is private and is only reached through the Lazy instance, so the
         /// defaults of a new HttpClient, 2 retries and a 60 s timeout always apply.
@@ -314,7 +318,7 @@ namespace ValleVia.API.Connection.Normal
                 // is the one used.
                 var token = GPASessionService.Instance.AccessTokenWithType;
 
-                if (IsCheckToken)
+                if (IsCheckToken && !_isCheckingToken.Value)
                 {
                     var refreshToken = GPASessionService.Instance.SessionLoaded?.Token?.RefreshToken;
 
@@ -323,7 +327,10 @@ namespace ValleVia.API.Connection.Normal
                     // loop starts again. IsRepeatAPI allows only a single refresh per call: if the
                     // token is still empty or expired on the second pass, the call returns
                     // IsExpiredRefreshToken without sending the request.
-                    if (IsAccessTokenInvalid || await GPAOAuth2ReceiverV2.Instance.IsExpiredAccessToken())
+                    _isCheckingToken.Value = true;
+                    var isExpiredAccessToken = IsAccessTokenInvalid || await GPAOAuth2ReceiverV2.Instance.IsExpiredAccessToken();
+                    _isCheckingToken.Value = false;
+                    if (isExpiredAccessToken)
                     {
                         if (IsRepeatAPI)
                         {
