@@ -106,11 +106,11 @@ public static class LocalServer
     }
 
     /// <summary>
-    /// An unsigned JWT whose exp is the given time.
+    /// An unsigned JWT whose exp is the given time, with any further claims ("\"k\":\"v\"").
     /// </summary>
-    public static string Jwt(DateTimeOffset expires)
+    public static string Jwt(DateTimeOffset expires, string claims = "\"typ\":\"Bearer\"")
     {
         static string Part(string json) => Convert.ToBase64String(Encoding.UTF8.GetBytes(json)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-        return $"{Part("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")}.{Part($"{{\"exp\":{expires.ToUnixTimeSeconds()},\"typ\":\"Bearer\"}}")}.c2ln";
+        return $"{Part("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")}.{Part($"{{\"exp\":{expires.ToUnixTimeSeconds()},{claims}}}")}.c2ln";
     }
 }
