@@ -122,7 +122,7 @@ namespace ValleVia
 
             await GPAWebView2Service.Instance.InitializeAsync();
 
-            SinglePipeServer = new GPASingleClientPipeServer("telvalio_gopaperlessagent_v1_mgr");
+            SinglePipeServer = new GPASingleClientPipeServer(Constants.GPAPipeConstants.VCSP.VCSP_PIPE_NAME);
             await SinglePipeServer.StartAsync(); // MAIN PROCESS THAT RECEICE CALLBACK FROM BROWSER
 
             // Base startup runs only after every awaited step above has finished without an early

@@ -43,8 +43,8 @@ namespace ValleVia.WebSocket.Server
             _latestClientId != null && _clients.TryGetValue(_latestClientId, out var client) ? client.ConnectionInfo : null;
 
         /// <summary>
-        /// Listens on this computer's loopback address; secure serves wss with a certificate made
-        /// for localhost.
+        /// Listens on this computer's loopback address; secure serves wss with the current user's
+        /// localhost certificate, or with one made for localhost when the user has none.
         /// </summary>
         public void Start(int port, string path, bool secure)
         {
@@ -105,6 +105,14 @@ namespace ValleVia.WebSocket.Server
 
         private static X509Certificate2 CreateLocalhostCertificate()
         {
+            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadOnly);
+                var stored = store.Certificates.Find(X509FindType.FindBySubjectName, "localhost", true).FirstOrDefault(c => c.HasPrivateKey);
+                if (stored != null)
+                    return stored;
+            }
+
             using var key = RSA.Create(2048);
             var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             var names = new SubjectAlternativeNameBuilder();
