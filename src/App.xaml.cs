@@ -230,10 +230,11 @@ namespace ValleVia
                         // token exists.
                         if (windowHelloEnabled && !string.IsNullOrEmpty(tokenWH))
                         {
-                            var activeUser = await GPAOAuth2ReceiverV2.Instance.CheckExpireTokenAsync(tokenWH!, GetType());
-                            // If the stored session is no longer active, fingerprint or face login
-                            // starts and the window stays disabled until it finishes.
-                            if (!activeUser)
+                            // CheckExpireTokenAsync answers whether the token has expired. While the
+                            // stored session has not, fingerprint or face login starts and the
+                            // window stays disabled until it finishes.
+                            var isExpired = await GPAOAuth2ReceiverV2.Instance.CheckExpireTokenAsync(tokenWH!, GetType());
+                            if (!isExpired)
                             {
                                 // BLOCK ALL INTERACTION UNTIL WH AUTHENTICATION IS DONE
                                 loginViewModel.RelayFaceLoginCommand.Execute(null);

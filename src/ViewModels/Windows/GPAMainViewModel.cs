@@ -1234,9 +1234,9 @@ namespace ValleVia.ViewModels.Windows
                                         break;
 
                                     case (int)WebSocketGovFunctionType.SIGN_FILES_ON_WINDOW:
-                                        // A signing request is only acted on while the login
-                                        // screen is shown. On other screens it is silently
-                                        // ignored.
+                                        // On the login screen the request is kept and signed
+                                        // after sign-in; once signed in it goes to the
+                                        // certificate screen.
                                         if (this.CurrentViewModel is GPAMainLoginViewModel)
                                         {
                                             var CheckWinHelloAvailability = await UserConsentVerifier.CheckAvailabilityAsync();
@@ -1274,6 +1274,11 @@ namespace ValleVia.ViewModels.Windows
                                                 GPAIniService.Instance.SaveAsync();
                                                 GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxSignLoginRequired"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Warning);
                                             }
+                                        }
+                                        else
+                                        {
+                                            // Signed in: the certificate screen signs it through the gateway.
+                                            WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.GOV_EVENT_APP_SIGN_INITIAL, authSharedDataModel));
                                         }
                                         break;
                                     case (int)WebSocketGovFunctionType.SIGN_FILES_VGCA_USB:
