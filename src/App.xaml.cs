@@ -122,6 +122,9 @@ namespace ValleVia
 
             await GPAWebView2Service.Instance.InitializeAsync();
 
+            // The documents apps a signed file can be opened with, offered by the sign screens.
+            await InitializeExternalApplicationsAsync();
+
             SinglePipeServer = new GPASingleClientPipeServer(Constants.GPAPipeConstants.VCSP.VCSP_PIPE_NAME);
             await SinglePipeServer.StartAsync(); // MAIN PROCESS THAT RECEICE CALLBACK FROM BROWSER
 

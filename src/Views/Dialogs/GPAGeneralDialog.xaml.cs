@@ -87,7 +87,7 @@ namespace ValleVia.Views.Dialogs
                         // without a selection.
                         if (dialogVM.DialogAuthSharedDataModel?.SelectedEnterpriseInvitation == null)
                         {
-                            StrongReferenceMessenger.Default.Send(
+                            WeakReferenceMessenger.Default.Send(
                                 new GPAMessageViewModelService(
                                     MessageType.CLOSED_ENTERPRISE_INVITAION_LIST, new object()));
                         }

@@ -585,6 +585,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                     case GPAMVVMEnum.MessageType.GOV_SIGN_CANCLE_BY_APP:
                     case GPAMVVMEnum.MessageType.GOV_SIGN_CANCLE_BY_GOV:
+                    case GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED:
                         {
                             IsVisibilityNaviItemGetway = false;
                             IsVisibilityNaviItemTrustedSIC = false;

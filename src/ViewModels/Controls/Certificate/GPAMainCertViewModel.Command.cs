@@ -308,7 +308,7 @@ public partial class GPAMainCertViewModel
         try
         {
             // The empty object is only a placeholder payload. Recipients act on the message type.
-            StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(
+            WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(
                 GPAMVVMEnum.MessageType.SYNC_PLAN_QUOTA,
                 new object()));
         }

@@ -358,6 +358,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     }
                     break;
                 case GPAMVVMEnum.MessageType.ISPOP_LOGIN_NEUID_OVER:
+                case GPAMVVMEnum.MessageType.SYNC_PLAN_QUOTA:
                     {
                         try
                         {

@@ -208,7 +208,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
             try
             {
                 /// Gửi message yêu cầu sync gói.
-                StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.SYNC_PLAN_QUOTA, new object()));
+                WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.SYNC_PLAN_QUOTA, new object()));
             }
             catch (Exception ex)
             {
