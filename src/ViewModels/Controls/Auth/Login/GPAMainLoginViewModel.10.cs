@@ -255,6 +255,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     }
                     break;
                 case GPAMVVMEnum.MessageType.KEYCLOAK_AUTH_INFO_TRIGGED:
+                // The ID-card dialog opened by AddIdCardNumber reports its result the same way.
+                case GPAMVVMEnum.MessageType.LOGIN_SSO_ADDITIONAL_ID_CARD_NUMBER:
                     {
                         if (pMessageViewModelService.Payload is bool pIsSuccess)
                         {

@@ -238,12 +238,12 @@ namespace ValleVia.ViewModels.Dialogs.Setting.Personal
                                     GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxShareInfoUserDenied"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error, 5000);
                                     // Other screens receive false so they can leave the waiting
                                     // state.
-                                    StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
+                                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
                                     CloseAction?.Invoke();
                                     break;
                                 default:
                                     GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxUpdateUserFailed"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error, 5000);
-                                    StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
+                                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
                                     CloseAction?.Invoke();
                                     break;
                             }
@@ -251,13 +251,13 @@ namespace ValleVia.ViewModels.Dialogs.Setting.Personal
                         else
                         {
                             GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxUpdateUserFailed"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error, 5000);
-                            StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
+                            WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, false));
                             CloseAction?.Invoke();
                         }
                     }
                     else
                     {
-                        StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, true));
+                        WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(_messageType, true));
                         // Shows the success balloon, sends the per-type message and closes; it
                         // must run before the finally block cancels _cts, because it does nothing
                         // once cancellation has been requested.
