@@ -41,6 +41,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         {
             switch (pMessageViewModelService.MessageType)
             {
+                // A role chosen in the account list is switched on the server here.
+                case GPAMVVMEnum.MessageType.SWITCHED_ACCOUNT:
                 case GPAMVVMEnum.MessageType.UPDATE_ACCOUNT_HEADER:
                     try
                     {
