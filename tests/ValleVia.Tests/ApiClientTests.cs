@@ -5,6 +5,7 @@ using ValleVia.API;
 using ValleVia.API.Connection.Normal;
 using ValleVia.API.Object.Normal.Keycloak;
 using ValleVia.API.Object.Normal.TrustedBillings;
+using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Request.Normal.Getway;
 using ValleVia.API.Request.Normal.TrustedSIC;
 using ValleVia.API.Response.Normal.Workflow;
@@ -201,5 +202,26 @@ public class ApiClientTests
         var renewal = LocalServer.Single("/keycloak/token");
         Assert.Contains("grant_type=refresh_token", renewal.Body);
         Assert.DoesNotContain(LocalServer.Requests, r => r.PathAndQuery.StartsWith("/tax-info"));
+    }
+
+    [Fact]
+    public async Task SigningHistoryPagesInTheQueryAndSendsOnlyCompleteFiltersAsHeaders()
+    {
+        await ServeAsync(("/workflow/signing-transactions", 200, "{\"signing_transactions\":[{\"status\":{\"name\":\"SUCCESS\"}}]}", new() { ["x-total-records"] = "3" }));
+
+        var history = await GPAAPIManagement.Workflow.Instance.SPManualLoadLocationHistoryDataAsync("2", "20", new GPAWorkflowHistoryDataObj
+        {
+            FromDateToSearch = "01/12/2026",
+            CAName = "VNPT",
+            Status = new GPAWorkflowHistoryDataObj.GPAWorkflowSigningStatus { Name = "FAILED" },
+        });
+
+        Assert.Equal(3, history.TotalRecords);
+        Assert.Equal("SUCCESS", Assert.Single(history.SigningTransactions).Status!.Name);
+        var request = LocalServer.Single("/workflow/signing-transactions");
+        Assert.Equal("/workflow/signing-transactions?pageNo=2&recordPerPage=20", request.PathAndQuery);
+        Assert.Equal(("VNPT", "FAILED"), (request.Headers["x-ca-name"], request.Headers["x-criteria-status"]));
+        // A date range with one end only is not sent.
+        Assert.False(request.Headers.ContainsKey("x-from-date"));
     }
 }
