@@ -69,6 +69,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
 
         private List<GPATrustedBillingsItemDataObj> _trustedBillingsItemDatalist;
 
+        private static GPAMainLoginViewModel? _registeredLoginViewModel;
+
         // No card reader is probed in this program, so sign-in takes the display branch.
         private bool _isIdCardReaderAvailable;
 
@@ -83,6 +85,11 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
             CacheServicePaymentVM = App.ServiceProvider?.GetRequiredKeyedService<GPAISelectionCacheService>("PaymentPlan");
             InitializeText();
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
+            // Only the newest login screen handles the messages, so a sign-out that makes a new one
+            // does not leave the old one switching accounts or signing in a second time.
+            if (_registeredLoginViewModel is not null)
+                WeakReferenceMessenger.Default.UnregisterAll(_registeredLoginViewModel);
+            _registeredLoginViewModel = this;
             WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(this, async (recipient, message) => await OnRegisterMessage(recipient, message));
         }
 
