@@ -148,6 +148,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                     case GPAMVVMEnum.MessageType.PLAN_BILLING_PAID:
                     case GPAMVVMEnum.MessageType.PLAN_BILLING_TOP_UP_PAID:
+                    case GPAMVVMEnum.MessageType.PERSONAL_PLAN_BILLING_PAYMENT_COMPLETED:
+                    case GPAMVVMEnum.MessageType.ENTERPRISE_PLAN_BILLING_PAYMENT_COMPLETED:
                         {
                             if (messageViewModelService.Payload is GPAPlanBillingSharedDataModel sharedDataModel)
                             {
