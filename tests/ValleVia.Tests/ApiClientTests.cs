@@ -224,4 +224,21 @@ public class ApiClientTests
         // A date range with one end only is not sent.
         Assert.False(request.Headers.ContainsKey("x-from-date"));
     }
+
+    [Fact]
+    public async Task CertificateRegistrationStartsFinishesOnItsSessionAndCancels()
+    {
+        await ServeAsync(("/workflow/certificate-register", 200, "{\"session_id\":\"s 1/a\"}", null),
+            ("/workflow/certificate-finish/", 200, "{\"session_id\":\"s 1/a\"}", null),
+            ("/workflow/certificate-cancel-register", 200, string.Empty, null));
+
+        var started = await GPAAPIManagement.Workflow.Instance.RegisterCertificateAsync();
+        var finished = await GPAAPIManagement.Workflow.Instance.FinishRegisterCertificateAsync(new() { SessionId = started.SessionId });
+        var cancelled = await GPAAPIManagement.Workflow.Instance.CancelRegisterCertificateAsync(started.SessionId);
+
+        Assert.True(started.IsSuccess && finished.IsSuccess && cancelled.IsSuccess);
+        // The session id lands in the path, escaped.
+        Assert.Equal("POST", LocalServer.Single("/workflow/certificate-finish/s%201%2Fa").Method);
+        Assert.Contains("\"session_id\":\"s 1/a\"", LocalServer.Single("/workflow/certificate-cancel-register").Body);
+    }
 }
