@@ -258,7 +258,7 @@ namespace ValleVia.Services
                         {
                             case GPAEnum.DeeplinkCodeAction.LOGIN_REQUIRED:
                                 {
-                                    StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.ACCESS_TOKEN_RENEWAL, codeAction));
+                                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.ACCESS_TOKEN_RENEWAL, codeAction));
                                     break;
                                 }
                             case GPAEnum.DeeplinkCodeAction.NOTIFICATION:

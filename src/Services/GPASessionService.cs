@@ -9,7 +9,8 @@ namespace ValleVia.Services
 {
     /// <summary>
     /// The signed-in session of the current user: the tokens from Keycloak, kept in the session
-    /// file of the application's folder and loaded back into SessionLoaded.
+    /// file of the application's folder and loaded back into SessionLoaded. Its refresh token is
+    /// also kept as the Windows credential that the start (Windows Hello) and the quit read.
     /// </summary>
     public class GPASessionService
     {
@@ -38,6 +39,9 @@ namespace ValleVia.Services
         {
             Directory.CreateDirectory(Path.GetDirectoryName(_sessionFilePath)!);
             File.WriteAllText(_sessionFilePath, session);
+            if (OperatingSystem.IsWindows())
+                GPACredentialManagerService.Instance.SaveString(GPAConstants.WIN_CREDENTIAL_TARGET_NAME_SESSION,
+                    JsonConvert.DeserializeObject<GPAKeycloakSessionObj>(session)?.Token?.RefreshToken ?? string.Empty);
         }
 
         /// <summary>
@@ -75,11 +79,15 @@ namespace ValleVia.Services
             }
         }
 
+        /// <summary>
+        /// Deletes the stored session; the loaded one stays in use until the next load, so turning
+        /// Windows Hello off does not sign the user out.
+        /// </summary>
         public void DeleteSession()
         {
             File.Delete(_sessionFilePath);
-            SessionLoaded = null;
-            RefreshTokenExpired = null;
+            if (OperatingSystem.IsWindows())
+                GPACredentialManagerService.Instance.Delete(GPAConstants.WIN_CREDENTIAL_TARGET_NAME_SESSION);
         }
     }
 }

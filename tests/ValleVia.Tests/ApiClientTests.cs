@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
+using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using ValleVia.API;
 using ValleVia.API.Connection.Normal;
@@ -10,6 +11,7 @@ using ValleVia.API.Request.Normal.Getway;
 using ValleVia.API.Request.Normal.TrustedSIC;
 using ValleVia.API.Response.Normal.Workflow;
 using ValleVia.Configurations.OAuth;
+using ValleVia.Enums;
 using ValleVia.Services;
 
 namespace ValleVia.Tests;
@@ -194,11 +196,17 @@ public class ApiClientTests
     {
         LocalServer.Reset(request => request.PathAndQuery.StartsWith("/workflow/info") ? (200, ServerTime, null) : (400, "{\"error\":\"invalid_grant\"}", null));
         await SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(-10)));
+        // The refused renewal reaches the sign-in screen's session-expired flow.
+        var loginScreen = new object();
+        var told = new List<GPAMessageViewModelService>();
+        WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(loginScreen, (_, m) => told.Add(m));
 
         var result = await GPAAPIManagement.TaxInfo.Instance.GetTaxInfoAsync("0101234567");
 
+        WeakReferenceMessenger.Default.UnregisterAll(loginScreen);
         Assert.False(result.IsSuccess);
         Assert.True(result.IsExpiredRefreshToken);
+        Assert.Contains(told, m => m.MessageType == GPAMVVMEnum.MessageType.RenewalSessionAccessTokenFailed && m.Payload is GPAConnectionNormalResp);
         var renewal = LocalServer.Single("/keycloak/token");
         Assert.Contains("grant_type=refresh_token", renewal.Body);
         Assert.DoesNotContain(LocalServer.Requests, r => r.PathAndQuery.StartsWith("/tax-info"));

@@ -1,8 +1,10 @@
+using CommunityToolkit.Mvvm.Messaging;
 using System.IO.Pipes;
 using System.Net.WebSockets;
 using System.Text;
 using ValleVia.Configurations.Api;
 using ValleVia.Configurations.OAuth;
+using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.PipeServer.Server;
 using ValleVia.Services;
@@ -77,6 +79,14 @@ public class LocalServersTests
         var pending = GPAOAuth2ReceiverV2.Instance.GetAuthorizationCodeAsync(string.Empty);
         GPADeepLinkService.HandleProtocolUrl(line!);
         Assert.Equal(("abc", "s-2"), await pending.WaitAsync(TimeSpan.FromSeconds(5)));
+
+        // A link that asks for sign-in goes to the sign-in screen's session-expired flow.
+        var loginScreen = new object();
+        object? action = null;
+        WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(loginScreen, (_, m) => action = m.MessageType == GPAMVVMEnum.MessageType.ACCESS_TOKEN_RENEWAL ? m.Payload : action);
+        GPADeepLinkService.HandleProtocolUrl(GPAAPIConfigurations.Instance.Keycloak.Endpoints["CallbackDeepLink"] + "?code=login_required");
+        WeakReferenceMessenger.Default.UnregisterAll(loginScreen);
+        Assert.Equal(GPAServiceEnum.DeeplinkCodeAction.LOGIN_REQUIRED, action);
     }
 
     [Fact]

@@ -39,12 +39,14 @@ public class SignInTests
         var refused = await GPAOAuth2ReceiverV2.Instance.LogoutAsync();
 
         Assert.False(refused.IsSuccess);
+        await GPASessionService.Instance.LoadSession(true);
         Assert.NotNull(GPASessionService.Instance.SessionLoaded);
 
         LocalServer.Reset(_ => (204, string.Empty, null));
         var accepted = await GPAOAuth2ReceiverV2.Instance.LogoutAsync();
 
         Assert.True(accepted.IsSuccess);
+        await GPASessionService.Instance.LoadSession(true);
         Assert.Null(GPASessionService.Instance.SessionLoaded);
         Assert.Contains("refresh_token=" + refreshToken, LocalServer.Single("/keycloak/logout").Body);
     }

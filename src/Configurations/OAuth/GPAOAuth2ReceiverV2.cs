@@ -227,7 +227,7 @@ namespace ValleVia.Configurations.OAuth
                         }
                         
                         // GỬI HANDLER ON RENEWAL
-                        CommunityToolkit.Mvvm.Messaging.StrongReferenceMessenger.Default.Send(new Services.GPAMessageViewModelService(MessageType.RenewalSessionAccessToken, tokenObj ?? new object()));
+                        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(new Services.GPAMessageViewModelService(MessageType.RenewalSessionAccessToken, (object?)GPASessionService.Instance.SessionLoaded ?? new object()));
 
                         return tokenObj;
                     }
@@ -237,7 +237,7 @@ namespace ValleVia.Configurations.OAuth
 
                         // On a non-success status the raw response is returned instead of a token
                         // object, so callers must check the runtime type of the result.
-                        CommunityToolkit.Mvvm.Messaging.StrongReferenceMessenger.Default.Send(new Services.GPAMessageViewModelService(MessageType.RenewalSessionAccessTokenFailed, response ?? new object()));
+                        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Send(new Services.GPAMessageViewModelService(MessageType.RenewalSessionAccessTokenFailed, response ?? new object()));
 
                         return response;
                     }

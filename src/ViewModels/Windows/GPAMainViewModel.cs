@@ -1217,6 +1217,8 @@ namespace ValleVia.ViewModels.Windows
                             GPAHelper.WindowFocus(true);
                         }
                         break;
+                    // The request kept on the login screen, sent once sign-in has finished.
+                    case GPAMVVMEnum.MessageType.ACCOUNT_NO_PERMISSION:
                     case GPAMVVMEnum.MessageType.GOV_SIGN:
                         // Sign PDF
                         {

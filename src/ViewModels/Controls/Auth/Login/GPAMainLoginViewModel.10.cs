@@ -214,6 +214,10 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         }
                     }
                     break;
+                // A renewed session, a failed renewal and a deep link asking for sign-in.
+                case GPAMVVMEnum.MessageType.RenewalSessionAccessToken:
+                case GPAMVVMEnum.MessageType.RenewalSessionAccessTokenFailed:
+                case GPAMVVMEnum.MessageType.ACCESS_TOKEN_RENEWAL:
                 case GPAMVVMEnum.MessageType.SHOW_SESSION_EXPIRED:
                     {
                         var pPopupUIService = new GPAGlobalUIService();
