@@ -1,11 +1,15 @@
 using System.Net;
+using ValleVia.API;
+using ValleVia.API.Request.Normal.Workflow;
 using ValleVia.Configurations.OAuth;
+using static ValleVia.Constants.GPAAPIConstants.WorkflowEndpoints;
 using ValleVia.Services;
 
 namespace ValleVia.Tests;
 
 /// <summary>
-/// The browser sign-in's token exchange and the sign-out, through the OAuth receiver.
+/// The browser sign-in's token exchange and the sign-out, through the OAuth receiver; the role
+/// switch, company and invitations that follow it on the workflow server.
 /// </summary>
 public class SignInTests
 {
@@ -49,5 +53,27 @@ public class SignInTests
         await GPASessionService.Instance.LoadSession(true);
         Assert.Null(GPASessionService.Instance.SessionLoaded);
         Assert.Contains("refresh_token=" + refreshToken, LocalServer.Single("/keycloak/logout").Body);
+    }
+
+    [Fact]
+    public async Task RoleSwitchCompanyAndInvitationsPostToTheirWorkflowEndpoints()
+    {
+        LocalServer.Reset(request => request.PathAndQuery.StartsWith("/workflow/info")
+            ? (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null)
+            : (200, "{}", null));
+        await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
+        var workflow = GPAAPIManagement.Workflow.Instance;
+
+        Assert.True((await workflow.SwitchAccountAsync(new GPAWorkflowAccountSwitchDataReq { ProfileId = 42 })).IsSuccess);
+        Assert.True((await workflow.CreateCompany(new GPAWorkflowCreateCompanyDataReq { EnterpriseName = "Acme" }))!.IsSuccess);
+        Assert.True((await workflow.GetEnterpriseInvitationPendingList("inv-7"))!.IsSuccess);
+        await workflow.ActionInvitation(new() { InvitationActionType = RequestActionInvitationType.ACCEPT, InvitationToken = "t-1" });
+        await workflow.ActionInvitation(new() { InvitationActionType = RequestActionInvitationType.REJECT, InvitationToken = "t-2" });
+
+        Assert.Contains("\"profile_id\":42", LocalServer.Single("/workflow/account-switch").Body);
+        Assert.Contains("\"enterprise_name\":\"Acme\"", LocalServer.Single("/workflow/create-company").Body);
+        Assert.Equal("GET", LocalServer.Single("/workflow/get-invitaion-pending/inv-7").Method);
+        Assert.Contains("\"invitation_token\":\"t-1\"", LocalServer.Single("/workflow/accept-invitation").Body);
+        Assert.Contains("\"invitation_token\":\"t-2\"", LocalServer.Single("/workflow/reject-invitation").Body);
     }
 }

@@ -286,6 +286,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         }
                     }
                     break;
+                // The sharing dialog opened from the personal profile reports its update the same way.
+                case GPAMVVMEnum.MessageType.EDIT_PERSONAL_ACCOUNT:
                 case GPAMVVMEnum.MessageType.KEYCLOAK_AUTH_INFO_USER_CREATED:
                     {
                         if (pMessageViewModelService.Payload is bool pIsSuccess)

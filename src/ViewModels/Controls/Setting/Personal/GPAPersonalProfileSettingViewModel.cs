@@ -138,13 +138,15 @@ namespace ValleVia.ViewModels.Controls.Setting.Personal
         }
 
         /// <summary>
-        /// Only EDITED_PERSONAL_ACCOUNT is handled, and only when the payload is a
+        /// Only EDITED_PERSONAL_ACCOUNT and the account the login screen rebuilds from the
+        /// identity provider are handled, and only when the payload is a
         /// GPASettingSharedDataModel; anything else is ignored.
         /// </summary>
         public void Receive(GPAMessageViewModelService messageViewModelService)
         {
             switch (messageViewModelService.MessageType)
             {
+                case ValleVia.Enums.GPAMVVMEnum.MessageType.UPDATE_ACCOUNT_KEYCLOAK:
                 case ValleVia.Enums.GPAMVVMEnum.MessageType.EDITED_PERSONAL_ACCOUNT:
                     {
                         if (messageViewModelService.Payload is GPASettingSharedDataModel payload)
