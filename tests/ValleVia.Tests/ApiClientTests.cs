@@ -234,6 +234,27 @@ public class ApiClientTests
     }
 
     [Fact]
+    public async Task CertificateAndConsumptionHistoriesAndTheBalanceComeFromTheWorkflowServer()
+    {
+        await ServeAsync(
+            ("/workflow/certificate-transactions", 200, "{}", new() { ["x-total-records"] = "4" }),
+            ("/workflow/consume-history", 200, "{}", new() { ["x-total-records"] = "23" }),
+            ("/workflow/account-statistics", 200, "{\"balance\":{\"available_balance\":\"120000\"}}", null));
+
+        var certificates = await GPAAPIManagement.Workflow.GetCertificateTransactionsAsync("1", "10", null!);
+        var consumption = await GPAAPIManagement.Workflow.Instance.GetConsumeHistoryAsync("3", "10", null!);
+        var statistics = await GPAAPIManagement.Workflow.Instance.GetAccountStatisticsAsync();
+
+        Assert.Equal(4, certificates.TotalRecords);
+        var certificateRequest = LocalServer.Single("/workflow/certificate-transactions");
+        Assert.Equal("All", certificateRequest.Headers["x-criteria-status"]);
+        Assert.Contains("\"connector_name\"", certificateRequest.Body);
+        Assert.Equal(23, consumption.TotalRecords);
+        Assert.Equal("/workflow/consume-history?pageNo=3&recordPerPage=10", LocalServer.Single("/workflow/consume-history").PathAndQuery);
+        Assert.Equal("120000", statistics.BalanceAccount.AvailableBalance);
+    }
+
+    [Fact]
     public async Task CertificateRegistrationStartsFinishesOnItsSessionAndCancels()
     {
         await ServeAsync(("/workflow/certificate-register", 200, "{\"session_id\":\"s 1/a\"}", null),

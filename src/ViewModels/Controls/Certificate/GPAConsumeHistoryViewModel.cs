@@ -145,7 +145,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                 // unchanged.
                 if (page < 1) page = 1;
 
-                var result = await GPAAPIManagement.Workflow.Instance.GetHistoryConsumeList((page).ToString(), PageSize.ToString(), filterData);
+                var result = await GPAAPIManagement.Workflow.Instance.GetConsumeHistoryAsync((page).ToString(), PageSize.ToString(), filterData!);
 
                 if (!result.IsSuccess)
                 {
