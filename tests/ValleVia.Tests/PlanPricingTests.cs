@@ -3,6 +3,7 @@ using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;
 using ValleVia.ViewModels.Bases;
+using ValleVia.ViewModels.Controls.PlanBilling.Enterprise;
 using ValleVia.ViewModels.Controls.PlanBillingV2.General;
 
 namespace ValleVia.Tests;
@@ -34,5 +35,21 @@ public class PlanPricingTests
         Assert.Equal(false, enterprise.CanContinue);
         enterprise.QuantitySignature = 100;
         Assert.Equal("150,000", enterprise.TotalAmountCalculatedBySignature);
+    }
+
+    [Fact]
+    public void EnterprisePackageAmountIsFormattedCountedInSignaturesAndRefusedBelowOne()
+    {
+        var package = new GPAPlanBillingEnterprisePackageInfoViewModel { TotalAmountText = "250000" };
+
+        Assert.Equal(("250,000", 83L), (package.TotalAmountText, package.SignatureCount));
+        Assert.Empty(package.GetErrors(nameof(package.TotalAmountText)).Cast<object>());
+
+        package.TotalAmountText = "2,000";
+        Assert.Contains("Invalid amount", package.GetErrors(nameof(package.TotalAmountText)).Cast<object>());
+        package.TotalAmountText = "0";
+        Assert.Contains("Required", package.GetErrors(nameof(package.TotalAmountText)).Cast<object>());
+        // An amount that cannot be read is priced at the first option.
+        Assert.Equal("100,000", package.FormattedTotalAmount);
     }
 }
