@@ -104,6 +104,30 @@ public class ApiClientTests
     }
 
     [Fact]
+    public async Task ABillIsCreatedInTheActiveGatheringFolderPolledUntilPaidAndDeleted()
+    {
+        await ServeAsync(
+            ("/trusted-billings/get-bill-folders", 200, "{\"data\":[{\"id\":\"old\",\"status\":\"inactive\"},{\"id\":\"f-2\",\"status\":\"Active\",\"folder_type\":\"BillingGathering\"}]}", null),
+            ("/trusted-billings/create-bill", 200, "{\"data\":{\"id\":\"bill-7\",\"status\":\"NEW\"}}", null),
+            ("/trusted-billings/get-bill-detail", 200, "{\"data\":{\"id\":\"bill-7\",\"bill_no\":\"B-7\",\"status\":\"PAID\"}}", null),
+            ("/trusted-billings/delete-bills", 200, "{}", null));
+        var trustedBillings = (GPAAPIManagement.TrustedBillings)RuntimeHelpers.GetUninitializedObject(typeof(GPAAPIManagement.TrustedBillings));
+
+        var created = await trustedBillings.CreateBillAysnc(new GPATrustedBillingBilllDataObj { CustomerId = "c-1" });
+        var detail = await trustedBillings.GetBillDetailAysnc(new GPATrustedBillingBilllDataObj { Id = "bill-7" });
+        var deleted = await trustedBillings.DeleteBillAysnc("bill-7");
+
+        Assert.True(created.IsSuccess);
+        var create = LocalServer.Single("/trusted-billings/create-bill");
+        Assert.Equal(("f-2", "c-1"), (create.Headers["x-bill-folder-id"], create.Headers["x-customer-id"]));
+        Assert.Equal(("B-7", Enums.GPAPlanBillingV2Enum.InvoiceStatus.PAID), (detail.Data!.BillNo, detail.Data.StatusConverted));
+        Assert.Equal("bill-7", LocalServer.Single("/trusted-billings/get-bill-detail").Headers["x-bill-id"]);
+        Assert.True(deleted!.IsSuccess);
+        var delete = LocalServer.Single("/trusted-billings/delete-bills");
+        Assert.Equal(("DELETE", "bill-7"), (delete.Method, delete.Headers["x-bill-id"]));
+    }
+
+    [Fact]
     public async Task TaxInfoFindsTheCompanyByTheTaxCodeHeader()
     {
         await ServeAsync(("/tax-info/get-tax-info", 200, "{\"tax_informations\":[{\"company_information\":{\"official_name\":\"Cong ty A\"}}]}", null));
