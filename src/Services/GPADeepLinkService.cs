@@ -300,7 +300,7 @@ namespace ValleVia.Services
                                                         // Only INFO counts as a signing success; it also
                                                         // refreshes the consumption history when that screen
                                                         // is shown.
-                                                        StrongReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.SIGNED_FILE_SUCCESS, new Object()));
+                                                        WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.SIGNED_FILE_SUCCESS, new Object()));
                                                         if (GPAMainViewModel.SharedCurrentViewModel is GPAMainCertViewModel mainVM)
                                                         {
                                                             if (mainVM.CurrentScreenCert is GPAMainHistoryCertViewModel historyVM)

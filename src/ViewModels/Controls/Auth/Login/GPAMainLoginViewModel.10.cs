@@ -369,6 +369,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     break;
                 case GPAMVVMEnum.MessageType.ISPOP_LOGIN_NEUID_OVER:
                 case GPAMVVMEnum.MessageType.SYNC_PLAN_QUOTA:
+                // A file signed on the portal has used up quota.
+                case GPAMVVMEnum.MessageType.SIGNED_FILE_SUCCESS:
                     {
                         try
                         {
