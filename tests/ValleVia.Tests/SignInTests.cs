@@ -100,4 +100,24 @@ public class SignInTests
         LocalServer.Single("/workflow/resend-enterprise-invitation/31");
         Assert.Equal("DELETE", LocalServer.Single("/workflow/delete-enterprise-invitation/31").Method);
     }
+
+    [Fact]
+    public async Task ProfileUpdateFromTheCitizenIdServiceStartsThenReadsItsStatus()
+    {
+        LocalServer.Reset(request => request.PathAndQuery switch
+        {
+            "/keycloak/vneid-citizen-auto-sync" => (200, "{\"state\":\"STARTED\",\"transactionId\":\"t-5\"}", null),
+            "/keycloak/vneid-citizen-get-status-auto-sync" => (200, "{\"status\":\"SUCCESS\"}", null),
+            _ when request.PathAndQuery.StartsWith("/workflow/info") => (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null),
+            _ => (404, string.Empty, null),
+        });
+        await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
+
+        var started = await GPAOAuth2ReceiverV2.Instance.AutoUpdateUserAsync(new() { CitizenPid = "001099000111", Mode = "POSTBACK" });
+        var status = await GPAOAuth2ReceiverV2.Instance.GetStatusAutoUpdateUserAsync();
+
+        Assert.Equal((true, "t-5"), (started.IsSuccess, started.TransactionId));
+        Assert.Contains("\"citizenPid\":\"001099000111\"", LocalServer.Single("/keycloak/vneid-citizen-auto-sync").Body);
+        Assert.Equal((true, "SUCCESS"), (status.IsSuccess, status.Status));
+    }
 }
