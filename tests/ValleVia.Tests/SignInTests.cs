@@ -8,8 +8,9 @@ using ValleVia.Services;
 namespace ValleVia.Tests;
 
 /// <summary>
-/// The browser sign-in's token exchange and the sign-out, through the OAuth receiver; the role
-/// switch, company and invitations that follow it on the workflow server.
+/// The browser sign-in's token exchange, the sign-out and the profile update from the citizen ID
+/// service, through the OAuth receiver; the role switch, company, members and invitations that
+/// follow sign-in on the workflow server.
 /// </summary>
 public class SignInTests
 {
