@@ -238,7 +238,6 @@ namespace ValleVia.Enums
             KEYCLOAK_AUTH_INFO_USER_CREATED,
             ISPOP_LOGIN_NEUID_OVER,
             GO_TO_DASHBOARD,
-            LOGIN_WINDOWS_HELLO,
             ACCOUNT_NO_PERMISSION,
             NOTIFY_ADD_EMPLOYEE,
             NOTIFY_REMOVE_EMPLOYEE,

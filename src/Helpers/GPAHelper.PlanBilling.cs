@@ -19,7 +19,7 @@ namespace ValleVia.Helpers
     /// </summary>
     public static partial class GPAHelper
     {
-        private static readonly log4net.ILog Logger = log4net.LogManager.GetLogger(nameof(GPAHelper));
+        private static readonly log4net.ILog Logger = log4net.LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPAHelper)));
 
         /// <summary>
         /// Adds each pending enterprise invitation to the notifications, once per invitation.

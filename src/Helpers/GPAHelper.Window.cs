@@ -134,8 +134,9 @@ namespace ValleVia.Helpers
             {
                 return await GPALoadingViewModel.ShowOverlayAsync(waiting);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(ex);
                 return null;
             }
         }
@@ -174,17 +175,6 @@ namespace ValleVia.Helpers
             var path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid():N}.cer");
             File.WriteAllBytes(path, Convert.FromBase64String(base64));
             Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
-        }
-
-        public static void OpenFolderUserCertificateWindowsExplorer(string folderPath)
-        {
-            Directory.CreateDirectory(folderPath);
-            Process.Start(new ProcessStartInfo("explorer.exe", $"\"{folderPath}\"") { UseShellExecute = true });
-        }
-
-        public static void OpenFolderUserCertificateHistoryWindowsExplorer(string folderPath)
-        {
-            OpenFolderUserCertificateWindowsExplorer(folderPath);
         }
     }
 }

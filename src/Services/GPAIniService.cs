@@ -6,7 +6,7 @@ namespace ValleVia.Services
 {
     /// <summary>
     /// The application's settings, kept in an INI file ([SECTION] lines, then KEY=VALUE lines) in
-    /// the application's folder. Values live in memory once read; a missing value reads as its
+    /// the program's folder under the local application data folder. Values live in memory once read; a missing value reads as its
     /// default from GPAIniConstants.
     /// </summary>
     public class GPAIniService

@@ -17,7 +17,5 @@ namespace ValleVia.Services
         public GPAMVVMEnum.MessageType MessageType { get; }
 
         public object Payload { get; }
-
-        public string? ActionHandlerParam { get; set; }
     }
 }

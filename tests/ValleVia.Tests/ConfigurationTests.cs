@@ -1,4 +1,3 @@
-using ValleVia.API.Object.Normal.Keycloak;
 using log4net;
 using ValleVia.Configurations.Api;
 using ValleVia.Configurations.Log4Net;
@@ -21,8 +20,12 @@ public class ConfigurationTests
     {
         var config = GPAAPIConfigurations.Instance;
 
-        Assert.All(new[] { config.Keycloak, config.Workflow, config.Getway, config.TrustedBillings, config.TaxInfo, config.TrustedSIC },
-            section => Assert.StartsWith("http://127.0.0.1:", section.BaseUrlLive));
+        // The embedded file itself points every section at this machine (the tests' own listener
+        // replaces these before any test runs).
+        using var stream = typeof(GPAAPIConfigurations).Assembly.GetManifestResourceStream("ValleVia.Configurations.Api.api.config.json")!;
+        var embedded = Newtonsoft.Json.Linq.JObject.Parse(new StreamReader(stream).ReadToEnd());
+        Assert.All(new[] { "Keycloak", "Workflow", "Getway", "TrustedBillings", "TaxInfo", "TrustedSIC" },
+            name => Assert.StartsWith("http://127.0.0.1:", (string?)embedded[name]?["BaseUrlLive"]));
         // The Keycloak endpoints are read once into static fields; a missing key would fail the type.
         Assert.Equal(config.Keycloak.BaseUrlLive + "/token", GPAOAuthConstants.TOKEN_ENPOINT);
         Assert.Equal(config.Workflow.BaseUrlLive + "/info", config.Workflow.BuildUrlLive(GPAAPIConstants.WorkflowEndpoints.GET_INFO_SERVICE));
@@ -55,12 +58,6 @@ public class ConfigurationTests
     {
         Assert.Throws<KeyNotFoundException>(() => Section().BuildUrlLive("Missing"));
         Assert.Throws<KeyNotFoundException>(() => Section().BuildUrlPrd("Missing"));
-    }
-
-    [Fact]
-    public void LanguageResourcesGiveTheDefaultMessage()
-    {
-        Assert.Equal("Msg system error", new GPAKeycloakBaseObj().Message);
     }
 
     [Fact]

@@ -244,6 +244,27 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         }
         #endregion
 
+        #region Receiver
+        /// <summary>
+        /// async void, so exceptions thrown here are not observed by the sender. Only the
+        /// SignupCommand action is handled; other values are ignored.
+        /// </summary>
+        public async void Receive(Services.GPAMessageViewModelService messageViewModelService)
+        {
+            if (string.IsNullOrEmpty(messageViewModelService.ActionHandlerParam) is false)
+            {
+                switch (messageViewModelService.ActionHandlerParam)
+                {
+                    case nameof(SignupCommand):
+                        {
+                            SignupCommand.Execute(typeof(GPAMainLoginViewModel));
+                        }
+                        break;
+                }
+            }
+        }
+        #endregion
+
         [RelayCommand]
         public async Task LoginWindowHello(object obj)
         {

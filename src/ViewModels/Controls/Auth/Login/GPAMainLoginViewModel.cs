@@ -597,27 +597,6 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         }
 
 
-        #region Receiver
-        /// <summary>
-        /// async void, so exceptions thrown here are not observed by the sender. Only the
-        /// SignupCommand action is handled; other values are ignored.
-        /// </summary>
-        public async void Receive(Services.GPAMessageViewModelService messageViewModelService)
-        {
-            if (string.IsNullOrEmpty(messageViewModelService.ActionHandlerParam) is false)
-            {
-                switch (messageViewModelService.ActionHandlerParam)
-                {
-                    case nameof(SignupCommand):
-                        {
-                            SignupCommand.Execute(typeof(GPAMainLoginViewModel));
-                        }
-                        break;
-                }
-            }
-        }
-        #endregion
-
         public void InitializeText()
         {
             try

@@ -117,9 +117,7 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
             switch (messageViewModelService.MessageType)
             {
                 // Listens for EDIT_PERSONAL_ACCOUNT, the type the personal settings screen passes
-                // to the sharing dialog, not EDITED_PERSONAL_ACCOUNT, and for the company or
-                // invoice info the edit dialog saved.
-                case Enums.GPAMVVMEnum.MessageType.SettingSocialGoBack:
+                // to the sharing dialog, not EDITED_PERSONAL_ACCOUNT.
                 case Enums.GPAMVVMEnum.MessageType.EDIT_PERSONAL_ACCOUNT:
                     {
                         if (messageViewModelService.Payload is GPASettingSharedDataModel payload)
