@@ -376,10 +376,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Enterprise
                 if (_navigationService == null || RootViewModel == null)
                     return;
 
+                // The balance covers the new plan: the payment view model's zero-amount path
+                // completes the switch under its own overlay.
                 var childVM = new GPAPlanBillingEnterprisePaymentViewModel(_navigationService, RootViewModel, this);
                 ChildViewModel = childVM;
 
-                GPALoadingViewModel.ShowOverlay(0);
+                childVM.PaymentZeroCommand.Execute(null);
                 CloseAction?.Invoke();
             }
             catch (Exception ex)

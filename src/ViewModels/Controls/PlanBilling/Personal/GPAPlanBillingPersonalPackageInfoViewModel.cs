@@ -331,12 +331,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Personal
                     return;
                 }
 
-                // The payment view model is only created and stored here. Showing it is left to
-                // whoever responds to the overlay and close action.
+                // The balance covers the new plan, so the payment view model is not shown: its
+                // zero-amount path completes the switch under its own overlay.
                 GPAPlanBillingPersonalPaymentViewModel childView = new GPAPlanBillingPersonalPaymentViewModel(_navigationService, RootViewModel, this);
                 ChildViewModel = childView;
 
-                GPALoadingViewModel.ShowOverlay();
+                childView.PaymentZeroCommand.Execute(null);
                 CloseAction?.Invoke();
             }
             catch (Exception ex)
