@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using ValleVia.Constants;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Models.Controls.Setting;
@@ -66,6 +67,11 @@ namespace ValleVia.ViewModels.Controls.Setting
         private bool? _isOnPaymentsNotify;
 
         private const string DEFAULT_LOG_FILE_NAME = "GoPaperlessAgent.log";
+
+        /// <summary>
+        /// The file the log4net configurations write in the LOG_FOLDER folder.
+        /// </summary>
+        private const string LOG_FILE_NAME = "ValleVia.log";
 
         public Action? CloseAction { get; set; }
 
@@ -161,7 +167,11 @@ namespace ValleVia.ViewModels.Controls.Setting
             {
                 try
                 {
-                    File.WriteAllText(saveFileDialog.FileName, "Log content here...");
+                    // The log file stays open for writing by the logger, so it is read with sharing
+                    // rather than copied.
+                    using FileStream logFile = new(Path.Combine(Environment.GetEnvironmentVariable(GPALogConstants.ENVIRONMENT_LOG_NAME) ?? string.Empty, LOG_FILE_NAME), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    using FileStream savedFile = File.Create(saveFileDialog.FileName);
+                    logFile.CopyTo(savedFile);
                 }
                 catch (Exception exc)
                 {

@@ -1,5 +1,7 @@
 using ValleVia.Helpers;
 using ValleVia.ViewModels.Controls.TrustedSIC;
+using ValleVia.Models.Bases;
+using ValleVia.ViewModels.Controls.Setting;
 using ValleVia.ViewModels.Dialogs.Setting;
 using log4net;
 using System.Windows;
@@ -26,8 +28,8 @@ namespace ValleVia.Views.Controls.Setting
         #region Control Event
 
         /// <summary>
-        /// Copies the app version from the dialog view model once on load; if the data context is
-        /// another type the text stays unchanged.
+        /// Copies the app version once on load, for the dialog's view model and for the settings
+        /// tab's; with any other data context the text stays unchanged.
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
@@ -37,6 +39,10 @@ namespace ValleVia.Views.Controls.Setting
                 if (vm != null)
                 {
                     TxtAppVersionValue.Text = vm.DialogModelBase.AppVersion;
+                }
+                else if (this.DataContext is GPAAboutSettingViewModel)
+                {
+                    TxtAppVersionValue.Text = GPABaseDialogModel.Instance.AppVersion;
                 }
             }
             catch (Exception ex)

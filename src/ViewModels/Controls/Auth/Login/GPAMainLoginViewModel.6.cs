@@ -300,6 +300,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 CompanyName = item.EnterpriseName ?? string.Empty,
                                 EnterpriseUserType = enterpriseUserType,
                                 InvitedBy = item.InvitedBy ?? string.Empty,
+                                InviteTokenHash = item.InvitationTokenHash ?? string.Empty,
                             })
                         );
                     }
@@ -363,6 +364,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             CompanyName = wfInvitationById.EnterpriseName ?? string.Empty,
                             EnterpriseUserType = enterpriseUserType,
                             InvitedBy = wfInvitationById.InvitedBy ?? string.Empty,
+                            InviteTokenHash = wfInvitationById.InvitationTokenHash ?? string.Empty,
                         }
                     };
                     // The only entry is always selected, because this branch builds exactly one

@@ -165,6 +165,10 @@ public partial class GPAManagerDetailMemberSettingViewModel : GPABaseViewModel, 
                 Owner = Application.Current.MainWindow
             };
 
+            // The edit dialog reads the member from the shared model, as the invitations screen
+            // hands over its selection.
+            SettingSharedDataModel!.SelectedManageMember = SelectedMember;
+
             GPAManagerEditMemberSettingViewModel viewModel = new GPAManagerEditMemberSettingViewModel(_navigationService, SettingSharedDataModel!);
 
             viewModel.CloseAction = () => generalDialog!.Close();
@@ -194,6 +198,8 @@ public partial class GPAManagerDetailMemberSettingViewModel : GPABaseViewModel, 
                 DataContext = homeDialog,
                 Owner = Application.Current.MainWindow
             };
+
+            SettingSharedDataModel!.SelectedManageMember = SelectedMember;
 
             GPAManagerDeleteMemberSettingViewModel viewModel = new GPAManagerDeleteMemberSettingViewModel(_navigationService, SettingSharedDataModel!);
 
@@ -419,8 +425,9 @@ public partial class GPAManagerDetailMemberSettingViewModel : GPABaseViewModel, 
             case GPAMVVMEnum.MessageType.ENTEPRISE_DELETE_MEMBER:
                 if (messageViewModelService.Payload is GPASettingManageMemberInfoModel deleteMemberInfo)
                 {
-                    // ✅ Remove from global lists
+                    // ✅ Remove from global lists and from the page shown
                     SettingSharedDataModel?.ManageMembers.Remove(deleteMemberInfo);
+                    PagedMembers.Remove(deleteMemberInfo);
                     // The filtered list is rebuilt from the full list and then refiltered. Removal
                     // relies on the collection's own equality for the payload instance.
                     SettingSharedDataModel?.FilteredManageMembers.ResetWith(SettingSharedDataModel.ManageMembers);
