@@ -1,5 +1,10 @@
 using ValleVia.Constants;
+using ValleVia.Interfaces;
+using ValleVia.Models.Controls.Setting;
+using ValleVia.Models.Settings;
 using ValleVia.Services;
+using ValleVia.ViewModels.Controls.Setting.Enterprise;
+using ValleVia.ViewModels.Dialogs.Setting.Enterprise;
 
 namespace ValleVia.Tests;
 
@@ -49,5 +54,41 @@ public class SessionAndSettingsTests
         var saved = await File.ReadAllTextAsync(iniFile);
         Assert.Contains("WINDOW_HELLO=false", saved);
         Assert.DoesNotContain("comment", saved);
+    }
+
+    [Fact]
+    public void AMemberDeletedInTheDialogLeavesThePageShown()
+    {
+        var shared = new GPASettingSharedDataModel();
+        GPAISelectionCacheService cache = null!;
+        var members = new GPAManagerDetailMemberSettingViewModel(new GPANavigationService(), shared, ref cache);
+        var member = new GPASettingManageMemberInfoModel { MemberId = 7, FullName = "An" };
+        members.PagedMembers.Add(member);
+        // The member screen hands its selection to the dialog through the shared model.
+        shared.SelectedManageMember = member;
+
+        new GPAManagerDeleteMemberSettingViewModel(new GPANavigationService(), shared).DeleteMemberConfirmCommand.Execute(null);
+
+        Assert.DoesNotContain(member, members.PagedMembers);
+    }
+
+    [Fact]
+    public async Task AnInvitationDeletedInTheDialogIsDeletedOnTheWorkflowServer()
+    {
+        LocalServer.Reset(request => request.PathAndQuery.StartsWith("/workflow/info")
+            ? (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null)
+            : (200, "{}", null));
+        await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
+        var shared = new GPASettingSharedDataModel();
+        GPAISelectionCacheService cache = null!;
+        var invitations = new GPAManagerDetailInvitaionsSettingViewModel(new GPANavigationService(), shared, ref cache);
+        shared.SelectedInvitation = new GPASettingManageMemberInfoModel { InvitationId = 31 };
+
+        new GPAManagerDeleteInvitationSettingViewModel(new GPANavigationService(), shared).DeleteInvitationConfirmCommand.Execute(null);
+
+        for (var i = 0; i < 50 && !LocalServer.Requests.Any(r => r.PathAndQuery.StartsWith("/workflow/delete-enterprise-invitation")); i++)
+            await Task.Delay(100);
+        Assert.Equal("DELETE", LocalServer.Single("/workflow/delete-enterprise-invitation/31").Method);
+        GC.KeepAlive(invitations);
     }
 }
