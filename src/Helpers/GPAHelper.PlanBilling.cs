@@ -8,6 +8,7 @@ using ValleVia.API.Response.Normal.TrustedBillings;
 using ValleVia.Enums;
 using ValleVia.Extensions;
 using ValleVia.Interfaces;
+using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.PlanBilling;
 using ValleVia.Models.Generals;
 using ValleVia.Services;
@@ -129,8 +130,7 @@ namespace ValleVia.Helpers
                 await ShowLoadingAsync();
                 var account = sharedData.AuthSharedDataModel?.CurrentAccount;
                 bool isEnterprise = account?.IsEnterpriseRole == true;
-                var customerResp = await GPAAPIManagement.TrustedBillings.Instance.GetCustomerAysnc(isEnterprise ? account?.TaxCode ?? string.Empty : string.Empty, isEnterprise ? string.Empty : account?.PersonalNumber ?? string.Empty);
-                string? customerId = customerResp?.Data?.Id;
+                string? customerId = await PlanPricingCustomerIdAsync(account);
                 if (string.IsNullOrEmpty(customerId))
                 {
                     Logger.Error("CAN'T CREATE BILL CAUSE CUSTOMER ID IS NULL OR EMPTY");
@@ -153,6 +153,7 @@ namespace ValleVia.Helpers
                     BankName = sharedData.SelectedBank?.BankNameAPI ?? string.Empty,
                     AccNumber = sharedData.SelectedBank?.BankAccountNumber ?? string.Empty,
                     BankAccountId = sharedData.SelectedBank?.BankAccountIdAPI,
+                    Rermark = PlanPricingBillRemark(sharedData, isEnterprise),
                 };
 
                 var createBillResp = await GPAAPIManagement.TrustedBillings.Instance.CreateBillAysnc(createBillReq);
@@ -180,6 +181,63 @@ namespace ValleVia.Helpers
             {
                 await CloseLoadingAsync();
             }
+        }
+
+        /// <summary>
+        /// The billing customer of the account (by tax code for an enterprise, by citizen number
+        /// otherwise). A first-time buyer has none yet: it is created from the buyer and invoice
+        /// fields Submit wrote onto the account, then read back. Null when neither works.
+        /// </summary>
+        public static async Task<string?> PlanPricingCustomerIdAsync(GPAAccountInfoModel? account)
+        {
+            bool isEnterprise = account?.IsEnterpriseRole == true;
+            string taxId = isEnterprise ? account?.TaxCode ?? string.Empty : string.Empty;
+            string citizenId = isEnterprise ? string.Empty : account?.PersonalNumber ?? string.Empty;
+            var customerResp = await GPAAPIManagement.TrustedBillings.Instance.GetCustomerAysnc(taxId, citizenId);
+            if (customerResp?.IsSuccess != true || !string.IsNullOrEmpty(customerResp.Data?.Id) || account is null)
+                return customerResp?.Data?.Id;
+
+            var createResp = await GPAAPIManagement.TrustedBillings.Instance.CreateCustomerAysnc(new GPATrustedBillingCustomerDataObj()
+            {
+                TaxId = isEnterprise ? taxId : null,
+                CompanyName = isEnterprise ? account.CompanyName : null,
+                CitizenId = isEnterprise ? account.BuyerIdNumber : citizenId,
+                FullName = isEnterprise ? account.CompanyName : account.BuyerFullName,
+                BuyerFullName = account.BuyerFullName,
+                Email = isEnterprise ? account.InvoiceEmail : account.ContactEmail,
+                Address = isEnterprise ? account.InvoiceAddress : account.CurrentAddress,
+                PhoneNumber = account.PhoneNumber,
+            });
+            if (createResp?.IsSuccess != true)
+            {
+                Logger.Error("CAN'T CREATE TRUSTED BILLINGS CUSTOMER");
+                return null;
+            }
+            return (await GPAAPIManagement.TrustedBillings.Instance.GetCustomerAysnc(taxId, citizenId))?.Data?.Id;
+        }
+
+        /// <summary>
+        /// The bill's remark as the payment screen's RefreshQR builds it for the same bill.
+        /// </summary>
+        private static string PlanPricingBillRemark(GPAPlanBillingSharedDataV2Model sharedData, bool isEnterprise)
+        {
+            string planType = sharedData.SelectedPlanInfo.Name switch
+            {
+                GPAPlanBillingV2Enum.PlanPackage.BASIC or GPAPlanBillingV2Enum.PlanPackage.SMALL => GPAPlanBillingV2Enum.PlanPackageDisplay.BASIC.GetDescription(),
+                GPAPlanBillingV2Enum.PlanPackage.PRO or GPAPlanBillingV2Enum.PlanPackage.LARGE => GPAPlanBillingV2Enum.PlanPackageDisplay.PROFESSIONAL.GetDescription(),
+                GPAPlanBillingV2Enum.PlanPackage.MEDIUM => GPAPlanBillingV2Enum.PlanPackageDisplay.STANDARD.GetDescription(),
+                GPAPlanBillingV2Enum.PlanPackage.EX_LAGRE => GPAPlanBillingV2Enum.PlanPackageDisplay.ENTERPRISE.GetDescription(),
+                GPAPlanBillingV2Enum.PlanPackage.PAY_AS_YOU_GO => GPAPlanBillingV2Enum.PlanPackageDisplay.ON_DEMAND.GetDescription(),
+                _ => string.Empty,
+            };
+            string subType = sharedData.PlanActionShowType switch
+            {
+                GPAPlanBillingV2Enum.PlanActionShowType.NEW => GPALanguagesHelper.Instance.Text["QRRemarkByNew"],
+                GPAPlanBillingV2Enum.PlanActionShowType.TOPUP when !isEnterprise => GPALanguagesHelper.Instance.Text["QRRemarkTopup"],
+                _ => string.Empty,
+            };
+            string role = GPALanguagesHelper.Instance.Text[isEnterprise ? "QRRemarkRoleEnterprise" : "QRRemarkRolePersonal"];
+            return $"AlnoVik Agent {GPALanguagesHelper.Instance.Text["QRRemarkPlan"]} {role} {planType} - {subType}";
         }
 
         /// <summary>

@@ -1,4 +1,9 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
+using ValleVia.API;
 using ValleVia.Enums;
+using ValleVia.Helpers;
 using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;
@@ -51,5 +56,51 @@ public class PlanPricingTests
         Assert.Contains("Required", package.GetErrors(nameof(package.TotalAmountText)).Cast<object>());
         // An amount that cannot be read is priced at the first option.
         Assert.Equal("100,000", package.FormattedTotalAmount);
+    }
+
+    [Fact]
+    public async Task AFirstTimeBuyerIsCreatedAsACustomerFromTheBuyerFieldsBeforeTheBill()
+    {
+        // The billing client's constructor reads the WPF application's services, which cannot load
+        // here: its singleton is given an instance built without it.
+        var lazy = typeof(GPAAPIManagement.TrustedBillings).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        if (!((Lazy<GPAAPIManagement.TrustedBillings>)lazy).IsValueCreated)
+        {
+            typeof(Lazy<GPAAPIManagement.TrustedBillings>).GetField("_value", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(lazy, RuntimeHelpers.GetUninitializedObject(typeof(GPAAPIManagement.TrustedBillings)));
+            typeof(Lazy<GPAAPIManagement.TrustedBillings>).GetField("_state", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(lazy, null);
+        }
+        var created = false;
+        LocalServer.Reset(request =>
+        {
+            if (request.PathAndQuery.StartsWith("/workflow/info"))
+                return (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null);
+            if (request.PathAndQuery.StartsWith("/trusted-billings/create-customer"))
+            {
+                created = true;
+                return (200, "{}", null);
+            }
+            if (request.PathAndQuery.StartsWith("/trusted-billings/get-customer"))
+                return created
+                    ? (200, "{\"data\":{\"id\":\"cus-9\"}}", new() { ["x-customer-id"] = "cus-9", ["x-customer-group-id"] = "g-1" })
+                    : (404, "{\"code\":\"412601013\"}", null);
+            return (404, string.Empty, null);
+        });
+        await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
+
+        // What the personal selected-plan screen's Submit writes onto the account.
+        var customerId = await GPAHelper.PlanPricingCustomerIdAsync(new GPAAccountInfoModel
+        {
+            UserRole = GPAAuthEnum.UserRole.PERSONAL,
+            PersonalNumber = "001090000001",
+            BuyerFullName = "Nguyen An",
+            ContactEmail = "an@example.com",
+            CurrentAddress = "1 Le Loi, Hue",
+        });
+
+        Assert.Equal("cus-9", customerId);
+        var body = JObject.Parse(LocalServer.Single("/trusted-billings/create-customer").Body);
+        Assert.Equal(("001090000001", "Nguyen An", "an@example.com", "1 Le Loi, Hue"),
+            ((string?)body["citizen_id"], (string?)body["buyer_full_name"], (string?)body["email"], (string?)body["address"]));
+        Assert.All(LocalServer.Requests.Where(r => r.PathAndQuery.StartsWith("/trusted-billings/get-customer")), r => Assert.Equal("001090000001", r.Headers["x-citizen-id"]));
     }
 }
