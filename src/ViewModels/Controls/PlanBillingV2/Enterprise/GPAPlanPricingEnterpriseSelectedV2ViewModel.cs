@@ -915,11 +915,30 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
                     return;
                 }
 
-                // The plan detail section is built only for NEW purchases. For other types
-                // CurrentPlanDetailSection stays null.
+                // Each action has its plan detail section. A change moves between the
+                // pay-as-you-go plan and a normal one; for other types CurrentPlanDetailSection
+                // stays null.
                 if (PlanBillingSharedDataV2Model.PlanActionShowType == GPAPlanBillingV2Enum.PlanActionShowType.NEW)
                 {
                     CurrentPlanDetailSection = new GPAPlanPricingPlanDetailNewViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                }
+                else if (PlanBillingSharedDataV2Model.PlanActionShowType == GPAPlanBillingV2Enum.PlanActionShowType.RENEW)
+                {
+                    CurrentPlanDetailSection = new GPAPlanPricingPlanDetailRenewViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                }
+                else if (PlanBillingSharedDataV2Model.PlanActionShowType == GPAPlanBillingV2Enum.PlanActionShowType.UPGRADE)
+                {
+                    CurrentPlanDetailSection = new GPAPlanPricingPlanDetailUpgradeViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                }
+                else if (PlanBillingSharedDataV2Model.PlanActionShowType == GPAPlanBillingV2Enum.PlanActionShowType.DOWNGRADE)
+                {
+                    CurrentPlanDetailSection = new GPAPlanPricingPlanDetailDowngradeViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                }
+                else if (PlanBillingSharedDataV2Model.PlanActionShowType == GPAPlanBillingV2Enum.PlanActionShowType.CHANGE)
+                {
+                    CurrentPlanDetailSection = PlanBillingSharedDataV2Model.SelectedPlanInfo.IsPayAsYouGo
+                        ? new GPAPlanPricingPlanDetailNormalToPayAsGoViewModel(_navigationService, this, PlanBillingSharedDataV2Model)
+                        : new GPAPlanPricingPlanDetailPayAsGoToNormalViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
                 }
 
             }

@@ -66,10 +66,15 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
 
         #region Commands Actions
         [RelayCommand]
-        private void Renew()
+        private async Task Renew()
         {
             try
             {
+                // Like editing billing info, the plan catalog is opened by the main plan view.
+                if (this.ParentViewModel is GPAPlanPricingMainV2ViewModel parentViewModel)
+                {
+                    await parentViewModel.OpenPlanCatalogAsync(GPAPlanBillingV2Enum.PlanActionShowType.RENEW);
+                }
             }
             catch (Exception ex)
             {
@@ -77,10 +82,14 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
             }
         }
         [RelayCommand]
-        private void ChangePlan()
+        private async Task ChangePlan()
         {
             try
             {
+                if (this.ParentViewModel is GPAPlanPricingMainV2ViewModel parentViewModel)
+                {
+                    await parentViewModel.OpenPlanCatalogAsync(GPAPlanBillingV2Enum.PlanActionShowType.CHANGE);
+                }
             }
             catch (Exception ex)
             {

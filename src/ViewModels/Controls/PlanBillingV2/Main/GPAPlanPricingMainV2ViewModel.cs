@@ -178,6 +178,12 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Main
             try
             {
                 if (_navigationService == null) return;
+
+                // The filter belongs to the invoices screen, so it opens only on that tab.
+                if (CurrentScreenPlanPricing is GPAPlanPricingHistoryInvoicesV2ViewModel invoicesV2VM)
+                {
+                    invoicesV2VM.FilterCommand.Execute(null);
+                }
             }
             catch (Exception ex)
             {
@@ -186,16 +192,60 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Main
         }
 
         [RelayCommand]
-        public void UpgradePlan()
+        public async Task UpgradePlan()
         {
             try
             {
                 if (_navigationService == null || PlanBillingSharedDataV2Model == null || AuthSharedDataModel == null) return;
+
+                await OpenPlanCatalogAsync(GPAPlanBillingV2Enum.PlanActionShowType.UPGRADE);
             }
             catch (Exception ex)
             {
                 this.Logger.Error(ex);
             }
+        }
+
+        /// <summary>
+        /// Sets the action on the shared plan model and opens the plan catalog of the account's
+        /// role, as the BUY_NEW_PLAN_* handler of GPAMainViewModel does for a new plan; the chosen
+        /// plan's screen then shows the plan-detail section of that action.
+        /// </summary>
+        public async Task OpenPlanCatalogAsync(GPAPlanBillingV2Enum.PlanActionShowType planActionShowType)
+        {
+            if (_navigationService == null || PlanBillingSharedDataV2Model == null || AuthSharedDataModel == null) return;
+
+            await GPAHelper.ShowLoadingAsync();
+
+            PlanBillingSharedDataV2Model.PlanActionShowType = planActionShowType;
+            PlanBillingSharedDataV2Model.AuthSharedDataModel = AuthSharedDataModel;
+
+            GPABaseViewModel catalogVM;
+            bool isPrepareData;
+            if (AuthSharedDataModel.CurrentAccount?.IsPersonalRole ?? false)
+            {
+                var personalV2VM = new GPAPlanPricingPersonalV2ViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                isPrepareData = await personalV2VM.PrepareData();
+                catalogVM = personalV2VM;
+            }
+            else
+            {
+                var enterpriseV2VM = new GPAPlanPricingEnterpriseV2ViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                isPrepareData = await enterpriseV2VM.PrepareData();
+                catalogVM = enterpriseV2VM;
+            }
+
+            if (!isPrepareData)
+            {
+                await GPAHelper.CloseLoadingAsync();
+                return;
+            }
+
+            // The catalog view closes the loading overlay once it is shown.
+            _navigationService.NavigateTo(catalogVM);
+            BackStack.Clear();
+            BackStack.Push(new BackToViewArgs(_navigationService, ParentViewModel));
+            BackStack.Push(new BackToViewArgs(_navigationService, this));
         }
 
         [RelayCommand]

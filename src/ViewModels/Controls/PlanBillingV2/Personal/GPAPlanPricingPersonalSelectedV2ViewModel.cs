@@ -579,6 +579,21 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Personal
                     case GPAPlanBillingV2Enum.PlanActionShowType.NEW:
                         CurrentPlanDetailSection = new GPAPlanPricingPlanDetailNewViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
                         break;
+                    case GPAPlanBillingV2Enum.PlanActionShowType.RENEW:
+                        CurrentPlanDetailSection = new GPAPlanPricingPlanDetailRenewViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                        break;
+                    case GPAPlanBillingV2Enum.PlanActionShowType.UPGRADE:
+                        CurrentPlanDetailSection = new GPAPlanPricingPlanDetailUpgradeViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                        break;
+                    case GPAPlanBillingV2Enum.PlanActionShowType.DOWNGRADE:
+                        CurrentPlanDetailSection = new GPAPlanPricingPlanDetailDowngradeViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                        break;
+                    // A change moves between the pay-as-you-go plan and a normal one.
+                    case GPAPlanBillingV2Enum.PlanActionShowType.CHANGE:
+                        CurrentPlanDetailSection = PlanBillingSharedDataV2Model.SelectedPlanInfo.IsPayAsYouGo
+                            ? new GPAPlanPricingPlanDetailNormalToPayAsGoViewModel(_navigationService, this, PlanBillingSharedDataV2Model)
+                            : new GPAPlanPricingPlanDetailPayAsGoToNormalViewModel(_navigationService, this, PlanBillingSharedDataV2Model);
+                        break;
                 }
             }
             catch (Exception ex)
