@@ -495,6 +495,53 @@ namespace ValleVia.Helpers
             Register("PlanPricingBankLoadListInfoFailed");
             Register("PlanBillingsTopUp");
             Register("PlanBillingCreateBillConflictMsg");
+
+            // The second version's plan and billing screens.
+            Register("AccountNumber");
+            Register("Amount");
+            Register("Apply");
+            Register("Bank");
+            Register("Beneficiary");
+            Register("BuyerCitizenIDNumber");
+            Register("BuyerFullName");
+            Register("DoubleClickToViewDetails");
+            Register("ExpiryDate");
+            Register("GoToDashboard");
+            Register("IAgreeToThe");
+            Register("InvoiceName");
+            Register("InvoiceNumber");
+            Register("Invoices");
+            Register("IssueDate");
+            Register("LegalRepresentativeName");
+            Register("Monthly");
+            Register("NameOnInvoice");
+            Register("Overview");
+            Register("Page");
+            Register("PaymentReference");
+            Register("PhoneNumber");
+            Register("PlanBillingNotifyNormalToPayAsGoOkConditions");
+            Register("PlanBillingNotifyPayAsGoToNormal");
+            Register("PlanBillingNotifyRenewOnTime");
+            Register("PlanBillingNotifyUpgrade");
+            Register("PlanBillingsChangePlan");
+            Register("PlanBillingsNextPaymentDate");
+            Register("PlanBillingsPaymentDate");
+            Register("PlanBillingsYourPlan");
+            Register("PromoCode");
+            Register("ReferralCode");
+            Register("Refresh");
+            Register("Renew");
+            Register("RowsPerPage");
+            Register("SelectPlan");
+            Register("StartDate");
+            Register("SyncPlan");
+            Register("Sync");
+            Register("TermsServicePrivacyPolicy");
+            Register("Topup");
+            Register("TotalAmount");
+            Register("TotalSignatures");
+            Register("ViewPricing");
+            Register("Yearly");
         }
 
         /// <summary>
