@@ -91,9 +91,8 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
                 // an account holding both flags sends both messages, personal first.
                 if (PlanBillingSharedDataV2Model?.AuthSharedDataModel?.CurrentAccount?.IsPersonalRole == true)
                 {
-                    // The personal purchase flow needs no payload, so an empty object is sent as a
-                    // placeholder.
-                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.BUY_NEW_PLAN_PERSONAL, new object()));
+                    // The personal purchase handler opens the catalog for the account it is sent.
+                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.BUY_NEW_PLAN_PERSONAL, PlanBillingSharedDataV2Model.AuthSharedDataModel.CurrentAccount));
                 }
 
                 if (PlanBillingSharedDataV2Model?.AuthSharedDataModel?.CurrentAccount?.IsEnterpriseRole == true)
