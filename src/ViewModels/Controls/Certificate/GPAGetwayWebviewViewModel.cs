@@ -95,11 +95,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
         /// <param name="e"></param>
         private async void WebMessageReceived(object? sender, CoreWebView2WebMessageReceivedEventArgs e)
         {
+            bool isSigningEnded = false;
             try
             {
                 Logger.Debug($"RAW JSON GET WAY {e.WebMessageAsJson}");
                 // The message must be JSON with a string "status" property. A message without
-                // "status" is ignored, but the finally block still broadcasts GOV_SIGN_FINISHED. A
+                // "status" is ignored, and only a message with a status ends the signing. A
                 // non-string status makes GetString throw, which is caught below and reported as
                 // an error.
                 using var doc = System.Text.Json.JsonDocument.Parse(e.WebMessageAsJson);
@@ -111,6 +112,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     string msg = GPALanguagesHelper.Instance.Text[GPALanguagesEnum.Keys.MsgBoxSignError.ToString()]!;
                     if (!string.IsNullOrEmpty(status))
                     {
+                        isSigningEnded = true;
                         string linkDownload;
                         // ToUpper makes the match case-insensitive against the upper-case status
                         // constants. For example, "success" becomes "SUCCESS".
@@ -232,9 +234,11 @@ namespace ValleVia.ViewModels.Controls.Certificate
             }
             finally
             {
-                // Runs on every path, including ignored and failed messages. Listeners may
-                // therefore receive GOV_SIGN_FINISHED even when no result was sent.
-                WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED, new object()));
+                // Only a message that carried a status ends the signing and closes the portal view.
+                if (isSigningEnded)
+                {
+                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED, new object()));
+                }
             }
         }
 

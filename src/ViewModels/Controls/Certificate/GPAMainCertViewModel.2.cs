@@ -149,8 +149,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                 if (App.SinglePipeServer != null)
                 {
-                    // Removes the handler before adding it so that building another instance of
-                    // this view model does not attach it to the pipe server twice.
+                    // Removes the handler before adding it so that this instance is attached to
+                    // the pipe server once; an earlier session's instance detaches on LOGOUT.
                     App.SinglePipeServer.MessageReceived -= PipeServer_MessageReceived;
                 }
 
@@ -321,11 +321,11 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     await GPAHelper.ShowLoadingAsync();
 
                     // The parameter must be an object array: the first entry is the URL and the
-                    // second is the request-by-socket flag. A null URL becomes an empty string,
-                    // and a null flag converts to false.
+                    // second is the request-by-socket flag. A null URL keeps the stored page, as the
+                    // pane's gateway item passes, and a null flag converts to false.
                     object[] values = (object[])param;
 
-                    string urlParam = values[0]?.ToString() ?? string.Empty;
+                    string urlParam = values[0]?.ToString() ?? GetwayUrl;
                     GetwayUrl = urlParam;
 
                     bool isReqBySocket = Convert.ToBoolean(values[1]?.ToString());
@@ -337,6 +337,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     if (_getwayWebviewVM is null)
                     {
                         _getwayWebviewVM = new GPAGetwayWebviewViewModel(_navigationService, SharedDataModel, urlParam);
+                    }
+                    // The view's Loaded opens a socket request's page; a view already shown is not
+                    // loaded again, so its page is opened here.
+                    else if (isReqBySocket && CurrentScreenCert == _getwayWebviewVM)
+                    {
+                        Services.GPAWebView2Service.Instance.Navigate(Services.GPAWebView2Service.Instance.WebViewGetWay, urlParam);
                     }
 
                     _getwayWebviewVM.WebUrl = urlParam;

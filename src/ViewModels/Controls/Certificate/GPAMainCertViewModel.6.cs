@@ -520,9 +520,9 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                             Application.Current.Dispatcher.Invoke(() =>
                                             {
                                                 // Navigation goes through the guarded command on the
-                                                // UI thread. The false argument is passed the same
-                                                // way by the status case below.
-                                                GuardedGetwayCommand.Execute(new object[] { fullUrlGetway, false });
+                                                // UI thread. The true argument marks a socket request,
+                                                // so the gateway view opens this request's page.
+                                                GuardedGetwayCommand.Execute(new object[] { fullUrlGetway, true });
                                             });
                                             break;
                                         }
@@ -590,7 +590,11 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     case GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED:
                         {
                             IsVisibilityNaviItemGetway = false;
-                            IsVisibilityNaviItemTrustedSIC = false;
+                            // A finished portal signing leaves the TrustedSIC item as it was.
+                            if (messageType != GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED)
+                            {
+                                IsVisibilityNaviItemTrustedSIC = false;
+                            }
 
                             DetailsCertificateCommand.Execute(null);
                             // Only a cancel that starts in the app is reported to the portal. A
@@ -611,10 +615,15 @@ namespace ValleVia.ViewModels.Controls.Certificate
                         {
                             Logger.Debug("[LOGOUT]");
 
-                            // On logout this context is removed from the guard service and all
-                            // messenger registrations are dropped, so this instance receives no
-                            // further messages.
+                            // On logout this context is removed from the guard service, the key-storage
+                            // pipe and all messenger registrations are dropped, so this instance
+                            // receives no further messages or signing requests.
                             GPAApplicationActionGuardService.Instance.UnregisterTrustedSICContext(this);
+
+                            if (App.SinglePipeServer != null)
+                            {
+                                App.SinglePipeServer.MessageReceived -= PipeServer_MessageReceived;
+                            }
 
                             WeakReferenceMessenger.Default.UnregisterAll(this);
                             break;

@@ -240,13 +240,15 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
 		/// <summary>
 		/// Uses the given result view model when one is passed in, and otherwise builds a default
-		/// one. Unlike the waiting screen, no timer is started here.
+		/// one. The signing has ended here, so its session timer is stopped.
 		/// </summary>
 		[RelayCommand]
 		private async Task TrustedSICSignResult(GPATrustedSICSignResultViewModel? signResultViewModel)
 		{
 			try
 			{
+				_trustedSICTimeoutService.Stop();
+
 				if (_navigationService == null || SharedDataModel == null)
 					return;
 

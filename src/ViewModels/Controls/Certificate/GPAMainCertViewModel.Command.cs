@@ -179,6 +179,26 @@ public partial class GPAMainCertViewModel
         }
     }
 
+    [RelayCommand]
+    private async Task NavigatePlanAndBilling()
+    {
+        try
+        {
+            var guardResult =
+                await CanExecuteApplicationActionAsync(GPAGUIEnum.ApplicationAction.NAVIGATE);
+            if (guardResult == GPAGUIEnum.ApplicationGuardResult.BLOCKED)
+            {
+                return;
+            }
+
+            PlanAndBillingCommand.Execute(null);
+        }
+        catch (Exception e)
+        {
+            Logger.Error(e);
+        }
+    }
+
     /// <summary>
     /// Execute PlanAndBilling V2
     /// </summary>
@@ -320,6 +340,22 @@ public partial class GPAMainCertViewModel
 
 
     #region Helper Methods
+
+    /// <summary>
+    /// After a quota sync: the plan tooltips are rebuilt from the synced values, a pay-as-you-sign
+    /// balance is recounted into signatures left first, and the pane flags follow the pane again.
+    /// </summary>
+    public void RefreshPlanQuota()
+    {
+        OnLanguageChanged(this, EventArgs.Empty);
+        if (IsShowRemainingBalance)
+        {
+            CalculatorAmountAndSigPayAsSign(true);
+            OnLanguageChanged(this, EventArgs.Empty);
+        }
+
+        OnIsPaneOpenChanged(IsPaneOpen);
+    }
 
     /// <summary>
     /// Initializes the text for the view model.

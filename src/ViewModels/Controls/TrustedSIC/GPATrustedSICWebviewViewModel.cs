@@ -129,6 +129,12 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
         {
             try
             {
+                // A signed-out session's view model lets go of the shared WebView, so the page's
+                // results reach only the next session's view model.
+                if (messageViewModelService.MessageType == MessageType.LOGOUT && _webWiewTrustedSIC != null)
+                {
+                    _webWiewTrustedSIC.WebMessageReceived -= WebMessageReceived;
+                }
             }
             catch (Exception ex)
             {
@@ -816,6 +822,9 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                             = TrustedSICCurrentState.WEBVIEW_MANAGEMENT;
                     }
 
+                    // The signing has ended, so its session timer stops with it.
+                    GPATrustedSICSessionTimeoutService.Instance.Stop();
+
                     // The command receives a one-element array holding null, not a null parameter.
                     mainCertViewModel.TrustedSICCommand.Execute(new object[] { null! });
                 }
@@ -850,6 +859,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                     CertSharedDataModel.TrustedSICShareDataModel.TrustedSICCurrentState
                         = TrustedSICCurrentState.WEBVIEW_MANAGEMENT;
                 }
+                GPATrustedSICSessionTimeoutService.Instance.Stop();
                 mainCertViewModel.TrustedSICCommand.Execute(new object[] { null! });
             }
         }

@@ -90,7 +90,9 @@ namespace ValleVia.Views.Controls.TrustedSIC
                 var webviewVM = DataContext as GPATrustedSICWebviewViewModel;
                 if(webviewVM != null)
                 {
-
+                    // The WebView is created once, so a view model built after that (a new
+                    // session's) is attached here rather than by the initialization handler.
+                    webviewVM.AttachWebViewCommand.Execute(WebWiewTrustedSIC);
                 }
                 // Cleanup any resources if needed
                 parentPanel = null;

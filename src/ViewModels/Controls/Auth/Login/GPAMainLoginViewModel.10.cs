@@ -381,6 +381,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             // is ignored here.
                             await Task.Delay(1000);
                             await this.LoadAccountMoney(false);
+                            // The pane's signatures left and plan tooltip follow the synced balance.
+                            (GPAMainViewModel.SharedCurrentViewModel as Certificate.GPAMainCertViewModel)?.RefreshPlanQuota();
                         }
                         catch (Exception pEx)
                         {
