@@ -289,6 +289,29 @@ namespace ValleVia.Helpers
                 Register("CancelSigningAndHide");
                 Register("QuitAppWhenSigningTitlle");
                 Register("CancelSigningAndQuit");
+                // Certificate screen: the pane's plan item, adding a certificate, its payment,
+                // the histories, the notifications and the TrustedSIC sign info.
+                Register("Balance");
+                Register("RemainingDays");
+                Register("CertificateProvider");
+                Register("Package");
+                Register("IAgreeToThe");
+                Register("TermsServicePrivacyPolicy");
+                Register("RegenerateQR");
+                Register("Continue");
+                Register("Refresh");
+                Register("RowsPerPage");
+                Register("DoubleClickToViewDetail");
+                Register("CertNotification");
+                Register("Invitations");
+                Register("PaymentNotifications");
+                Register("SystemNotifications");
+                Register("Settings");
+                Register("TrustedSICSourceApplication");
+                Register("DigitalCertificate");
+                Register("TrustedSICSignAlgorithm");
+                Register("TrustedSICHashAlgorithm");
+                Register("TrustedSICReqCreationTime");
 
 
 

@@ -3877,6 +3877,12 @@ namespace ValleVia.Languages {
             }
         }
         
+        internal static string TrustedSICSignAlgorithm {
+            get {
+                return ResourceManager.GetString("TrustedSICSignAlgorithm", resourceCulture);
+            }
+        }
+        
         internal static string TrustedSICLogoutWhenSignTitle {
             get {
                 return ResourceManager.GetString("TrustedSICLogoutWhenSignTitle", resourceCulture);

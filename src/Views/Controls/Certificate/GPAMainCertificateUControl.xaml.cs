@@ -196,15 +196,17 @@ namespace ValleVia.Views.Controls.Certificate
         }
 
         /// <summary>
-        /// The wallet icon sits inside the plan footer item and runs the plan-and-billing command
-        /// directly; with no matching DataContext nothing happens.
+        /// The wallet icon sits inside the plan footer item and runs the item's guarded
+        /// plan-and-billing command itself; the press is then handled, so the item does not run it
+        /// again. With no matching DataContext nothing happens.
         /// </summary>
         private void WalletIcon_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             try
             {
                 GPAMainCertViewModel viewModel = this.DataContext as GPAMainCertViewModel; // là nơi bạn cấu hình thực thể lớp GPAMainCertViewModel cho UserControl này
-                viewModel?.PlanAndBillingV2Command.Execute(null);
+                viewModel?.NavigatePlanAndBillingV2Command.Execute(null);
+                e.Handled = viewModel != null;
             }
             catch (Exception ex)
             {
