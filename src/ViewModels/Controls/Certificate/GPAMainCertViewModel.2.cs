@@ -352,6 +352,9 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     FullScreenViewModel = null;
                     IsShowingFullScreen = false;
 
+                    // The pane's gateway item stays while the portal signing is open, so it can be
+                    // shown again from another item.
+                    IsVisibilityNaviItemGetway = true;
                     SetActiveNavigationItem(NavigationViewAction.GETWAY);
                 }
             }
