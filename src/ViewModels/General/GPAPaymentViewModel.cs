@@ -101,13 +101,18 @@ namespace ValleVia.ViewModels.General
                             DataContext = viewModel,
                             Owner = Application.Current.MainWindow
                         };
+                        GPAGUIEnum.DialogResultType? dialogResultType = GPAGUIEnum.DialogResultType.NONE;
                         var authenCertViewModel = new GPAAuthenCertViewModel(_navigationService, PaymentSharedDataModel.DialogAddCertSharedDataModel)
                         {
-                            CloseAction = () => generalDialog.Close()
+                            CloseAction = () => generalDialog.Close(),
+                            OnCloseResult = r => dialogResultType = r
                         };
                         viewModel.NavigateToDialog(authenCertViewModel);
                         // Blocks until the certificate dialog closes, since ShowDialog is modal.
                         generalDialog.ShowDialog();
+                        // As on the free path, cancelling the authentication withdraws the registration.
+                        if (dialogResultType == GPAGUIEnum.DialogResultType.CANCEL)
+                            _ = API.GPAAPIManagement.Workflow.Instance.CancelRegisterCertificateAsync(authenCertViewModel.SessionIdAddCert);
                         break;
 
                     case GPAMVVMEnum.MessageType.PAYMENT_BY_MORE_SIGNATURE:

@@ -294,15 +294,13 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         if (enterRole == GPAAPIConstants.WorkflowEndpoints.EnterpriseInvitationRole.ADMIN)
                             enterpriseUserType = EnterpriseUserType.ADMIN;
 
-                        combinedModel.EnterpriseInvitations = new ObservableCollection<GPAEnterpriseInvitationModel>(
-                            lstWfInvitations.Select(item => new GPAEnterpriseInvitationModel()
+                        (combinedModel.EnterpriseInvitations ??= new()).Add(new GPAEnterpriseInvitationModel()
                             {
                                 CompanyName = item.EnterpriseName ?? string.Empty,
                                 EnterpriseUserType = enterpriseUserType,
                                 InvitedBy = item.InvitedBy ?? string.Empty,
                                 InviteTokenHash = item.InvitationTokenHash ?? string.Empty,
-                            })
-                        );
+                            });
                     }
 
                     // A single invitation is preselected so the user does not need to pick it.
