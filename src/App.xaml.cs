@@ -41,9 +41,9 @@ namespace ValleVia
 
             // CHECK SINGLE INSTANCE
             GPAHelper.CheckSingleInstanceAndNotify(out bool isCloseAnyProcess);
-            // Only a second copy gets here. It forwards its message and returns before logging,
-            // the DI container and the servers are set up, so ServiceProvider is never assigned in
-            // that process.
+            // Only a second copy gets here. It forwards its message and ends there, before logging,
+            // the DI container, the servers and the StartupUri window that WPF opens after
+            // OnStartup.
             if (isCloseAnyProcess)
             {
                 // CHECK IS IT A CALLBACK LAUNCH (deeplink call with callback from browser)
@@ -56,12 +56,14 @@ namespace ValleVia
                 if (isDeepLink)
                 {
                     GPADeepLinkService.SendCallbackToMainInstance(e.Args[0]); // forward callback
+                    Environment.Exit(0);
                     return;
                 }
 
                 // Any other second launch only tells the running copy that the app was started
                 // again.
                 GPASystemtrayViewModel.SendIPCMessageToMainProcess(Enums.GPAMVVMEnum.MessageType.APP_IS_RUNNING.ToString());
+                Environment.Exit(0);
                 return;
             }
 

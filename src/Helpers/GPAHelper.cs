@@ -47,12 +47,13 @@ namespace ValleVia.Helpers
         }
 
         /// <summary>
-        /// Ends the other processes of this program that are still running.
+        /// Ends the other processes of this program that are still running in this user's session,
+        /// as far as the single-instance mutex reaches; other users' copies are left alone.
         /// </summary>
         public static void CloseAllProcess()
         {
             using var current = Process.GetCurrentProcess();
-            foreach (var process in Process.GetProcessesByName(current.ProcessName).Where(p => p.Id != current.Id))
+            foreach (var process in Process.GetProcessesByName(current.ProcessName).Where(p => p.Id != current.Id && p.SessionId == current.SessionId))
             {
                 using (process)
                 {

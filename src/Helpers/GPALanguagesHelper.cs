@@ -195,6 +195,15 @@ namespace ValleVia.Helpers
                 Register("DeleteInvitationFailed");
                 Register("DeletedMember");
                 Register("Update");
+                Register("Dashboard");
+                Register("Appearance");
+                Register("Light");
+                Register("Dark");
+                Register("System");
+                Register("Languages");
+                Register("About");
+                Register("Logout");
+                Register("Quit");
                 Register("UpdateStatus");
                 Register("Downloading");
                 Register("DownloadComplete");
@@ -309,6 +318,8 @@ namespace ValleVia.Helpers
                 Register("MsgSystemError");
                 Register("MsgLoginWindowHelloNotAvailable");
                 Register("MsgLoginWindowHelloNotSupported");
+                Register("MsgLoginWindowHelloFailed");
+                Register("MsgBoxWarning");
                 Register("MsgBoxLoginLoadCertVNeIDFailed");
                 Register("MsgBoxLoginLoadCertTrustedSICFailed");
                 Register("MsgBoxLoadHisotrySignedCertFailed");
@@ -339,6 +350,8 @@ namespace ValleVia.Helpers
                 Register("MsgBoxSignNotSupportCMS");
                 Register("MsgBoxSignNotSupportOffice");
                 Register("MsgBoxSignNotSupportXML");
+                Register("MsgBoxSignNotSupportURL");
+                Register("MsgBoxSignFileCorrupted");
                 Register("MsgBoxSignSupportOnlySign");
                 Register("MsgBoxSignError");
                 Register("MsgBoxSignReceivedRequestSign");

@@ -14,6 +14,8 @@ namespace ValleVia.Services
 
         public void Add(GPANotificationModel notification)
         {
+            // Builds the texts from the keys, with the certificate, amount, version or inviter filled in.
+            notification.RefreshLanguage();
             Notifications.Insert(0, notification);
         }
 

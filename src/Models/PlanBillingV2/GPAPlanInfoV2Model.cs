@@ -19,7 +19,7 @@ namespace ValleVia.Models.PlanBillingV2
         private readonly ILog Logger;
         public GPAPlanInfoV2Model()
         {
-
+            Logger = LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPAPlanInfoV2Model)));
         }
 
         public const string TAG_NATURE = "Nature";

@@ -53,6 +53,8 @@ namespace ValleVia.ViewModels.General
         public GPAPaymentViewModel(GPANavigationService navigationService, GPAPaymentSharedDataModel paymentSharedDataModel)
         {
             _navigationService = navigationService;
+            // The payment request waits as long as the configuration lets a request take.
+            _timeoutSeconds = GPAAPIConfigurationsHelper.TimeoutSeconds;
             PaymentSharedDataModel = paymentSharedDataModel;
             // First throws on an empty list; PrepareData then replaces both lists and selections
             // with the localized data.
@@ -214,10 +216,8 @@ namespace ValleVia.ViewModels.General
                 Logger.Debug(">>> STARTING API SIMULATION...");
                 var countdownTask = Task.Run(async () =>
                 {
-                    // _timeoutSeconds is never assigned in the shown code, so it stays 0, the loop
-                    // body never runs and the countdown task finishes at once. Each pass waits a
-                    // second and then shows i - 1, so with 60 the display reaches 0 after the
-                    // sixtieth delay.
+                    // Each pass waits a second and then shows i - 1, so with 60 the display
+                    // reaches 0 after the sixtieth delay.
                     for (int i = _timeoutSeconds; i > 0; i--)
                     {
                         token.ThrowIfCancellationRequested();

@@ -1222,6 +1222,9 @@ namespace ValleVia.ViewModels.Windows
                     case GPAMVVMEnum.MessageType.GOV_SIGN:
                         // Sign PDF
                         {
+                            // After sign-in only a request still waiting for it goes on, not one kept from before.
+                            if (messageViewModelService.MessageType == GPAMVVMEnum.MessageType.ACCOUNT_NO_PERMISSION && !AppModelBase.NeedToSignGov)
+                                break;
                             var payload = messageViewModelService.Payload;
                             if (payload is GPAWebSocketGovBaseReq authSharedDataModel)
                             {

@@ -14,6 +14,7 @@ using ValleVia.Services;
 using ValleVia.ViewModels.Controls.Auth.Login;
 using ValleVia.ViewModels.General;
 using log4net;
+using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -28,6 +29,13 @@ public partial class GPANotificationsUControl : System.Windows.Controls.UserCont
     private readonly ILog Logger;
 
     public GPAISelectionCacheService CacheServiceMainLoginClass { get; private set; }
+
+    public GPANotificationsUControl()
+    {
+        InitializeComponent();
+        Logger = LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPANotificationsUControl)));
+        CacheServiceMainLoginClass = App.ServiceProvider?.GetRequiredKeyedService<GPAISelectionCacheService>(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS)!;
+    }
 
     #region "Base"
     /// <summary>

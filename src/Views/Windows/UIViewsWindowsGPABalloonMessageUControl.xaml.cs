@@ -5,7 +5,7 @@ namespace ValleVia.Views.Windows;
 public partial class GPABalloonMessageUControl : UserControl
 {
     /// <summary>
-    /// Holds an icon and a browser area that ignores focus and input.
+    /// Shows the icon and message of the hint (GPASystemTrayDataModel) it gets as DataContext.
     /// </summary>
     public GPABalloonMessageUControl()
     {

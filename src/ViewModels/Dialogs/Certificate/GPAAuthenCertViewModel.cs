@@ -53,6 +53,9 @@ namespace ValleVia.ViewModels.Dialogs.Certificate
 
         public GPAAuthenCertViewModel(GPANavigationService navigationService, GPADialogActionCertSharedDataModel sharedDataModel)
         {
+            Logger = log4net.LogManager.GetLogger(GPAAssemblyHelper.RemoveNamespaceFromType(typeof(GPAAuthenCertViewModel)));
+            // The registration waits as long as its finish call may take (330 s).
+            _timeoutSeconds = 330;
             _navigationService = navigationService;
             DialogAddCertSharedDataModel = sharedDataModel;
             // First() throws if BankInfo is an empty list. A null model or null list leaves

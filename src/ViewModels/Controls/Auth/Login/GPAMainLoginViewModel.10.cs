@@ -272,6 +272,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 // a static field so other code can read it. Login continues only
                                 // when that fetch succeeds.
                                 GPAMainLoginViewModel.SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                                UsernameInput = GPAMainLoginViewModel.SharedKeycloakUserInfo.PreferredUsername;
                                 if (GPAMainLoginViewModel.SharedKeycloakUserInfo.IsSuccess)
                                 {
                                     await GPAHelper.ShowLoadingAsync();

@@ -66,6 +66,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 if (_navigationService != null && SharedDataModel != null)
                                 {
                                     SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                                    UsernameInput = SharedKeycloakUserInfo.PreferredUsername;
 
                                     if (SharedKeycloakUserInfo.IsSuccess == true)
                                     {

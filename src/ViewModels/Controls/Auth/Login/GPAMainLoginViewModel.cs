@@ -7,6 +7,7 @@ using ValleVia.API.Object.Normal.TrustedBillings;
 using ValleVia.API.Object.TrustedBillings.Normal;
 using ValleVia.API.Response.Normal.TrustedBillings;
 using ValleVia.Configurations.OAuth;
+using ValleVia.Constants;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Interfaces;
@@ -72,7 +73,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         private static GPAMainLoginViewModel? _registeredLoginViewModel;
 
         // No card reader is probed in this program, so sign-in takes the display branch.
-        private bool _isIdCardReaderAvailable;
+        private bool _isIdCardReaderAvailable = false;
 
         public GPAMainLoginViewModel(GPANavigationService navigationService, GPAAuthSharedDataModel sharedDataModel, object parentViewModel)
         {
@@ -90,6 +91,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
             if (_registeredLoginViewModel is not null)
                 WeakReferenceMessenger.Default.UnregisterAll(_registeredLoginViewModel);
             _registeredLoginViewModel = this;
+            // The newest login screen is also the one the shell and the notifications find in the cache.
+            App.ServiceProvider?.GetRequiredKeyedService<GPAISelectionCacheService>(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS).Set(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS, this);
             WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(this, async (recipient, message) => await OnRegisterMessage(recipient, message));
         }
 
@@ -104,8 +107,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         [RelayCommand]
         private async Task Login(object obj)
         {
-            // The SSO flows finish by executing LoginCommand, so they also stop here without any
-            // message when UsernameInput is empty.
+            // Every flow sets UsernameInput from the signed-in account before LoginCommand, so
+            // this stops only a call that has no signed-in account.
             if (string.IsNullOrEmpty(UsernameInput))
             {
                 return;
@@ -171,6 +174,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     if (_keycloakTokenObj != null && !string.IsNullOrEmpty(_keycloakTokenObj.AccessToken) && !string.IsNullOrEmpty(_keycloakTokenObj.RefreshToken))
                     {
                         SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                        UsernameInput = SharedKeycloakUserInfo.PreferredUsername;
                         if (SharedKeycloakUserInfo.IsSuccess)
                         {
                             // A user with no citizen ID number is sent to the ID-card dialog
@@ -242,6 +246,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     if (_keycloakTokenObj != null && !string.IsNullOrEmpty(_keycloakTokenObj.AccessToken) && !string.IsNullOrEmpty(_keycloakTokenObj.RefreshToken))
                     {
                         SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                        UsernameInput = SharedKeycloakUserInfo.PreferredUsername;
                         if (SharedKeycloakUserInfo.IsSuccess)
                         {
                             // CHỈ KHĂI BÁO LỖI KHI KHÔNG CÓ THÔNG TIN CCCD
@@ -306,6 +311,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     if (_keycloakTokenObj != null && !string.IsNullOrEmpty(_keycloakTokenObj.AccessToken) && !string.IsNullOrEmpty(_keycloakTokenObj.RefreshToken))
                     {
                         SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                        UsernameInput = SharedKeycloakUserInfo.PreferredUsername;
                         if (SharedKeycloakUserInfo.IsSuccess)
                         {
                             // This flow logs in directly, with no check for a missing citizen ID
@@ -360,6 +366,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     if (_keycloakTokenObj != null && !string.IsNullOrEmpty(_keycloakTokenObj.AccessToken) && !string.IsNullOrEmpty(_keycloakTokenObj.RefreshToken))
                     {
                         SharedKeycloakUserInfo = await GPAOAuth2ReceiverV2.Instance.GetUserInfoAsync(true);
+                        UsernameInput = SharedKeycloakUserInfo.PreferredUsername;
                         if (SharedKeycloakUserInfo.IsSuccess)
                         {
                             // CHỈ KHĂI BÁO LỖI KHI KHÔNG CÓ THÔNG TIN CCCD
