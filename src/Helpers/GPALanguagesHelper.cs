@@ -237,6 +237,15 @@ namespace ValleVia.Helpers
                 Register("DeleteInvitationFailed");
                 Register("DeletedMember");
                 Register("Update");
+                Register("Dashboard");
+                Register("Appearance");
+                Register("Light");
+                Register("Dark");
+                Register("System");
+                Register("Languages");
+                Register("About");
+                Register("Logout");
+                Register("Quit");
                 Register("UpdateStatus");
                 Register("Downloading");
                 Register("DownloadComplete");
@@ -374,6 +383,8 @@ namespace ValleVia.Helpers
                 Register("MsgSystemError");
                 Register("MsgLoginWindowHelloNotAvailable");
                 Register("MsgLoginWindowHelloNotSupported");
+                Register("MsgLoginWindowHelloFailed");
+                Register("MsgBoxWarning");
                 Register("MsgBoxLoginLoadCertVNeIDFailed");
                 Register("MsgBoxLoginLoadCertTrustedSICFailed");
                 Register("MsgBoxLoadHisotrySignedCertFailed");
@@ -404,6 +415,8 @@ namespace ValleVia.Helpers
                 Register("MsgBoxSignNotSupportCMS");
                 Register("MsgBoxSignNotSupportOffice");
                 Register("MsgBoxSignNotSupportXML");
+                Register("MsgBoxSignNotSupportURL");
+                Register("MsgBoxSignFileCorrupted");
                 Register("MsgBoxSignSupportOnlySign");
                 Register("MsgBoxSignError");
                 Register("MsgBoxSignReceivedRequestSign");
