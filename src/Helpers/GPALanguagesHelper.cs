@@ -217,6 +217,7 @@ namespace ValleVia.Helpers
                 Register("UseWindowHelloChangeDeviceOptions");
                 Register("AutoUpdateApp");
                 Register("SystemNotifications");
+                Register("OpenFolder");
                 Register("MarkAllAsRead");
                 Register("ViewDetails");
                 Register("MarkAsRead");

@@ -2275,6 +2275,12 @@ namespace ValleVia.Languages {
             }
         }
         
+        internal static string OpenFolder {
+            get {
+                return ResourceManager.GetString("OpenFolder", resourceCulture);
+            }
+        }
+        
         internal static string OpenWindowHelloSettingContent {
             get {
                 return ResourceManager.GetString("OpenWindowHelloSettingContent", resourceCulture);
