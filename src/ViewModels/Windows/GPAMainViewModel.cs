@@ -113,7 +113,6 @@ namespace ValleVia.ViewModels.Windows
             IsActive = true;
 
             var loginViewModel = new GPAMainLoginViewModel(NavigationService, sharedDataModel, this);
-            CacheServiceMainLoginClass?.Set(GPAConstants.Cache.KEY_VM_MAIN_LOGIN_CLASS, loginViewModel);
             NavigateTo(loginViewModel);
         }
 

@@ -142,6 +142,8 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
 
         try
         {
+            // A hint's own action (e.g. opening a saved file's folder) closes it.
+            data.CloseAction ??= () => _notifyIcon.CloseBalloon();
             GPABalloonMessageUControl balloon = new GPABalloonMessageUControl() { DataContext = data };
             // The old balloon is closed first, then there is a short pause before the new one is
             // shown. This lets the previous popup finish closing before the replacement appears.
