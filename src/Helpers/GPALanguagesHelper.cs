@@ -231,6 +231,14 @@ namespace ValleVia.Helpers
                 Register("CurrentVersion");
                 Register("TermsServicePrivacyPolicy");
                 Register("ContactSupport");
+                Register("CitizenIDWithoutNumberLetter");
+                Register("CitizenIDHintLength");
+                Register("Login");
+                Register("SentOn");
+                Register("ConfirmShareInfoIDcard");
+                Register("ConfirmShareInfoIDCardNote1");
+                Register("TimeLeftToShare");
+                Register("GetInformation");
                 Register("Payments");
                 Register("Authentication");
                 Register("AuthenticationAddCertContent");

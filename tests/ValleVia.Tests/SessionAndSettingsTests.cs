@@ -1,9 +1,15 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.Constants;
+using ValleVia.Enums;
 using ValleVia.Interfaces;
+using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Setting;
+using ValleVia.Models.Dialogs.Auth;
 using ValleVia.Models.Settings;
 using ValleVia.Services;
 using ValleVia.ViewModels.Controls.Setting.Enterprise;
+using ValleVia.ViewModels.Dialogs.Auth;
 using ValleVia.ViewModels.Dialogs.Setting.Enterprise;
 
 namespace ValleVia.Tests;
@@ -90,5 +96,29 @@ public class SessionAndSettingsTests
             await Task.Delay(100);
         Assert.Equal("DELETE", LocalServer.Single("/workflow/delete-enterprise-invitation/31").Method);
         GC.KeepAlive(invitations);
+    }
+
+    [Fact]
+    public void EachDeclinedOrAcceptedInvitationIsHandedOnWithItsToken()
+    {
+        var declined = new GPAEnterpriseInvitationModel { InviteTokenHash = "tok" };
+        var accepted = new GPAEnterpriseInvitationModel { InviteTokenHash = "tok2" };
+        var shared = new GPADialogAuthharedDataModel { EnterpriseInvitations = new ObservableCollection<GPAEnterpriseInvitationModel> { declined, accepted } };
+        var dialog = new GPAEnterpriseInvitationViewModel(new GPANavigationService(), shared);
+        // The main window reads the selected invitation's token when the message arrives.
+        var mainWindow = new object();
+        var told = new List<(GPAMVVMEnum.MessageType, string?)>();
+        WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(mainWindow, (_, m) =>
+        {
+            if (m.Payload == shared) told.Add((m.MessageType, shared.SelectedEnterpriseInvitation?.InviteTokenHash));
+        });
+
+        // One of several invitations: the dialog stays open, the server is still told. The tray
+        // hint after the two-second animation needs WPF, so the test does not wait for it.
+        _ = dialog.DeclineCommand.ExecuteAsync(declined);
+        dialog.AcceptCommand.Execute(accepted);
+
+        WeakReferenceMessenger.Default.UnregisterAll(mainWindow);
+        Assert.Equal([(GPAMVVMEnum.MessageType.REJECT_ENTERPIRSE_INVITATION, "tok"), (GPAMVVMEnum.MessageType.ACCEPT_ENTERPIRSE_INVITATION, "tok2")], told);
     }
 }

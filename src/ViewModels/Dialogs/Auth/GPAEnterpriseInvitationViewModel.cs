@@ -91,8 +91,9 @@ public partial class GPAEnterpriseInvitationViewModel : GPABaseDialogViewModel
     }
 
     /// <summary>
-    /// With several pending invitations the declined one is animated out and removed while the
-    /// dialog stays open; declining the last one hands off to the message recipient and closes.
+    /// Each declined invitation is handed to the message recipient. With several pending
+    /// invitations the declined one is animated out and removed while the dialog stays open;
+    /// declining the last one closes it.
     /// </summary>
     [RelayCommand]
     public async Task Decline(GPAEnterpriseInvitationModel selectedInvitation)
@@ -102,6 +103,10 @@ public partial class GPAEnterpriseInvitationViewModel : GPABaseDialogViewModel
             if (DialogAuthSharedDataModel != null)
             {
                 DialogAuthSharedDataModel.SelectedEnterpriseInvitation = selectedInvitation;
+
+                // Every declined invitation is reported by message; the recipient reads its token
+                // before its first await.
+                WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.REJECT_ENTERPIRSE_INVITATION, DialogAuthSharedDataModel));
 
                 // A null list makes this comparison false, so it takes the last-invitation path.
                 if (DialogAuthSharedDataModel.EnterpriseInvitations?.Count > 1)
@@ -124,9 +129,6 @@ public partial class GPAEnterpriseInvitationViewModel : GPABaseDialogViewModel
                 }
                 else
                 {
-                    // Only the last remaining invitation is reported by message; earlier declines
-                    // only change the local list.
-                    WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.REJECT_ENTERPIRSE_INVITATION, DialogAuthSharedDataModel));
                     CancelCommand.Execute(null);
                 }
 

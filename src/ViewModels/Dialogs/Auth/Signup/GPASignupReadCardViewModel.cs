@@ -94,10 +94,10 @@ namespace ValleVia.ViewModels.Dialogs.Auth.Signup
                     return null;
 
                 if (!IdCardNumber.All(char.IsDigit))
-                    return "Số CCCD/Căn Cước chỉ được chứa chữ số";
+                    return GPALanguagesHelper.Instance.Text["CitizenIDWithoutNumberLetter"];
 
                 if (IdCardNumber.Length != ID_NUMBER_LEN)
-                    return $"Số CCCD/Căn Cước phải có {ID_NUMBER_LEN} chữ số";
+                    return GPALanguagesHelper.Instance.Text["CitizenIDHintLength"];
 
                 return null;
             }

@@ -20,13 +20,10 @@ namespace ValleVia.Views.Dialogs.Setting.Personal
         }
 
         /// <summary>
-        /// Marking the event handled keeps the press from reaching the parent control, which would
-        /// otherwise react to the same click.
+        /// Wired from XAML; the press goes on to the button's command.
         /// </summary>
         private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            //prevent forward click event to parent control
-            e.Handled = true;
         }
 
     }
