@@ -231,6 +231,8 @@ namespace ValleVia.Helpers
                 Register("CurrentVersion");
                 Register("TermsServicePrivacyPolicy");
                 Register("ContactSupport");
+                Register("Search");
+                Register("Options");
                 Register("CitizenIDWithoutNumberLetter");
                 Register("CitizenIDHintLength");
                 Register("Login");
