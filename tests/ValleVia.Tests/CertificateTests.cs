@@ -34,10 +34,10 @@ public class CertificateTests
         dialog.SelectedCertificateProvider = dialog.CertificateProviders![0];
         Assert.Equal(["1 year", "2 years"], dialog.FilteredCertificatePackages!.Select(p => p.CertificateProfile.Name));
         Assert.Null(dialog.SelectedCertificatePackage);
-        dialog.SelectedCertificatePackage = dialog.FilteredCertificatePackages![1];
-
         Assert.False(add.CanAction);
         add.CheckedPolicy = true;
+        Assert.False(add.CanAction);
+        dialog.SelectedCertificatePackage = dialog.FilteredCertificatePackages![1];
         Assert.True(add.CanAction);
         add.CheckedPolicy = false;
         Assert.False(add.CanAction);

@@ -462,7 +462,7 @@ namespace ValleVia.ViewModels.General
                 case GPASettingsEnum.NotifiationsDataType.PLAN:
                     // Fire and forget
                     if (ParentViewModel is GPAMainCertViewModel vm)
-                        vm.PlanAndBillingV2Command.Execute(null);
+                        vm.NavigatePlanAndBillingV2Command.Execute(null);
                     break;
 
                 default:
@@ -484,7 +484,7 @@ namespace ValleVia.ViewModels.General
                     {
                         setting.NeedAppSettings = true;
                     }
-                    vm.SettingsCommand.Execute(null);
+                    vm.NavigateSettingsCommand.Execute(null);
                 }
             }
             catch (System.Exception ex)

@@ -76,7 +76,8 @@ namespace ValleVia.ViewModels.General
             try
             {
                 // The payment dialog closes before the certificate dialog opens, so both modal
-                // windows never show together.
+                // windows never show together; its countdown stops so no timeout shows later.
+                _cts?.Cancel();
                 CloseAction?.Invoke();
 
                 // With no navigation service or shared data, the command only closes the dialog.

@@ -110,6 +110,7 @@ public partial class GPANotificationsUControl : System.Windows.Controls.UserCont
 
             if (DataContext is GPANotificationsViewModel vm)
             {
+                vm.SelectedNotification = notification;
                 vm.ViewDetailsCommand.Execute(notification);
             }
         }
@@ -128,8 +129,9 @@ public partial class GPANotificationsUControl : System.Windows.Controls.UserCont
         await GPAHelper.ShowLoadingAsync();
         try
         {
-            // This handler only acts when the selected notification carries invitation data; it
-            // uses SelectedNotification, not the row whose button was clicked.
+            // This handler only acts when the pressed row's notification carries invitation data;
+            // that row becomes SelectedNotification first.
+            SelectRow(sender);
             if (DataContext is GPANotificationsViewModel notificationsVM
                 && notificationsVM?.SelectedNotification != null
                 && notificationsVM.SelectedNotification.Data is GPAWorkflowGetEnterpriseInvitationDataObj invitationData
@@ -182,6 +184,7 @@ public partial class GPANotificationsUControl : System.Windows.Controls.UserCont
         await GPAHelper.ShowLoadingAsync();
         try
         {
+            SelectRow(sender);
             if (DataContext is GPANotificationsViewModel notificationsVM
                 && notificationsVM?.SelectedNotification != null
                 && notificationsVM.SelectedNotification.Data is GPAWorkflowGetEnterpriseInvitationDataObj invitationData
@@ -212,6 +215,14 @@ public partial class GPANotificationsUControl : System.Windows.Controls.UserCont
         {
             await GPAHelper.CloseLoadingAsync();
         }
+    }
+    /// <summary>
+    /// A row's button acts on that row's notification, not on the list's selection.
+    /// </summary>
+    private void SelectRow(object sender)
+    {
+        if (DataContext is GPANotificationsViewModel vm && (sender as FrameworkElement)?.DataContext is GPANotificationModel row)
+            vm.SelectedNotification = row;
     }
     #endregion
 }

@@ -387,7 +387,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                 ParentVM.IsActiveNaviItemGetway = false;
                 ParentVM.IsActiveNaviItemTrustedSIC = false;
 
-                ParentVM.CertificateHistoryCommand.Execute(null);
+                ParentVM.NavigateHistoryCertCommand.Execute(null);
             }
         }
 

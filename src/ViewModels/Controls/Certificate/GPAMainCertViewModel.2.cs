@@ -28,6 +28,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
     {
         #region CONSTRUCTORS
 
+        private static GPAMainCertViewModel? _pipeScreen;
+
         public GPAMainCertViewModel(Services.GPANavigationService navigationService, 
             GPACertSharedDataModel sharedDataModel,
             Models.Controls.Auth.GPAAuthSharedDataModel authSharedDataModel, 
@@ -156,6 +158,10 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                 if (App.SinglePipeServer != null)
                 {
+                    // The newest certificate screen (a sign-in again without sign-out too) takes
+                    // the pipe over from the previous one.
+                    if (_pipeScreen != null) App.SinglePipeServer.MessageReceived -= _pipeScreen.PipeServer_MessageReceived;
+                    _pipeScreen = this;
                     App.SinglePipeServer.MessageReceived += PipeServer_MessageReceived;
                 }
             }

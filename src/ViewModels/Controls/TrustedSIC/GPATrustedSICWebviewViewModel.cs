@@ -106,6 +106,8 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
             GPAThemeManagerService.ThemeKindChanged += OnThemeKindChanged;
         }
 
+        private static GPATrustedSICWebviewViewModel? _attached;
+
         [RelayCommand]
         public async Task AttachWebViewAsync(WebView2 webView)
         {
@@ -117,6 +119,9 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                 // Removing the handler before adding it keeps a single subscription when the
                 // command runs more than once for the same control.
                 webView.WebMessageReceived -= WebMessageReceived;
+                // The shared WebView answers only the newest view model attached to it.
+                if (_attached != null) webView.WebMessageReceived -= _attached.WebMessageReceived;
+                _attached = this;
                 webView.WebMessageReceived += WebMessageReceived;
             }
             catch (Exception ex)

@@ -60,8 +60,8 @@ public partial class GPAActionCertViewModel : GPABaseDialogViewModel
         PersonalName = GPAMainLoginViewModel.SharedAuthDataModel?.CurrentAccount?.FullName;
 
         // CheckedPolicy starts as false, so CanAction is false until the policy is checked and a
-        // provider name is set.
-        CanAction = CheckedPolicy.Value && !string.IsNullOrEmpty(DialogAddCertSharedDataModel?.SelectedCertificateProviderName);
+        // provider and its package are set.
+        CanAction = CheckedPolicy.Value && !string.IsNullOrEmpty(DialogAddCertSharedDataModel?.SelectedCertificateProviderName) && DialogAddCertSharedDataModel?.SelectedCertificatePackage != null;
     }
 
     /// <summary>
@@ -79,6 +79,12 @@ public partial class GPAActionCertViewModel : GPABaseDialogViewModel
         PersonalName = GPAMainLoginViewModel.SharedAuthDataModel?.CurrentAccount?.FullName;
     }
 
+    // A package chosen (or cleared) after the policy recomputes CanAction too.
+    partial void OnDialogAddCertSharedDataModelChanged(GPADialogActionCertSharedDataModel value)
+    {
+        if (value != null) value.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(value.SelectedCertificatePackage)) OnCheckedPolicyChanged(CheckedPolicy); };
+    }
+
     partial void OnCheckedPolicyChanged(bool? value)
     {
         // A null check state leaves CanAction unchanged, which also keeps .Value below from
@@ -87,7 +93,7 @@ public partial class GPAActionCertViewModel : GPABaseDialogViewModel
         {
             // The provider name is checked again because the shared model can be null or have no
             // provider selected.
-            CanAction = CheckedPolicy.Value && !string.IsNullOrEmpty(DialogAddCertSharedDataModel?.SelectedCertificateProviderName);
+            CanAction = CheckedPolicy.Value && !string.IsNullOrEmpty(DialogAddCertSharedDataModel?.SelectedCertificateProviderName) && DialogAddCertSharedDataModel?.SelectedCertificatePackage != null;
         }
     }
 
@@ -157,7 +163,8 @@ public partial class GPAActionCertViewModel : GPABaseDialogViewModel
                                 await GPAHelper.ShowLoadingAsync();
                                 // Cancelling authentication withdraws the registration, using the
                                 // session id the authentication step keeps.
-                                await Workflow.Instance.CancelRegisterCertificateAsync(authenCertVM.SessionIdAddCert);
+                                try { await Workflow.Instance.CancelRegisterCertificateAsync(authenCertVM.SessionIdAddCert); }
+                                finally { await GPAHelper.CloseLoadingAsync(); }
                                 break;
                         }
                     }

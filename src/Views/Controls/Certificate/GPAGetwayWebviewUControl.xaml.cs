@@ -80,6 +80,8 @@ namespace ValleVia.Views.Controls.Certificate
                     WebWiewGetway.Unloaded += WebWiewGetway_Unloaded;
                 }
 
+                // On the first load the initialization handler navigates to the page itself.
+                bool isInitialized = WebWiewGetway?.CoreWebView2 != null;
                 // The Core* handlers are attached before initialization starts, so
                 // CoreWebView2InitializationCompleted is not missed on the first load.
                 await GPAWebView2Service.Instance.InitializeWebViewGetWayAsync();
@@ -94,7 +96,8 @@ namespace ValleVia.Views.Controls.Certificate
 
                     if (WebWiewGetway is not null)
                     {
-                        if (isReqGetwaySignBySocket)
+                        // A page already showing this request's URL is not loaded again.
+                        if (isReqGetwaySignBySocket && isInitialized && WebWiewGetway.Source?.AbsoluteUri != getwayWebviewVM.WebUrl)
                         {
                             Logger.Debug("REQ BY SOCKET");
                             GPAWebView2Service.Instance.Navigate(WebWiewGetway, getwayWebviewVM.WebUrl);

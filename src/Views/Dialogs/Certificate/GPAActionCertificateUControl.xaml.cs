@@ -38,7 +38,7 @@ namespace ValleVia.Views.Dialogs.Certificate
             }
         }
         /// <summary>
-        /// The action is allowed only when the policy is checked and the box holds text.
+        /// The action is allowed only when the policy is checked, the box holds text and a package is chosen.
         /// CheckedPolicy.Value throws if it is null, and that exception is logged.
         /// </summary>
         private void AutoSuggestBox_TextChanged(Wpf.Ui.Controls.AutoSuggestBox sender, Wpf.Ui.Controls.AutoSuggestBoxTextChangedEventArgs args)
@@ -47,7 +47,7 @@ namespace ValleVia.Views.Dialogs.Certificate
             {
                 if (this.DataContext is GPAActionCertViewModel viewModel)
                 {
-                    viewModel.CanAction = viewModel.CheckedPolicy.Value && !string.IsNullOrEmpty(sender.Text);
+                    viewModel.CanAction = viewModel.CheckedPolicy.Value && !string.IsNullOrEmpty(sender.Text) && viewModel.DialogAddCertSharedDataModel?.SelectedCertificatePackage != null;
                 }
             }
             catch (Exception ex)

@@ -60,6 +60,11 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                 // throws if the text holds a decimal point, and the catch below then reports a
                 // load failure.
                 if (CertSharedDataModel != null) CertSharedDataModel.BalanceLeft = long.Parse(balanceTxt, System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.GetCultureInfo("en-US"));
+                // The plan's days and signatures left: the account's own for a personal role, the
+                // enterprise quota otherwise; a missing or unparsable figure leaves the value as it was.
+                bool isPersonalQuota = CertSharedDataModel?.IsPersonalRole ?? true;
+                if (CertSharedDataModel != null && int.TryParse(isPersonalQuota ? resp.PlanDuration?.DaysRemaining : resp.EnterpriseQuota?.PlanDuration?.DaysRemaining, out var daysRemaining)) CertSharedDataModel.DaysRemaining = daysRemaining;
+                if (CertSharedDataModel != null && int.TryParse(isPersonalQuota ? resp.Signature?.Remaining : resp.EnterpriseQuota?.Signature?.Remaining, out var signaturesLeft)) CertSharedDataModel.SignaturesLeft = signaturesLeft;
 
                 if (SharedAuthDataModel != null && SharedAuthDataModel.CurrentAccount != null)
                 {
