@@ -355,6 +355,9 @@ namespace ValleVia.Helpers
                 Register("TrustedSICSignAlgorithm");
                 Register("TrustedSICHashAlgorithm");
                 Register("TrustedSICReqCreationTime");
+                Register("SigningHistory");
+                Register("CertificateHistory");
+                Register("ConsumptionHistory");
 
 
 

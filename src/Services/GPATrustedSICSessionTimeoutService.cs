@@ -70,14 +70,15 @@ namespace ValleVia.Services
                     });
                 }
 
-                // The callback runs on the thread-pool continuation, not on the dispatcher.
+                // The callback runs on the dispatcher, since it switches the screen and navigates
+                // the WebView.
                 if (!token.IsCancellationRequested)
                 {
                     Logger.Warn($"TRUSTED SIC LOCAL TIMEOUT " +
                         $"STATE=[{trustedSICData.TrustedSICCurrentState}] " +
                         $"REQUEST_ID=[{trustedSICData.RequestId}]");
 
-                    await timeoutCallback();
+                    await Application.Current.Dispatcher.InvokeAsync(timeoutCallback).Task.Unwrap();
                 }
             }
             catch (TaskCanceledException)
