@@ -246,7 +246,7 @@ namespace ValleVia.ViewModels.General
                     : await Task.WhenAny(countdownTask, updateUserTask);
 
                 // A cancel that arrives while the countdown is being awaited lands in the
-                // TaskCanceledException handler, not in the timeout branch.
+                // cancellation handler, not in the timeout branch nor the error one.
                 token.ThrowIfCancellationRequested();
 
                 if (completed == updateUserTask)
@@ -270,7 +270,7 @@ namespace ValleVia.ViewModels.General
                     GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxPaymentRequestTimeout"], BalloonIcon.Error);
                 }
             }
-            catch (TaskCanceledException)
+            catch (OperationCanceledException)
             {
                 Logger.Error(">>> TASK WAS CANCELLED (USER ACTION OR COMPLETED)");
             }
