@@ -757,6 +757,12 @@ namespace ValleVia.Languages {
             }
         }
         
+        internal static string ConsumptionHistory {
+            get {
+                return ResourceManager.GetString("ConsumptionHistory", resourceCulture);
+            }
+        }
+        
         internal static string ContactAddress {
             get {
                 return ResourceManager.GetString("ContactAddress", resourceCulture);
