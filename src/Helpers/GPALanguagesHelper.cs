@@ -601,6 +601,10 @@ namespace ValleVia.Helpers
             Register("PlanPricingBankLoadListInfoFailed");
             Register("PlanBillingsTopUp");
             Register("PlanBillingCreateBillConflictMsg");
+            Register("NumericalOrder");
+            Register("PlanBillingsPaid");
+            Register("PlanBillingsUnpaid");
+            Register("PlanBillingsOverdue");
 
             // The second version's plan and billing screens.
             Register("Apply");

@@ -53,6 +53,7 @@ public partial class GPAPlanBillingTopupV2ViewModel : GPABaseDialogViewModel
         };
         
         // Amount options load right away when the dialog is built, before the user can confirm.
+        TopupSignatureV2ViewModel.InitializeAmountSignatureOptions();
         TopupSignatureV2ViewModel.InitializeAmountOptionsFromAPI(true);
 
         // This subscribes to a singleton event, so the singleton holds a reference to this view

@@ -949,9 +949,9 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
         }
 
         /// <summary>
-        /// In the pay-as-you-go branch, IsAllowSubmit is only reassigned when the plan detail
-        /// section is the new-plan view model; otherwise it keeps its previous value. Nothing
-        /// changes while AuthSharedDataModel is null.
+        /// A new pay-as-you-go plan also needs its plan detail section's CanContinue; every other
+        /// plan and section takes the general rule. Nothing changes while AuthSharedDataModel is
+        /// null.
         /// </summary>
         public void CheckCanSubmit()
         {
@@ -959,10 +959,9 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
             {
                 if (PlanBillingSharedDataV2Model?.AuthSharedDataModel != null)
                 {
-                    if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true)
+                    if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true
+                        && CurrentPlanDetailSection is GPAPlanPricingPlanDetailNewViewModel planDetail)
                     {
-                        if (CurrentPlanDetailSection is GPAPlanPricingPlanDetailNewViewModel planDetail)
-                        {
                             IsAllowSubmit = (planDetail.CanContinue == true
                             && CheckedPolicy == true
                             && IsValidContactEmail
@@ -971,7 +970,6 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
                             && HasCompanyName
                             && HasBuyerFullName
                             && HasBuyerIdNumber);
-                        }
                     }
                     else
                     {

@@ -99,6 +99,8 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
         )
         {
             _navigationService = navigationService;
+            // The QR stays valid as long as the configuration lets a request take.
+            _timeoutSeconds = GPAAPIConfigurationsHelper.TimeoutSeconds;
             ParentViewModel = parentViewModel;
             PlanBillingSharedDataV2Model = planBillingSharedDataV2Model;
 
@@ -453,6 +455,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                             Helpers.GPAVisualHelper.GenerateQr(respCreateBillResp?.Data?.QRCodeData);
                         this.PlanBillingSharedDataV2Model.SelectedBank.BankPaymentReference =
                             respCreateBillResp?.Data?.VANumber;
+                        this.PlanBillingSharedDataV2Model.PlanInvoices.Id = respCreateBillResp?.Data?.Id;
 
                         // The countdown is restarted only after the new QR and payment reference
                         // are set, so the timer matches the current QR.
@@ -531,6 +534,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                             Helpers.GPAVisualHelper.GenerateQr(respCreateBillResp?.Data?.QRCodeData);
                         this.PlanBillingSharedDataV2Model.SelectedBank.BankPaymentReference =
                             respCreateBillResp?.Data?.VANumber;
+                        this.PlanBillingSharedDataV2Model.PlanInvoices.Id = respCreateBillResp?.Data?.Id;
 
                         IsQrExpired = false;
                         DisposeOnlyCountdown();
@@ -540,6 +544,9 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                         throw new Exception("CACHE DATA IS NULL CAN'T UPDATE BILL");
                 }
 
+                // The bank's payment reference raises no change of its own, so the shared model's
+                // bindings are read again to show the new bill's reference.
+                OnPropertyChanged(nameof(PlanBillingSharedDataV2Model));
                 #endregion re-gen qr and start countdown
             }
             catch (Exception ex)

@@ -178,12 +178,6 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Main
             try
             {
                 if (_navigationService == null) return;
-
-                // The filter belongs to the invoices screen, so it opens only on that tab.
-                if (CurrentScreenPlanPricing is GPAPlanPricingHistoryInvoicesV2ViewModel invoicesV2VM)
-                {
-                    invoicesV2VM.FilterCommand.Execute(null);
-                }
             }
             catch (Exception ex)
             {

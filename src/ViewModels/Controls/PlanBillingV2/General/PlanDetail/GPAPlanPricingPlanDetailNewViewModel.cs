@@ -69,6 +69,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
                 };
                 // Amount options are loaded only after PricePerSignature is set in the initializer
                 // above.
+                TopupSignatureV2ViewModel.InitializeAmountSignatureOptions();
                 TopupSignatureV2ViewModel.InitializeAmountOptionsFromAPI(true);
             }
 
