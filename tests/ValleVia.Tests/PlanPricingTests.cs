@@ -7,9 +7,12 @@ using ValleVia.Helpers;
 using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;
+using ValleVia.Models.PlanBillingV2;
+using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.PlanBilling.Enterprise;
 using ValleVia.ViewModels.Controls.PlanBillingV2.General;
+using ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail;
 
 namespace ValleVia.Tests;
 
@@ -102,5 +105,21 @@ public class PlanPricingTests
         Assert.Equal(("001090000001", "Nguyen An", "an@example.com", "1 Le Loi, Hue"),
             ((string?)body["citizen_id"], (string?)body["buyer_full_name"], (string?)body["email"], (string?)body["address"]));
         Assert.All(LocalServer.Requests.Where(r => r.PathAndQuery.StartsWith("/trusted-billings/get-customer")), r => Assert.Equal("001090000001", r.Headers["x-citizen-id"]));
+    }
+
+    [Fact]
+    public void ANewPayAsYouGoPlanOffersItsSignaturePresetsPricedAtTheOnDemandRate()
+    {
+        var shared = new GPAPlanBillingSharedDataV2Model
+        {
+            AuthSharedDataModel = new GPAAuthSharedDataModel { CurrentAccount = new GPAAccountInfoModel { UserRole = GPAAuthEnum.UserRole.PERSONAL } },
+            SelectedPlanInfo = new GPAPlanInfoV2Model { Name = GPAPlanBillingV2Enum.PlanPackage.PAY_AS_YOU_GO, OnDemand = 1500 },
+        };
+
+        var calculator = new GPAPlanPricingPlanDetailNewViewModel(new GPANavigationService(), new GPABaseViewModel(), shared).TopupSignatureV2ViewModel;
+
+        Assert.Equal(new long[] { 10, 20, 50, 100, 0 }, calculator.AmountSignatureOpttions!.Select(o => o.Signatures));
+        calculator.SelectedAmountSignatureOption = calculator.AmountSignatureOpttions![1];
+        Assert.Equal(30000m, shared.SelectedPlanInfo.TotalAmountAPI);
     }
 }
