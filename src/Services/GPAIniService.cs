@@ -6,8 +6,8 @@ namespace ValleVia.Services
 {
     /// <summary>
     /// The application's settings, kept in an INI file ([SECTION] lines, then KEY=VALUE lines) in
-    /// the program's folder under the local application data folder. Values live in memory once read; a missing value reads as its
-    /// default from GPAIniConstants.
+    /// the program's folder under the local application data folder. Values live in memory once
+    /// read; a missing value reads as its default from GPAIniConstants.
     /// </summary>
     public class GPAIniService
     {

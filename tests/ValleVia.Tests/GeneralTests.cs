@@ -37,6 +37,7 @@ public class GeneralTests
         LocalServer.Reset(request => (200, "0.0.1", null));
         Assert.False(await updates.CheckForUpdateAsyncWithoutDialog());
     }
+
     [Fact]
     public void ACertificateNotificationNamesTheCertificateItsEndAndTheDaysLeft()
     {
@@ -54,7 +55,7 @@ public class GeneralTests
         });
 
         var notification = GPANotificationsService.Instance.Notifications[0];
-        Assert.Contains("10", notification.Title);
+        Assert.Equal("Certificate expires in 10 days", notification.Title);
         Assert.Contains("NGUYEN VAN AN", notification.SubTitle);
         Assert.Contains("23/12/2026 10:00:00", notification.SubTitle);
     }

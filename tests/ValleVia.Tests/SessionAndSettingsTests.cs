@@ -70,7 +70,7 @@ public class SessionAndSettingsTests
         var members = new GPAManagerDetailMemberSettingViewModel(new GPANavigationService(), shared, ref cache);
         var member = new GPASettingManageMemberInfoModel { MemberId = 7, FullName = "An" };
         members.PagedMembers.Add(member);
-        // The member screen hands its selection to the dialog through the shared model.
+        // Set as the member screen does before it opens the dialog.
         shared.SelectedManageMember = member;
 
         new GPAManagerDeleteMemberSettingViewModel(new GPANavigationService(), shared).DeleteMemberConfirmCommand.Execute(null);

@@ -19,12 +19,5 @@ namespace ValleVia.Views.Dialogs.Setting.Personal
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Wired from XAML; the press goes on to the button's command.
-        /// </summary>
-        private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
-        {
-        }
-
     }
 }
