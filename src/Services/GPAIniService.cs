@@ -27,14 +27,16 @@ namespace ValleVia.Services
         private readonly SemaphoreSlim _saving = new(1, 1);
 
         /// <summary>
-        /// Reads the file into memory, then writes it back with every default it lacked.
+        /// Reads the file into memory, then writes it back with every default it lacked. It completes
+        /// without yielding (the save is not awaited), so the settings, theme and texts are in place
+        /// before WPF makes the startup window.
         /// </summary>
-        public async Task InitializeAsync()
+        public Task InitializeAsync()
         {
             if (File.Exists(_iniFilePath))
             {
                 string? section = null;
-                foreach (var rawLine in await File.ReadAllLinesAsync(_iniFilePath))
+                foreach (var rawLine in File.ReadAllLines(_iniFilePath))
                 {
                     var line = rawLine.Trim();
                     if (line.StartsWith('[') && line.EndsWith(']'))
@@ -63,7 +65,8 @@ namespace ValleVia.Services
                 }
             }
 
-            await SaveAsync();
+            _ = SaveAsync();
+            return Task.CompletedTask;
         }
 
         public string GetValue(string section, string key)

@@ -52,7 +52,9 @@ public class SessionAndSettingsTests
         Assert.Contains("LANG=vi-VN", await File.ReadAllTextAsync(iniFile));
 
         await File.WriteAllTextAsync(iniFile, "[APP]\nTHEME = Light\n; comment=ignored\n");
-        await settings.InitializeAsync();
+        // It completes before WPF could make the startup window; its save finishes later.
+        Assert.True(settings.InitializeAsync().IsCompleted);
+        await settings.SaveWaitForQuitAppAsync();
 
         Assert.Equal("Light", settings.GetValue("app", "theme"));
         Assert.Equal("false", settings.GetValue("APP", "WINDOW_HELLO"));

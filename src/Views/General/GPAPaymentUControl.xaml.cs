@@ -16,6 +16,14 @@ public partial class GPAPaymentUControl : UserControl
     }
 
 
+    /// <summary>
+    /// Marking the preview event handled stops the click from reaching this button at all.
+    /// </summary>
+    private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+    {
+        e.Handled = true;
+    }
+
     private void BtnDownload_Click(object sender, RoutedEventArgs e)
     {
         if (this.DataContext is GPAPaymentViewModel viewModel)

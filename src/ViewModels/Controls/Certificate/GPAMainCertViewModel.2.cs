@@ -151,8 +151,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
 
                 if (App.SinglePipeServer != null)
                 {
-                    // Removes the handler before adding it so that this instance is attached to
-                    // the pipe server once; an earlier session's instance detaches on LOGOUT.
+                    // Removes the handler before adding it so that building another instance of
+                    // this view model does not attach it to the pipe server twice.
                     App.SinglePipeServer.MessageReceived -= PipeServer_MessageReceived;
                 }
 

@@ -615,15 +615,10 @@ namespace ValleVia.ViewModels.Controls.Certificate
                         {
                             Logger.Debug("[LOGOUT]");
 
-                            // On logout this context is removed from the guard service, the key-storage
-                            // pipe and all messenger registrations are dropped, so this instance
-                            // receives no further messages or signing requests.
+                            // On logout this context is removed from the guard service and all
+                            // messenger registrations are dropped, so this instance receives no
+                            // further messages.
                             GPAApplicationActionGuardService.Instance.UnregisterTrustedSICContext(this);
-
-                            if (App.SinglePipeServer != null)
-                            {
-                                App.SinglePipeServer.MessageReceived -= PipeServer_MessageReceived;
-                            }
 
                             WeakReferenceMessenger.Default.UnregisterAll(this);
                             break;

@@ -169,15 +169,16 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         GPABaseViewModel.BackStack.Clear();
                     }
 
-                    // A direct gov request and a buy-plan view model each send GOV_SIGN. The
-                    // buy-plan path uses the stored request and then resets NeedToSignGov.
+                    // A direct gov request and a buy-plan view model each send GOV_SIGN while the
+                    // request still waits for sign-in, and then reset NeedToSignGov.
                     if (obj != null)
                     {
                         GPAWebSocketGovBaseReq govBaseReq = obj as GPAWebSocketGovBaseReq;
-                        if (govBaseReq != null)
+                        if (govBaseReq != null && AppModelBase.NeedToSignGov)
                         {
                             this.Logger.Debug("GOV SOCKET SENT SIGN PDF [WIN HELLO]");
                             WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(MessageType.GOV_SIGN, govBaseReq));
+                            AppModelBase.NeedToSignGov = false;
                         }
 
                         if (buyPlanViewModel != null)
