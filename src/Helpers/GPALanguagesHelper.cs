@@ -191,6 +191,7 @@ namespace ValleVia.Helpers
                 Register("Decline");
                 Register("Settings");
                 Register("PersonalProfile");
+                Register("UpdateFromVNeID");
                 Register("EnterpriseProfile");
                 Register("AppCustomization");
                 Register("About");

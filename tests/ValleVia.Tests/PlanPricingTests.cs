@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using ValleVia.API;
+using ValleVia.API.Object.TrustedBillings.Normal;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Models.Auth;
@@ -121,5 +122,26 @@ public class PlanPricingTests
         Assert.Equal(new long[] { 10, 20, 50, 100, 0 }, calculator.AmountSignatureOpttions!.Select(o => o.Signatures));
         calculator.SelectedAmountSignatureOption = calculator.AmountSignatureOpttions![1];
         Assert.Equal(30000m, shared.SelectedPlanInfo.TotalAmountAPI);
+    }
+
+    [Fact]
+    public void AChangeToPayAsYouGoBillsTheAmountChosenInItsSection()
+    {
+        var item = new GPATrustedBillingsItemDataObj { TaxValue = 10 };
+        var shared = new GPAPlanBillingSharedDataV2Model
+        {
+            AuthSharedDataModel = new GPAAuthSharedDataModel { CurrentAccount = new GPAAccountInfoModel { UserRole = GPAAuthEnum.UserRole.PERSONAL } },
+            SelectedPlanInfo = new GPAPlanInfoV2Model { Name = GPAPlanBillingV2Enum.PlanPackage.PAY_AS_YOU_GO, OnDemand = 1500 },
+            AmountOpttions = [new(500000, item), new(1000000, item)],
+        };
+        // The catalog preselects the first amount.
+        shared.SelectedAmountOption = shared.AmountOpttions[0];
+
+        var section = new GPAPlanPricingPlanDetailNormalToPayAsGoViewModel(new GPANavigationService(), new GPABaseViewModel(), shared);
+        Assert.Equal(550000m, shared.SelectedPlanInfo.FinalAmountAPI);
+        section.TopupSignatureV2ViewModel!.SelectedAmountOption = section.TopupSignatureV2ViewModel.AmountOpttions![1];
+
+        // The bill's total due and item.
+        Assert.Equal((1100000m, item), (shared.SelectedPlanInfo.FinalAmountAPI, shared.SelectedPlanInfo.ItemDataAPI));
     }
 }

@@ -949,8 +949,9 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
         }
 
         /// <summary>
-        /// A new pay-as-you-go plan also needs its plan detail section's CanContinue; every other
-        /// plan and section takes the general rule. Nothing changes while AuthSharedDataModel is
+        /// A new pay-as-you-go plan also needs its plan detail section's CanContinue, and one in a
+        /// change, renewal or upgrade an amount chosen there; every other plan and section takes
+        /// the general rule. Nothing changes while AuthSharedDataModel is
         /// null.
         /// </summary>
         public void CheckCanSubmit()
@@ -981,6 +982,20 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
                         && HasBuyerFullName
                         && HasBuyerIdNumber);
 
+                    }
+
+                    // A pay-as-you-go plan reached by a change, renewal or upgrade also waits for the
+                    // amount chosen in its section, which the bill carries.
+                    var amountCalculator = CurrentPlanDetailSection switch
+                    {
+                        GPAPlanPricingPlanDetailNormalToPayAsGoViewModel change => change.TopupSignatureV2ViewModel,
+                        GPAPlanPricingPlanDetailRenewViewModel renew => renew.TopupSignatureV2ViewModel,
+                        GPAPlanPricingPlanDetailUpgradeViewModel upgrade => upgrade.TopupSignatureV2ViewModel,
+                        _ => null,
+                    };
+                    if (amountCalculator != null)
+                    {
+                        IsAllowSubmit = IsAllowSubmit && amountCalculator.SelectedAmountOption != null;
                     }
 
                 }

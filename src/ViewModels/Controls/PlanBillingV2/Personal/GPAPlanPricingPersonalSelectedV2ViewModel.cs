@@ -607,7 +607,8 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Personal
         /// <remarks>The submit state is only evaluated when the authentication data model is available.
         /// It checks the presence and validity of the citizen ID, full name, invoice address, and email as
         /// well as the acceptance of the policy checkbox. When the new plan detail section is shown, that section
-        /// must also allow continuing.</remarks>
+        /// must also allow continuing; a pay-as-you-go plan in a change, renewal or upgrade section needs an
+        /// amount chosen there.</remarks>
         public void CheckCanSubmit()
         {
             try
@@ -626,6 +627,20 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Personal
                     if (CurrentPlanDetailSection is GPAPlanPricingPlanDetailNewViewModel)
                     {
                         CanSubmit = ((GPAPlanPricingPlanDetailNewViewModel)CurrentPlanDetailSection).CanContinue == true && CheckedPolicy == true && HasCitizenId && HasFullName && HasInvoiceAddress && IsValidInvoiceEmail;
+                    }
+
+                    // A pay-as-you-go plan reached by a change, renewal or upgrade also waits for the
+                    // amount chosen in its section, which the bill carries.
+                    var amountCalculator = CurrentPlanDetailSection switch
+                    {
+                        GPAPlanPricingPlanDetailNormalToPayAsGoViewModel change => change.TopupSignatureV2ViewModel,
+                        GPAPlanPricingPlanDetailRenewViewModel renew => renew.TopupSignatureV2ViewModel,
+                        GPAPlanPricingPlanDetailUpgradeViewModel upgrade => upgrade.TopupSignatureV2ViewModel,
+                        _ => null,
+                    };
+                    if (amountCalculator != null)
+                    {
+                        CanSubmit = CanSubmit == true && amountCalculator.SelectedAmountOption != null;
                     }
                 }
             }

@@ -25,6 +25,13 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
         [ObservableProperty]
         private GPAPlanBillingSharedDataV2Model _planBillingSharedDataV2Model;
 
+        /// <summary>
+        /// For a pay-as-you-go plan, prices the amount chosen here onto the selected plan, as the
+        /// new-plan section's calculator does; null for any other plan.
+        /// </summary>
+        [ObservableProperty]
+        private GPAPlanPricingCalculatorTopupSignatureV2ViewModel? _topupSignatureV2ViewModel;
+
         #endregion Variables
 
         #region Constructor
@@ -43,6 +50,11 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
             _navigationService = navigationService;
             ParentViewModel = parentViewModel;
             PlanBillingSharedDataV2Model = planBillingSharedDataV2Model;
+            if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true)
+            {
+                TopupSignatureV2ViewModel = new GPAPlanPricingCalculatorTopupSignatureV2ViewModel(PlanBillingSharedDataV2Model, this);
+                TopupSignatureV2ViewModel.InitializeAmountOptionsFromAPI(true);
+            }
             // The singleton language service keeps this panel alive through the handler, since no
             // unsubscribe is shown.
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;

@@ -16,6 +16,13 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
         private GPAPlanBillingSharedDataV2Model _planBillingSharedDataV2Model = null;
 
         /// <summary>
+        /// For a pay-as-you-go plan, prices the amount chosen here onto the selected plan, as the
+        /// new-plan section's calculator does; null for any other plan.
+        /// </summary>
+        [ObservableProperty]
+        private GPAPlanPricingCalculatorTopupSignatureV2ViewModel? _topupSignatureV2ViewModel;
+
+        /// <summary>
         /// Logger name is the type name without its namespace.
         /// </summary>
         private readonly ILog Logger = LogManager
@@ -42,6 +49,11 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
 
             PlanBillingSharedDataV2Model = planBillingSharedDataV2Model;
 
+            if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true)
+            {
+                TopupSignatureV2ViewModel = new GPAPlanPricingCalculatorTopupSignatureV2ViewModel(PlanBillingSharedDataV2Model, this);
+                TopupSignatureV2ViewModel.InitializeAmountOptionsFromAPI(true);
+            }
             // Subscribing here means only instances built through this constructor get their text
             // refreshed when the display language changes.
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
