@@ -1,6 +1,7 @@
 using ValleVia.API.Connection.Normal;
 using ValleVia.API.Object.Normal.Workflow;
 using ValleVia.API.Response.Normal.Workflow;
+using ValleVia.API.Response.SignDigital;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Services;
@@ -83,7 +84,7 @@ namespace ValleVia.API
 					//
 
 					//API
-					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.GET, body, headers);
+					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.Json, GPAAPIEnum.HttpMethod.Get, body, headers);
 					if (result.IsSuccess)
 					{
 						// The total count comes from the "x-total-records" response header, not
@@ -175,7 +176,7 @@ namespace ValleVia.API
 					//
 
 					//API
-					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.JSON, GPAAPIEnum.HttpMethod.GET, body, headers);
+					var result = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowGetEnterpriseInvitationDataResp>(uri, GPAAPIEnum.ContentType.Json, GPAAPIEnum.HttpMethod.Get, body, headers);
 					if (result.IsSuccess)
 					{
 						if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
@@ -276,8 +277,8 @@ namespace ValleVia.API
 					var result = await GPAConnectionNormal.Instance.CallApiAsync<
 						GPAWorkflowHistoryCertificateDataResp>(
 						uri,
-						GPAAPIEnum.ContentType.JSON,
-						GPAAPIEnum.HttpMethod.POST,
+						GPAAPIEnum.ContentType.Json,
+						GPAAPIEnum.HttpMethod.Post,
 						body,
 						headers
 						);

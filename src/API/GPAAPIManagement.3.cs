@@ -1,8 +1,11 @@
 #pragma warning disable SYSLIB1054
+using ValleVia.API.Base;
 using ValleVia.API.Connection.Normal;
+using ValleVia.API.Object.Common;
 using ValleVia.API.Object.Normal.Keycloak;
 using ValleVia.API.Object.Normal.TrustedBillings;
 using ValleVia.API.Response.Normal.TrustedBillings;
+using ValleVia.Base.Model;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.Services;

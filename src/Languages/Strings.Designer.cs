@@ -757,12 +757,6 @@ namespace ValleVia.Languages {
             }
         }
         
-        internal static string ConsumptionHistory {
-            get {
-                return ResourceManager.GetString("ConsumptionHistory", resourceCulture);
-            }
-        }
-        
         internal static string ContactAddress {
             get {
                 return ResourceManager.GetString("ContactAddress", resourceCulture);
@@ -2278,12 +2272,6 @@ namespace ValleVia.Languages {
         internal static string OldPlanCredit {
             get {
                 return ResourceManager.GetString("OldPlanCredit", resourceCulture);
-            }
-        }
-        
-        internal static string OpenFolder {
-            get {
-                return ResourceManager.GetString("OpenFolder", resourceCulture);
             }
         }
         
@@ -3886,12 +3874,6 @@ namespace ValleVia.Languages {
         internal static string TrustedSICHashAlgorithm {
             get {
                 return ResourceManager.GetString("TrustedSICHashAlgorithm", resourceCulture);
-            }
-        }
-        
-        internal static string TrustedSICSignAlgorithm {
-            get {
-                return ResourceManager.GetString("TrustedSICSignAlgorithm", resourceCulture);
             }
         }
         

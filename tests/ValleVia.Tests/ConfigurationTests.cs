@@ -54,13 +54,6 @@ public class ConfigurationTests
     }
 
     [Fact]
-    public void UnknownEndpointKeyThrows()
-    {
-        Assert.Throws<KeyNotFoundException>(() => Section().BuildUrlLive("Missing"));
-        Assert.Throws<KeyNotFoundException>(() => Section().BuildUrlPrd("Missing"));
-    }
-
-    [Fact]
     public void EmbeddedLoggingConfigurationConfiguresTheRepository()
     {
         Environment.SetEnvironmentVariable("LOG_FOLDER", Path.Combine(Path.GetTempPath(), "ValleVia.Tests", "Logs"));

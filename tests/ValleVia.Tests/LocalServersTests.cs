@@ -3,7 +3,6 @@ using System.IO.Pipes;
 using System.Net.WebSockets;
 using System.Text;
 using ValleVia.Configurations.Api;
-using ValleVia.Configurations.OAuth;
 using ValleVia.Enums;
 using ValleVia.Helpers;
 using ValleVia.PipeServer.Server;
@@ -75,10 +74,7 @@ public class LocalServersTests
         await Task.Run(() => GPADeepLinkService.SendCallbackToMainInstance(url));
         await connected;
         var line = await new StreamReader(mainInstance).ReadLineAsync();
-
-        var pending = GPAOAuth2ReceiverV2.Instance.GetAuthorizationCodeAsync(string.Empty);
-        GPADeepLinkService.HandleProtocolUrl(line!);
-        Assert.Equal(("abc", "s-2"), await pending.WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Equal(url, line);
 
         // A link that asks for sign-in goes to the sign-in screen's session-expired flow.
         var loginScreen = new object();

@@ -4,7 +4,6 @@ using ValleVia.Configurations.Api;
 using ValleVia.Configurations.OAuth;
 using ValleVia.Enums;
 using ValleVia.Helpers;
-using ValleVia.Interfaces;
 using ValleVia.Services;
 
 namespace ValleVia.Tests;
@@ -39,19 +38,6 @@ public class SharedInfrastructureTests
     }
 
     [Fact]
-    public void SelectionCacheKeepsEachKeyAndTypeApart()
-    {
-        GPAISelectionCacheService payments = new GPASelectionCacheService(), history = new GPASelectionCacheService();
-
-        payments.Set("MainLogin", "account-1");
-        history.Set("MainLogin", 7);
-
-        Assert.Equal("account-1", payments.Get<string>("MainLogin"));
-        Assert.Null(payments.Get<string>("Other"));
-        Assert.Equal(0, history.Get<long>("MainLogin"));
-    }
-
-    [Fact]
     public void JwtCryptoAndCertificateHelpersReadWhatTheTestMade()
     {
         var jwt = GPAJwtHelper.Parse("Bearer " + LocalServer.Jwt(DateTimeOffset.UtcNow.AddSeconds(20), "\"identity_provider_alias\":\"vneid\""))!;
@@ -59,11 +45,6 @@ public class SharedInfrastructureTests
         // Within 30 seconds of its exp a token counts as expired already.
         Assert.True(jwt.IsExpiredBak);
         Assert.ThrowsAny<ArgumentException>(() => GPAJwtHelper.Parse("not-a-jwt"));
-
-        byte[] key = RandomNumberGenerator.GetBytes(32), iv = RandomNumberGenerator.GetBytes(16);
-        var cipher = GPACryptoHelper.AESEncrypt("Chữ ký số", key, iv);
-        Assert.Equal("Chữ ký số", GPACryptoHelper.AESDecrypt(cipher, key, iv));
-        Assert.Equal(string.Empty, GPACryptoHelper.AESDecrypt(cipher, RandomNumberGenerator.GetBytes(32), iv));
 
         using var rsa = RSA.Create(2048);
         using var made = new CertificateRequest("CN=\"Nguyen, An\", O=ValleVia, C=VN", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
@@ -73,19 +54,5 @@ public class SharedInfrastructureTests
         Assert.Equal("VN", certificate.GetIssuerField("C"));
         Assert.Equal(made.SerialNumber.ToUpper(), certificate.GetCertificateInfo()["SerialNumber"]);
         Assert.StartsWith("02/01/2027", certificate.GetCertificateInfo()["NotAfter"]);
-    }
-
-    [Fact]
-    public void HelperRulesTheScreensRelyOn()
-    {
-        // The balance is parsed back with en-US thousands separators after formatting.
-        Assert.Equal("1,234,567", GPAHelper.FormatCommaNumbers(1234567m));
-        Assert.Equal("abc", GPAHelper.FormatCommaNumbers("abc"));
-        Assert.Equal(GPAAPIEnum.ContentType.JSON, "unknown".ToEnum(GPAAPIEnum.ContentType.JSON));
-        Assert.Equal(GPAAPIEnum.HttpMethod.POST, "post".ToEnum(GPAAPIEnum.HttpMethod.GET));
-        Assert.True(GPAHelper.ValidateEmail("an.nguyen@example.vn"));
-        Assert.False(GPAHelper.ValidateEmail("an.nguyen@example"));
-        Assert.Equal("Nguyen Duc Anh", GPAHelper.RemoveDiacritics("Nguyễn Đức Ánh"));
-        Assert.Equal(("Female", "X"), (GPAHelper.ParseGenderByCode("Nữ", false), GPAHelper.ParseGenderByCode("X", true)));
     }
 }

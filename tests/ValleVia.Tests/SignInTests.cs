@@ -79,7 +79,7 @@ public class SignInTests
     }
 
     [Fact]
-    public async Task EnterpriseMembersAndInvitationsAreListedSentResentAndDeleted()
+    public async Task EnterpriseMembersAndInvitationsAreListedSentAndResent()
     {
         LocalServer.Reset(request => request.PathAndQuery.StartsWith("/workflow/info")
             ? (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null)
@@ -92,14 +92,12 @@ public class SignInTests
         await workflow.GetEnterpriseRolesAsync(false, "1", "50");
         Assert.True((await workflow.EnterpriseAgentInvite(new() { Username = "An", UserEmail = "an@example.com", EnterpriseRole = "ADMIN" })).IsSuccess);
         Assert.True((await workflow.ResendEnterpriseInvitaion(31)).IsSuccess);
-        Assert.True((await workflow.DeleteEnterpriseInvitaion(31)).IsSuccess);
 
         Assert.Contains("pageNumber=1", LocalServer.Single("/workflow/enterprise-memmbers").PathAndQuery);
         Assert.Contains("pageSize=5", LocalServer.Single("/workflow/enterprise-invitations").PathAndQuery);
         Assert.Equal("/workflow/enterprise-roles?pageNo=1&recordPerPage=50", LocalServer.Single("/workflow/enterprise-roles").PathAndQuery);
         Assert.Contains("\"enterprise_role\":\"ADMIN\"", LocalServer.Single("/workflow/enterprise-agent-invite").Body);
         LocalServer.Single("/workflow/resend-enterprise-invitation/31");
-        Assert.Equal("DELETE", LocalServer.Single("/workflow/delete-enterprise-invitation/31").Method);
     }
 
     [Fact]

@@ -7,11 +7,19 @@ using System.Threading.Tasks;
 using System.Windows;
 using CommunityToolkit.Mvvm.Input;
 using ValleVia.API.Response.Normal.Workflow;
+using ValleVia.Common.MessageBox;
 using ValleVia.Constants;
 using ValleVia.Enums;
+using ValleVia.Helpers.Auth;
+using ValleVia.Helpers.Common;
+using ValleVia.Helpers.Globals.MessageBox;
+using ValleVia.Helpers.Globals.Request;
+using ValleVia.Helpers.Globals.Storage;
 using ValleVia.Models.Auth;
+using ValleVia.Models.Setttings;
 using ValleVia.ViewModels.Bases;
 using log4net;
+using Wpf.Ui.Common;
 using GPAAPIWorkflowEndpoints = ValleVia.Constants.GPAAPIConstants.WorkflowEndpoints;
 
 #pragma warning disable CS8601
