@@ -256,6 +256,16 @@ namespace ValleVia.Helpers
                 Register("Dashboard");
                 Register("Logout");
                 Register("Quit");
+                Register("LoginWithMobileID");
+                Register("LoginWithGoogle");
+                Register("LoginWithVNeID");
+                Register("Certificates");
+                Register("History");
+                Register("TrustedSIC");
+                Register("PlanAndSignature");
+                Register("ExpandAppBar");
+                Register("CollapseAppBar");
+                Register("Download");
                 Register("UpdateStatus");
                 Register("Downloading");
                 Register("DownloadComplete");

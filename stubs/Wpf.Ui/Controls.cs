@@ -20,7 +20,7 @@ public enum ControlAppearance { Primary, Secondary, Info, Dark, Light, Danger, S
 public enum SymbolRegular
 {
     Alert24 = 1, AlertSnooze24, CalendarLtr24, Checkmark20, Checkmark24, Checkmark32, ChevronLeft20,
-    Dismiss24, Dismiss32, QRCode20, Wallet24,
+    Dismiss24, Dismiss32, Navigation24, QRCode20, Wallet24,
 }
 
 public abstract class IconElement : FrameworkElement
