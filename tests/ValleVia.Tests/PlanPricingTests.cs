@@ -8,12 +8,14 @@ using ValleVia.Helpers;
 using ValleVia.Models.Auth;
 using ValleVia.Models.Controls.Auth;
 using ValleVia.Models.Controls.PlanBilling;
+using ValleVia.Models.Dialogs.PlanBilling;
 using ValleVia.Models.PlanBillingV2;
 using ValleVia.Services;
 using ValleVia.ViewModels.Bases;
 using ValleVia.ViewModels.Controls.PlanBilling.Enterprise;
 using ValleVia.ViewModels.Controls.PlanBillingV2.General;
 using ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail;
+using ValleVia.ViewModels.Dialogs.PlanBillingV2;
 
 namespace ValleVia.Tests;
 
@@ -143,5 +145,29 @@ public class PlanPricingTests
 
         // The bill's total due and item.
         Assert.Equal((1100000m, item), (shared.SelectedPlanInfo.FinalAmountAPI, shared.SelectedPlanInfo.ItemDataAPI));
+    }
+
+    [Fact]
+    public void ATopupBillsTheAmountChosenInItsDialogWhenItsRenewalOpens()
+    {
+        var (first, chosen) = (new GPATrustedBillingsItemDataObj(), new GPATrustedBillingsItemDataObj());
+        var account = new GPAAccountInfoModel { UserRole = GPAAuthEnum.UserRole.PERSONAL };
+        var shared = account.PlanBillingSharedDataV2Model;
+        shared.AuthSharedDataModel = new GPAAuthSharedDataModel { CurrentAccount = account };
+        shared.PlanInfo = new GPAPlanInfoV2Model { Name = GPAPlanBillingV2Enum.PlanPackage.PAY_AS_YOU_GO, OnDemand = 1500 };
+        shared.AmountOpttions = [new(500000, first), new(1000000, chosen)];
+        shared.SelectedAmountOption = shared.AmountOpttions[0];
+        // What the overview's Top up does before it opens the dialog.
+        shared.SelectedPlanInfo = account.PlanBillingSharedDataV2Model.PlanInfo;
+
+        var topup = new GPAPlanBillingTopupV2ViewModel(new GPANavigationService(),
+            new GPADialogPlanBillingSharedDataModel { PricePerSignature = "2,000", AuthSharedDataModel = shared.AuthSharedDataModel, PlanBillingSharedDataV2Model = shared }, new GPABaseViewModel());
+        topup.TopupSignatureV2ViewModel.SelectedAmountOption = topup.TopupSignatureV2ViewModel.AmountOpttions![1];
+        topup.Confirm();
+        // The plans hub opens the selected plan's renewal with the plan the dialog priced.
+        shared.PlanActionShowType = GPAPlanBillingV2Enum.PlanActionShowType.RENEW;
+        new GPAPlanPricingPlanDetailRenewViewModel(new GPANavigationService(), new GPABaseViewModel(), shared);
+
+        Assert.Equal((1000000m, chosen, 1000000m), (shared.SelectedPlanInfo.TotalAmountAPI, shared.SelectedPlanInfo.ItemDataAPI, chosen.Price));
     }
 }

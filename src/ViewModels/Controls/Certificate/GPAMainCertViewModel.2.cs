@@ -159,8 +159,12 @@ namespace ValleVia.ViewModels.Controls.Certificate
                 if (App.SinglePipeServer != null)
                 {
                     // The newest certificate screen (a sign-in again without sign-out too) takes
-                    // the pipe over from the previous one.
-                    if (_pipeScreen != null) App.SinglePipeServer.MessageReceived -= _pipeScreen.PipeServer_MessageReceived;
+                    // the pipe and the messages over from the previous one.
+                    if (_pipeScreen != null)
+                    {
+                        App.SinglePipeServer.MessageReceived -= _pipeScreen.PipeServer_MessageReceived;
+                        WeakReferenceMessenger.Default.UnregisterAll(_pipeScreen);
+                    }
                     _pipeScreen = this;
                     App.SinglePipeServer.MessageReceived += PipeServer_MessageReceived;
                 }

@@ -78,16 +78,14 @@ namespace ValleVia.ViewModels.Controls.Certificate
 						// the earlier TrustedSICUrl unchanged.
 						System.ArgumentException.ThrowIfNullOrEmpty(TrustedSICUrl, nameof(TrustedSICUrl));
 
-						// The webview view model is created once and reused; later visits only
-						// navigate the existing WebView to the new URL.
+						// The webview view model is created once a screen and reused; the shared
+						// WebView, which may still hold an earlier screen's page, navigates to the
+						// new URL on every visit.
 						if (_trustedSICWebviewVM == null)
 						{
 							_trustedSICWebviewVM = new GPATrustedSICWebviewViewModel(_navigationService, SharedDataModel, TrustedSICUrl, this);
 						}
-						else
-						{
-							GPAWebView2Service.Instance.Navigate(GPAWebView2Service.Instance.WebViewTrustedSIC, TrustedSICUrl);
-						}
+						GPAWebView2Service.Instance.Navigate(GPAWebView2Service.Instance.WebViewTrustedSIC, TrustedSICUrl);
 
 						CurrentScreenCert = _trustedSICWebviewVM;
 						FullScreenViewModel = null;

@@ -203,8 +203,9 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
 
                     mainDialogVM.NavigateToDialog(sendEnterpriseMemberVM);
 
-                    // ShowDialog blocks until the dialog closes, and the loading indicator shown
-                    // above is not closed in this method.
+                    // The loading indicator covered only the roles call: a cancelled or closed
+                    // dialog leaves nothing to wait for, and a sent invitation shows its own.
+                    await GPAHelper.CloseLoadingAsync();
                     generalDialog.ShowDialog();
 
                     return;
@@ -213,6 +214,7 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
             {
                 Logger.Error(err);
                 GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxSendInvitaionFailed"], BalloonIcon.Error, 5000);
+                await GPAHelper.CloseLoadingAsync();
             }
         }
 
@@ -613,6 +615,7 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
                     case MessageType.ENTEPRISE_SEND_INVITATION:
                         if (messageViewModelService.Payload is GPAManagerSendInvitationSettingViewModel sendInvitationSettingVM)
                         {
+                            await GPAHelper.ShowLoadingAsync();
                             try
                             {
                                 if (sendInvitationSettingVM.SettingSharedDataModel != null)

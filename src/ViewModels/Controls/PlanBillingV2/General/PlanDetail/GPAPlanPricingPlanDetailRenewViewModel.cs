@@ -26,8 +26,8 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
         private GPAPlanBillingSharedDataV2Model _planBillingSharedDataV2Model;
 
         /// <summary>
-        /// For a pay-as-you-go plan, prices the amount chosen here onto the selected plan, as the
-        /// new-plan section's calculator does; null for any other plan.
+        /// For a pay-as-you-go plan chosen in the catalog, prices the amount chosen here onto the
+        /// selected plan, as the new-plan section's calculator does; null for any other plan.
         /// </summary>
         [ObservableProperty]
         private GPAPlanPricingCalculatorTopupSignatureV2ViewModel? _topupSignatureV2ViewModel;
@@ -50,7 +50,10 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General.PlanDetail
             _navigationService = navigationService;
             ParentViewModel = parentViewModel;
             PlanBillingSharedDataV2Model = planBillingSharedDataV2Model;
-            if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true)
+            // A top-up renews the account's own plan at the amount chosen in its dialog, so only a
+            // plan chosen in the catalog takes its amount here.
+            if (PlanBillingSharedDataV2Model?.SelectedPlanInfo?.IsPayAsYouGo == true
+                && PlanBillingSharedDataV2Model.SelectedPlanInfo != PlanBillingSharedDataV2Model.AuthSharedDataModel?.CurrentAccount?.PlanBillingSharedDataV2Model.PlanInfo)
             {
                 TopupSignatureV2ViewModel = new GPAPlanPricingCalculatorTopupSignatureV2ViewModel(PlanBillingSharedDataV2Model, this);
                 TopupSignatureV2ViewModel.InitializeAmountOptionsFromAPI(true);
