@@ -27,7 +27,7 @@ public interface IWebSocketConnection
     Task Send(string message);
 }
 
-/// <summary>Listens on a location such as "wss://0.0.0.0:4433"; each client that completes the
+/// <summary>Listens on a location such as "wss://127.0.0.1:4433"; each client that completes the
 /// upgrade becomes an <see cref="IWebSocketConnection"/> handed to the configuration of <see cref="Start"/>.</summary>
 public class WebSocketServer : IDisposable
 {
@@ -43,7 +43,7 @@ public class WebSocketServer : IDisposable
 
     public void Start(Action<IWebSocketConnection> config)
     {
-        var address = _location.Host is "0.0.0.0" or "*" ? IPAddress.Any : Dns.GetHostAddresses(_location.Host)[0];
+        var address = Dns.GetHostAddresses(_location.Host)[0];
         _listener = new TcpListener(address, _location.Port);
         _listener.Start();
         _ = AcceptAsync(config);

@@ -15,5 +15,12 @@ namespace ValleVia.Views.Dialogs.Certificate
             this.InitializeComponent();
         }
 
+        /// <summary>
+        /// Every press on this button is swallowed, so the button never acts on a mouse click.
+        /// </summary>
+        private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = true;
+        }
     }
 }

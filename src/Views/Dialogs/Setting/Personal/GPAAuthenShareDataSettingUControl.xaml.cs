@@ -19,5 +19,15 @@ namespace ValleVia.Views.Dialogs.Setting.Personal
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Marking the event handled keeps the press from reaching the parent control, which would
+        /// otherwise react to the same click.
+        /// </summary>
+        private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            //prevent forward click event to parent control
+            e.Handled = true;
+        }
+
     }
 }
