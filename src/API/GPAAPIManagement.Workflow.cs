@@ -593,6 +593,10 @@ namespace ValleVia.API
                     // returns a body.
                     if (result.IsSuccess)
                     {
+                        if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
+                            result.Data!.TotalRecords = long.Parse(totalRecords);
+                        else
+                            Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
                         result.Data!.IsSuccess = true;
 
                         return result.Data;
@@ -824,6 +828,10 @@ namespace ValleVia.API
                     // the server is dropped.
                     if (result.IsSuccess)
                     {
+                        if (result.ResponseHeaders.TryGetValue("x-total-records", out string totalRecords))
+                            result.Data!.TotalRecords = long.Parse(totalRecords);
+                        else
+                            Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
                         result.Data!.IsSuccess = true;
 
                         return result.Data;

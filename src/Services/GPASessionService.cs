@@ -9,7 +9,7 @@ namespace ValleVia.Services
 {
     /// <summary>
     /// The signed-in session of the current user: the tokens from Keycloak, kept in the session
-    /// file of the application's folder and loaded back into SessionLoaded. Its refresh token is
+    /// file under the local application data folder and loaded back into SessionLoaded. Its refresh token is
     /// also kept as the Windows credential that the start (Windows Hello) and the quit read.
     /// </summary>
     public class GPASessionService

@@ -83,16 +83,20 @@ public class SignInTests
     {
         LocalServer.Reset(request => request.PathAndQuery.StartsWith("/workflow/info")
             ? (200, "{\"server_timestamp\":\"2026-12-13T10:00:00.000Z\"}", null)
+            : request.PathAndQuery.StartsWith("/workflow/enterprise-memmbers") || request.PathAndQuery.StartsWith("/workflow/enterprise-invitations")
+            ? (200, "[{\"id\":7},{\"id\":8}]", new() { ["x-total-records"] = "23" })
             : (200, "{}", null));
         await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
         var workflow = GPAAPIManagement.Workflow.Instance;
 
-        await workflow.GetEnterpriseMemmberList("1", "10");
-        await workflow.GetEnterpriseInvitationList("2", "5");
+        var members = await workflow.GetEnterpriseMemmberList("1", "10");
+        var invitations = await workflow.GetEnterpriseInvitationList("2", "5");
         await workflow.GetEnterpriseRolesAsync(false, "1", "50");
         Assert.True((await workflow.EnterpriseAgentInvite(new() { Username = "An", UserEmail = "an@example.com", EnterpriseRole = "ADMIN" })).IsSuccess);
         Assert.True((await workflow.ResendEnterpriseInvitaion(31)).IsSuccess);
 
+        Assert.Equal((true, 23L, 8L), (members.IsSuccess, members.TotalRecords, members.EnterpriseInvitationData[1].Id));
+        Assert.Equal((true, 23L, 2), (invitations.IsSuccess, invitations.TotalRecords, invitations.EnterpriseInvitationData.Count));
         Assert.Contains("pageNumber=1", LocalServer.Single("/workflow/enterprise-memmbers").PathAndQuery);
         Assert.Contains("pageSize=5", LocalServer.Single("/workflow/enterprise-invitations").PathAndQuery);
         Assert.Equal("/workflow/enterprise-roles?pageNo=1&recordPerPage=50", LocalServer.Single("/workflow/enterprise-roles").PathAndQuery);

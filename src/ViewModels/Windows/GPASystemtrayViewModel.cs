@@ -90,11 +90,10 @@ public partial class GPASystemtrayViewModel : GPABaseViewModel, IRecipient<GPAMe
         InitializeTrayIcon();
         GPAThemeManagerService.ThemeKindChanged += OnThemeKindChanged;
         GPALanguageService.LanguageCurrentCultureChanged += OnCultureNameChanged;
-        // Theme and texts are set before the window, so before these subscriptions: the tray
-        // takes the ones in force.
+        // The theme is set before the window, so before these subscriptions: the tray takes the
+        // one in force.
         if (GPAThemeManagerService.CurrentThemeKind is GPAGUIEnum.ThemeKind themeKind)
             OnThemeKindChanged(themeKind);
-        OnCultureNameChanged(GPALanguageService.Instance.CurrentCulture.Name);
         StartPipeServer();
     }
 

@@ -590,11 +590,6 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     case GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED:
                         {
                             IsVisibilityNaviItemGetway = false;
-                            // A finished portal signing leaves the TrustedSIC item as it was.
-                            if (messageType != GPAMVVMEnum.MessageType.GOV_SIGN_FINISHED)
-                            {
-                                IsVisibilityNaviItemTrustedSIC = false;
-                            }
 
                             DetailsCertificateCommand.Execute(null);
                             // Only a cancel that starts in the app is reported to the portal. A

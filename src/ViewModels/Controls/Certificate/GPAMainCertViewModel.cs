@@ -182,6 +182,15 @@ public partial class GPAMainCertViewModel : GPABaseViewModel, IRecipient<GPAMess
     [ObservableProperty]
     private bool _isVisibilityNaviItemGetway;
 
+    /// <summary>
+    /// A portal signing hides the TrustedSIC item while the gateway item shows; it comes back
+    /// when the gateway item goes.
+    /// </summary>
+    partial void OnIsVisibilityNaviItemGetwayChanged(bool value)
+    {
+        if (!value) IsVisibilityNaviItemTrustedSIC = true;
+    }
+
     [ObservableProperty]
     private string _getwayUrl;
     private GPAGetwayWebviewViewModel _getwayWebviewVM;

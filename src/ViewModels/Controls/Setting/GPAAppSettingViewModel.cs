@@ -305,6 +305,10 @@ namespace ValleVia.ViewModels.Controls.Setting
                 }
             }
 
+            // The theme is set before this screen subscribes: take the one in force.
+            if (GPAThemeManagerService.CurrentThemeKind is ThemeKind themeKind)
+                OnThemeKindChanged(themeKind);
+
             // NOTIFY
             string sysNotify = GPAIniService.Instance.GetValue("APP", "SYS NOTIFY");
             if (!string.IsNullOrEmpty(sysNotify))

@@ -312,7 +312,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                     }?.FirstOrDefault(pName => !string.IsNullOrEmpty(pName));
                                     // A new personal account is built from the identity provider
                                     // data. Only UserRoleLevel is carried over from the current
-                                    // account.
+                                    // account; an update from VNeID takes its identity fields
+                                    // onto the signed-in account below.
                                     var pSettingShared = new GPASettingSharedDataModel()
                                     {
                                         AuthSharedData = new GPAAuthSharedDataModel()
@@ -338,6 +339,21 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
 
                                         }
                                     };
+                                    if (pMessageViewModelService.MessageType == GPAMVVMEnum.MessageType.EDIT_PERSONAL_ACCOUNT && SharedAuthDataModel?.CurrentAccount is GPAAccountInfoModel pCurrentAccount)
+                                    {
+                                        var pUpdatedAccount = pSettingShared.AuthSharedData.CurrentAccount;
+                                        pCurrentAccount.IsSharedWithVNeID = pUpdatedAccount.IsSharedWithVNeID;
+                                        pCurrentAccount.PersonalName = pUpdatedAccount.PersonalName;
+                                        pCurrentAccount.PersonalNumber = pUpdatedAccount.PersonalNumber;
+                                        pCurrentAccount.DateOfBirth = pUpdatedAccount.DateOfBirth;
+                                        pCurrentAccount.EIDLevel = pUpdatedAccount.EIDLevel;
+                                        pCurrentAccount.Gender = pUpdatedAccount.Gender;
+                                        pCurrentAccount.PermanentAddress = pUpdatedAccount.PermanentAddress;
+                                        pCurrentAccount.CurrentAddress = pUpdatedAccount.CurrentAddress;
+                                        pCurrentAccount.IssueDate = pUpdatedAccount.IssueDate;
+                                        pCurrentAccount.ExpiryDate = pUpdatedAccount.ExpiryDate;
+                                        pSettingShared.AuthSharedData.CurrentAccount = pCurrentAccount;
+                                    }
                                     // The shared current account is set before
                                     // UPDATE_ACCOUNT_KEYCLOAK is sent, so receivers that read
                                     // SharedAuthDataModel already see the new account.

@@ -86,6 +86,10 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
             CacheServicePaymentVM = App.ServiceProvider?.GetRequiredKeyedService<GPAISelectionCacheService>("PaymentPlan");
             InitializeText();
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
+            // A sign-out builds a new login screen, which has no account to swap or go back to.
+            AppModelBase.IsBackButtonVisible = false;
+            AppModelBase.IsSwapRoleButtonVisible = false;
+            GPABaseViewModel.BackStack.Clear();
             // Only the newest login screen handles the messages, so a sign-out that makes a new one
             // does not leave the old one switching accounts or signing in a second time.
             if (_registeredLoginViewModel is not null)
