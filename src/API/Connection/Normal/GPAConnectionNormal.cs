@@ -509,11 +509,18 @@ namespace ValleVia.API.Connection.Normal
                         ResponseHeaders = response?.ResponseHeaders ?? new Dictionary<string,string>()
                     };
                     // On failure the error body is deserialized into the same TResponse type. If
-                    // that parse throws, the outer catch turns the result into
-                    // InternalServerError.
+                    // that parse throws, the warning is logged and Data stays unset, keeping the
+                    // real status code and headers.
                     if (!string.IsNullOrEmpty(resultError))
                     {
-                        result2.Data = JsonConvert.DeserializeObject<TResponse>(resultError);
+                        try
+                        {
+                            result2.Data = JsonConvert.DeserializeObject<TResponse>(resultError);
+                        }
+                        catch (JsonException ex)
+                        {
+                            Logger.Warn(ex);
+                        }
                     }
 
                     return result2;
