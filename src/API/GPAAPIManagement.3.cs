@@ -116,9 +116,9 @@ public partial class GPAAPIManagement
                 if (!string.IsNullOrEmpty(reqData?.CustomerGroupId))
                     customHeaders.Add("x-customer-group-id", reqData.CustomerGroupId);
 
-                // These debug lines write the bearer token and the full request body to the log.
-                Logger.Debug($"TB CREATE CUSTOMER HEADER\n{JsonConvert.SerializeObject(customHeaders, Formatting.Indented)}");
-                Logger.Debug($"TB CREATE CUSTOMER REQ\n{JsonConvert.SerializeObject(reqData, Formatting.Indented)}");
+                // These debug lines write only the header names and the customer group id to the log.
+                Logger.Debug($"TB CREATE CUSTOMER HEADER\n{JsonConvert.SerializeObject(customHeaders.Keys, Formatting.Indented)}");
+                Logger.Debug($"TB CREATE CUSTOMER REQ\nCustomerGroupId: {reqData?.CustomerGroupId}");
 
                 var result = await GPAConnectionNormal
                     .Instance.CallApiAsync<GPATrustedBillingsBaseObj>(
