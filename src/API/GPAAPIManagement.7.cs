@@ -81,7 +81,7 @@ namespace ValleVia.API
                     };
 
                     Logger.Debug($"TRUSTED SIC CREATE URL WEBVIEW HEADER\n" +
-                       $"{JsonConvert.SerializeObject(header, Newtonsoft.Json.Formatting.Indented)}");
+                       $"{JsonConvert.SerializeObject(new Dictionary<string, string> { { "x-language-name", lang } }, Newtonsoft.Json.Formatting.Indented)}");
 
                     GPAConnectionNormalResult<GPATrustedSICCreateViewManagementDataResp> connectionResult =
                         await GPAConnectionNormal.Instance.CallApiAsync<GPATrustedSICCreateViewManagementDataResp>(
