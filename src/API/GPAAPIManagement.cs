@@ -245,10 +245,9 @@ namespace ValleVia.API
                     }
 
                     // Error code "4539" is treated as success and the server's own body is
-                    // returned with IsSuccess set. result.Data is read without a null check here,
-                    // so a failure with no body throws and ends in the catch, which returns a
-                    // failure with no token or connectivity flags.
-                    if (!result.IsSuccess && result.Data.ErrorCode.Equals("4539"))
+                    // returned with IsSuccess set. A failure with no body falls through to the
+                    // failure result below, which carries the token and connectivity flags.
+                    if (!result.IsSuccess && result.Data != null && "4539".Equals(result.Data.ErrorCode))
                     {
                         result.Data.IsSuccess = true;
                         return result.Data;
