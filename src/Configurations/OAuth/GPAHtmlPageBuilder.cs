@@ -36,12 +36,12 @@ namespace ValleVia.Configurations.OAuth
                 var body = GPALanguageService.Instance.GetValue("WebLoginSuccessBody");
 
                 // The icon is looked up three folders above the application's base directory, not
-                // next to the executable.
+                // next to the executable. If it is not there, the logo is left empty.
                 var basePath = Path.GetFullPath(
                     Path.Combine(AppContext.BaseDirectory, @"..\..\..")
                 );
                 var iconPath = Path.Combine(basePath, "Assets", "Icons", "ValroZo.ico");
-                var bytes = File.ReadAllBytes(iconPath);
+                var bytes = File.Exists(iconPath) ? File.ReadAllBytes(iconPath) : Array.Empty<byte>();
                 // The icon is inlined as Base64 because the listener answers only one request, so
                 // the page cannot fetch it separately.
                 var base64 = Convert.ToBase64String(bytes);
