@@ -34,7 +34,7 @@ namespace ValleVia.Enums {
             JSON,
             [Description("application/x-www-form-urlencoded")]
             FORM_URL_ENCODED,
-            [Description("application/octet-stream")]
+            [Description("multipart/form-data")]
             MULTIPART_FORM_DATA
         }
 
