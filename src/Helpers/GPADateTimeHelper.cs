@@ -29,7 +29,9 @@ internal class GPADateTimeHelper
     public static double SecondsBetween(DateTime from, DateTime to) => (to - from).TotalSeconds;
 
     public static string ToIso8601(DateTime dt, bool withMilliseconds = false)
-        => withMilliseconds ? dt.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture) : dt.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
+        => withMilliseconds
+            ? (dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt).ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture)
+            : (dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt).ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture);
 
     /// <summary>
     /// Unspecified values are treated as local time before conversion, so the "Z" suffix always
