@@ -185,8 +185,8 @@ namespace ValleVia.Helpers
                 Grid.SetColumnSpan(rightalign, 1);
 
                 // Smart sizing
-                leftalign.HorizontalAlignment = HorizontalAlignment.Stretch;
-                rightalign.HorizontalAlignment = HorizontalAlignment.Stretch;
+                leftalign.HorizontalAlignment = ToHorizontalAlignment(GetLeftAlign(grid));
+                rightalign.HorizontalAlignment = ToHorizontalAlignment(GetRightAlign(grid));
 
                 // Only the second panel animates, sliding down from 20 pixels above as it moves
                 // into row 1.
@@ -194,7 +194,7 @@ namespace ValleVia.Helpers
             }
             else
             {
-                // Restore also sets the alignments back, undoing the Stretch applied in the small
+                // Restore also sets the alignments back, undoing the alignments applied in the small
                 // layout.
                 RestoreOriginalLayout(grid);
 
