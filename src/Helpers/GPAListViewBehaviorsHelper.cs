@@ -168,9 +168,8 @@ namespace ValleVia.Helpers
         }
 
         /// <summary>
-        /// Runs on every Loaded, and each run adds another anonymous handler that is never removed.
-        /// A list that is unloaded and reloaded several times executes the command once per load
-        /// for a single double-click.
+        /// Runs on every Loaded and replaces any earlier double-click handler, so a list that is
+        /// unloaded and reloaded executes the command once for a single double-click.
         /// </summary>
         private static void UiListView_Loaded(object sender, RoutedEventArgs e)
         {
@@ -178,27 +177,33 @@ namespace ValleVia.Helpers
                 return;
 
             // Only handle the double-click where it originated.
-            uiList.AddHandler(Control.MouseLeftButtonDownEvent, new MouseButtonEventHandler((s, ev) =>
-            {
-                // ClickCount of 2 comes from the second press of a double-click. Presses three and
-                // onward are ignored.
-                if (ev.ClickCount == 2)
-                {
-                    // Find the item that was double-clicked.
-                    var dep = ev.OriginalSource as DependencyObject;
-                    var listViewItem = FindParent<Wpf.Ui.Controls.ListViewItem>(dep);
-                    if (listViewItem == null)
-                        return;
+            uiList.RemoveHandler(Control.MouseLeftButtonDownEvent, new MouseButtonEventHandler(UiListView_MouseLeftButtonDown));
+            uiList.AddHandler(Control.MouseLeftButtonDownEvent, new MouseButtonEventHandler(UiListView_MouseLeftButtonDown), true);
+        }
 
-                    var command = GetDoubleClickCommand(uiList);
-                    // Use the DataContext of the item if available; otherwise fallback to SelectedItem.
-                    var parameter = listViewItem.DataContext ?? uiList.SelectedItem;
-                    if (command != null && parameter != null && command.CanExecute(parameter))
-                    {
-                        command.Execute(parameter);
-                    }
+        private static void UiListView_MouseLeftButtonDown(object s, MouseButtonEventArgs ev)
+        {
+            if (s is not Wpf.Ui.Controls.ListView uiList)
+                return;
+
+            // ClickCount of 2 comes from the second press of a double-click. Presses three and
+            // onward are ignored.
+            if (ev.ClickCount == 2)
+            {
+                // Find the item that was double-clicked.
+                var dep = ev.OriginalSource as DependencyObject;
+                var listViewItem = FindParent<Wpf.Ui.Controls.ListViewItem>(dep);
+                if (listViewItem == null)
+                    return;
+
+                var command = GetDoubleClickCommand(uiList);
+                // Use the DataContext of the item if available; otherwise fallback to SelectedItem.
+                var parameter = listViewItem.DataContext ?? uiList.SelectedItem;
+                if (command != null && parameter != null && command.CanExecute(parameter))
+                {
+                    command.Execute(parameter);
                 }
-            }), true);
+            }
         }
 
         private static T FindParent<T>(DependencyObject child) where T : DependencyObject
