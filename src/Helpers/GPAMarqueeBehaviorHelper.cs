@@ -69,7 +69,8 @@ namespace ValleVia.Helpers
 
         private static void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            if (sender is TextBlock tb)
+            // A TextBlock swapped out by Start has no parent; the host's Unloaded stops it.
+            if (sender is TextBlock tb && tb.Parent != null)
                 Stop(tb);
         }
         #endregion
@@ -144,8 +145,7 @@ namespace ValleVia.Helpers
 
             int index = parentPanel.Children.IndexOf(tb);
             // The TextBlock is removed from the tree but still read each frame as a font and brush
-            // template. Removing it raises Unloaded, which runs Stop after Running was already
-            // cleared but before the new state is set.
+            // template. Removing it raises Unloaded, which OnUnloaded ignores.
             parentPanel.Children.Remove(tb);
             parentPanel.Children.Insert(index, host);
 
@@ -163,15 +163,30 @@ namespace ValleVia.Helpers
             SetState(tb, state);
 
             // Hook rendering callback
-            CompositionTarget.Rendering += (_, __) => RenderMarquee(host, text, tb, state);
+            state.Host = host;
+            state.Text = text;
+            state.Handler = (_, __) => RenderMarquee(host, text, tb, state);
+            CompositionTarget.Rendering += state.Handler;
+            host.Unloaded += (_, __) => Stop(tb);
         }
         private static void Stop(TextBlock tb)
         {
             var state = GetState(tb);
-            // Once stopped, the state is not restarted, and the TextBlock is not put back into the
-            // panel.
+            // Once stopped, the TextBlock is put back into the panel with its text; a later
+            // Loaded starts it again.
             if (state != null)
+            {
+                tb.ClearValue(StateProperty);
                 state.Running = false;
+                CompositionTarget.Rendering -= state.Handler;
+                if (state.Host?.Parent is Panel panel)
+                {
+                    int index = panel.Children.IndexOf(state.Host);
+                    panel.Children.RemoveAt(index);
+                    panel.Children.Insert(index, tb);
+                }
+                tb.Text = state.Text;
+            }
         }
 
         private static void RenderMarquee(
@@ -255,6 +270,9 @@ namespace ValleVia.Helpers
             public double Speed;
             public MarqueeDirection Direction;
             public bool Running;
+            public EventHandler Handler;
+            public DrawingHost Host;
+            public string Text;
         }
 
         // Dependency object that simply hosts a Visual (works on .NET 8)
@@ -265,12 +283,15 @@ namespace ValleVia.Helpers
             public DrawingHost(Visual v)
             {
                 _visual = v;
+                AddVisualChild(v);
             }
 
             public void SetVisual(Visual v)
             {
-                // The new visual is handed back through GetVisualChild without AddVisualChild.
+                // The new visual replaces the old one as this element's visual child.
+                RemoveVisualChild(_visual);
                 _visual = v;
+                AddVisualChild(v);
                 InvalidateVisual();
             }
 
