@@ -601,7 +601,15 @@ namespace ValleVia.Helpers
                 // animation.
                 if (state.AnimationVersion != version)
                 {
-                    // 有更新的激活发生（快速多次点击等）：不要落到旧目标上
+                    // 有更新的激活发生（快速多次点击等）：不要落到旧目标上；
+                    // 若旧源指示条未参与新的动画，则把它归位
+                    if (sourceRectangle.TemplatedParent is WpfUiNavigationViewItem sourceItem
+                        && sourceItem != state.CurrentActiveItem
+                        && FindNearestPanelChild(sourceItem) != state.RaisedElement)
+                    {
+                        ResetTransforms(sourceRectangle);
+                        ClearTemporaryOpacity(sourceRectangle);
+                    }
                     return;
                 }
 
@@ -858,7 +866,7 @@ namespace ValleVia.Helpers
             // 异步触发导航
             navView.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (navView.FooterMenuItems is WpfUiNavigationViewItem item)
+                if (navView.FooterMenuItems.OfType<WpfUiNavigationViewItem>().FirstOrDefault() is WpfUiNavigationViewItem item)
                 {
                     if (item.Command?.CanExecute(item.CommandParameter) == true)
                         item.Command.Execute(item.CommandParameter);
