@@ -41,11 +41,26 @@ public static class GPAScrollViewerZoomHelper
         {
             EnsureScaleTransform(fe);
 
-            // These lambdas are added on every Loaded and never removed, and they capture the
-            // content present at that moment.
-            sv.PreviewMouseWheel += (_, args) => OnPreviewMouseWheel(fe, args);
-            sv.PreviewKeyDown += (_, args) => OnPreviewKeyDown(fe, args);
+            // The handlers are attached once and read the content present when each event arrives.
+            sv.PreviewMouseWheel -= OnScrollViewerPreviewMouseWheel;
+            sv.PreviewMouseWheel += OnScrollViewerPreviewMouseWheel;
+            sv.PreviewKeyDown -= OnScrollViewerPreviewKeyDown;
+            sv.PreviewKeyDown += OnScrollViewerPreviewKeyDown;
         }
+    }
+
+    private static void OnScrollViewerPreviewMouseWheel(object sender, MouseWheelEventArgs e)
+    {
+        if (sender is not ScrollViewer sv || sv.Content is not FrameworkElement fe) return;
+        EnsureScaleTransform(fe);
+        OnPreviewMouseWheel(fe, e);
+    }
+
+    private static void OnScrollViewerPreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        if (sender is not ScrollViewer sv || sv.Content is not FrameworkElement fe) return;
+        EnsureScaleTransform(fe);
+        OnPreviewKeyDown(fe, e);
     }
 
     private static void OnUnloaded(object sender, RoutedEventArgs e)
@@ -56,8 +71,12 @@ public static class GPAScrollViewerZoomHelper
         {
             // Passing null clears any running reset animation so it does not continue after
             // unload.
+            var x = st.ScaleX;
+            var y = st.ScaleY;
             st.BeginAnimation(ScaleTransform.ScaleXProperty, null);
             st.BeginAnimation(ScaleTransform.ScaleYProperty, null);
+            st.ScaleX = x;
+            st.ScaleY = y;
         }
     }
 
