@@ -373,7 +373,7 @@ namespace ValleVia.Helpers
                 decorator.Child = null;
                 decorator.Child = host;
             }
-            else if (parent is ContentControl contentControl)
+            else if (tb.Parent is ContentControl contentControl)
             {
                 if (!ReferenceEquals(contentControl.Content, tb)) // something went very wrong
                     return null;
