@@ -121,9 +121,8 @@ namespace ValleVia.Helpers
       if (sender is Wpf.Ui.Controls.TextBox textBox)
       {
         // The candidate text is the current text with the typed characters inserted at the caret.
-        // Any selected text is ignored, so typing over a selection is judged as if the selection
-        // stayed in place.
-        var currentText = textBox.Text.Insert(textBox.CaretIndex, e.Text);
+        // Any selected text is removed first, so typing over a selection is judged as a replacement.
+        var currentText = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
         // Chỉ chấp nhận nếu chuỗi hiện tại khớp đúng Regex (hoặc đang trong quá trình gõ)
         e.Handled = !Regex.IsMatch(currentText, @"^(?:\d{0,12}|\d{0,10}-\d{0,3})$");
       }
