@@ -56,6 +56,7 @@ namespace ValleVia.Helpers
 
             Validator.TryValidateObject(this, ctx, results, validateAllProperties: true);
 
+            var previousKeys = _errors.Keys.ToList();
             _errors.Clear();
             foreach (var r in results)
             {
@@ -67,6 +68,13 @@ namespace ValleVia.Helpers
                     }
                     _errors[member].Add(r.ErrorMessage ?? "Invalid");
                     ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(member));
+                }
+            }
+            foreach (var key in previousKeys)
+            {
+                if (!_errors.ContainsKey(key))
+                {
+                    ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(key));
                 }
             }
             OnPropertyChanged(nameof(HasErrors));
