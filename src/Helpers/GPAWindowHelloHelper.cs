@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using System.Security.Principal;
 using System.Text;
 
 namespace ValleVia.Helpers;
@@ -114,16 +115,31 @@ public static class GPAWindowHelloHelper
 			};
 
 			// A network logon checks the credentials without an interactive session; the returned
-			// token is only closed, never used.
+			// token is only used to confirm the account is the signed-in user, then closed.
 			int status = LsaLogonUser(lsaHandle, ref origin, LOGON_TYPE_NETWORK, authPkg, authBuffer, authBufferSize,
 				IntPtr.Zero, ref source, out var profile, out _, out _, out var token, out _, out _);
 
 			if (profile != IntPtr.Zero)
 				LsaFreeReturnBuffer(profile);
+			bool sameUser = false;
 			if (token != IntPtr.Zero)
-				CloseHandle(token);
+			{
+				try
+				{
+					if (status == 0)
+					{
+						using var identity = new WindowsIdentity(token);
+						using var current = WindowsIdentity.GetCurrent();
+						sameUser = identity.User != null && identity.User.Equals(current.User);
+					}
+				}
+				finally
+				{
+					CloseHandle(token);
+				}
+			}
 
-			return status == 0;
+			return status == 0 && sameUser;
 		}
 		finally
 		{
