@@ -237,12 +237,15 @@ public static class GPAZoomBehaviorHelper
         }
 
         // Only clear our zoom-related properties
-        fe.ClearValue(StepProperty);
-        // This also runs on Unloaded, so Step, MinScale, MaxScale and ResetScale set locally on
-        // the element fall back to their defaults if the element is loaded again.
-        fe.ClearValue(MinScaleProperty);
-        fe.ClearValue(MaxScaleProperty);
-        fe.ClearValue(ResetScaleProperty);
+        if (!GetEnableZoom(fe))
+        {
+            fe.ClearValue(StepProperty);
+            // Skipped on Unloaded, so Step, MinScale, MaxScale and ResetScale set locally on
+            // the element survive if the element is loaded again.
+            fe.ClearValue(MinScaleProperty);
+            fe.ClearValue(MaxScaleProperty);
+            fe.ClearValue(ResetScaleProperty);
+        }
     }
 
     /// <summary>
@@ -404,8 +407,9 @@ public static class GPAZoomBehaviorHelper
         double winHeight = window.ActualHeight;
 
         // Logical size of the element (natural size)
-        double elemWidth = fe.DesiredSize.Width > 0 ? fe.DesiredSize.Width : fe.ActualWidth;
-        double elemHeight = fe.DesiredSize.Height > 0 ? fe.DesiredSize.Height : fe.ActualHeight;
+        double scale = GetScale(fe).ScaleX;
+        double elemWidth = fe.DesiredSize.Width > 0 ? fe.DesiredSize.Width / scale : fe.ActualWidth;
+        double elemHeight = fe.DesiredSize.Height > 0 ? fe.DesiredSize.Height / scale : fe.ActualHeight;
 
         if (elemWidth <= 0 || elemHeight <= 0 || winWidth <= 0 || winHeight <= 0)
             return 2.0;
