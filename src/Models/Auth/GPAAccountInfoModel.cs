@@ -37,6 +37,7 @@ namespace ValleVia.Models.Auth
         [ObservableProperty]
         private string? _fullName;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(DateOfBirthDisplay))]
         private string? _dateOfBirth;
         [ObservableProperty]
         private string? _eIDLevel = string.Empty;
@@ -49,8 +50,10 @@ namespace ValleVia.Models.Auth
         [ObservableProperty]
         private string? _currentAddress;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(IssueDateDisplay))]
         private string? _issueDate;
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(ExpiryDateDisplay))]
         private string? _expiryDate;
         [ObservableProperty]
         private string? _companyName;
@@ -184,8 +187,8 @@ namespace ValleVia.Models.Auth
             }
         }
         /// <summary>
-        /// Same rules as DateOfBirthDisplay. None of the three display properties is raised when
-        /// its source changes, so they update only when the binding is read again.
+        /// Same rules as DateOfBirthDisplay. Each of the three display properties is raised when
+        /// its source changes.
         /// </summary>
         public string? IssueDateDisplay
         {
