@@ -174,7 +174,10 @@ namespace ValleVia.Models.Controls.Certificate
             {
                 if (e.NewItems != null)
                     foreach (GPACertInfoModel item in e.NewItems)
+                    {
+                        item.PropertyChanged -= Item_PropertyChanged;
                         item.PropertyChanged += Item_PropertyChanged;
+                    }
 
                 if (e.OldItems != null)
                     foreach (GPACertInfoModel item in e.OldItems)
