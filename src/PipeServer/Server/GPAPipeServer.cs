@@ -205,6 +205,10 @@ public class GPAPipeServer : IDisposable
         {
             Logger.Error($"PIPE CLIENT ERROR client={session.Id}", ex);
         }
+        finally
+        {
+            RemoveClient(session.Id);
+        }
     }
 
     private async Task<string> ReadMessageAsync(NamedPipeServerStream pipe, CancellationToken token)
