@@ -212,7 +212,7 @@ namespace ValleVia.PipeServer.Server
 
                     if (!acceptedAsActiveClient)
                     {
-                        await RejectClientAsync(clientId, pipe);
+                        _ = RejectClientAsync(clientId, pipe);
                         pipe = null;
                         continue;
                     }
@@ -939,11 +939,10 @@ namespace ValleVia.PipeServer.Server
 
             _disposed = true;
 
-            StopAsync()
-                .GetAwaiter()
-                .GetResult();
-
-            _cts.Dispose();
+            _ = StopAsync()
+                .ContinueWith(
+                    _ => _cts.Dispose(),
+                    TaskScheduler.Default);
 
             GC.SuppressFinalize(this);
         }
