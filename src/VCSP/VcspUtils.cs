@@ -446,6 +446,9 @@ namespace ValleVia.VCSP
                         Marshal.FreeHGlobal(pKeyProvInfo);
                     }
 
+                    NativeMethods.CertCloseStore(hUserCertStore, 0);
+                    hUserCertStore = IntPtr.Zero;
+
                     // Nếu người dùng chọn LOCAL_MACHINE
                     if (localMachine)
                     {
@@ -506,6 +509,10 @@ namespace ValleVia.VCSP
                                 Marshal.FreeHGlobal(pKeyProvInfo);
                             }
                         }
+                    }
+                    if (hUserCertStore != IntPtr.Zero)
+                    {
+                        NativeMethods.CertCloseStore(hUserCertStore, 0);
                     }
                 }
                 catch (Exception ex)
@@ -610,6 +617,9 @@ namespace ValleVia.VCSP
                         Marshal.FreeHGlobal(pKeyProvInfo);
                     }
 
+                    NativeMethods.CertCloseStore(hUserCertStore, 0);
+                    hUserCertStore = IntPtr.Zero;
+
                     // Nếu người dùng chọn LOCAL_MACHINE
                     if (localMachine)
                     {
@@ -672,6 +682,10 @@ namespace ValleVia.VCSP
                                 Marshal.FreeHGlobal(pKeyProvInfo);
                             }
                         }
+                    }
+                    if (hUserCertStore != IntPtr.Zero)
+                    {
+                        NativeMethods.CertCloseStore(hUserCertStore, 0);
                     }
                 }
                 catch (Exception ex)
