@@ -94,7 +94,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 ValidTo = GPACertificateHelper.GetCertificateInfo()["NotAfter"],
                                 Subject = GPACertificateHelper.GetCertificateInfo()["Subject"],
                                 Version = GPACertificateHelper.GetCertificateInfo()["Version"],
-                                IssuerDN = new VcspUtils.IssuerDN() { C = GPACertificateHelper.GetSubjectField("C") ?? string.Empty, O = GPACertificateHelper.GetSubjectField("O") ?? string.Empty, CN = GPACertificateHelper.GetSubjectField("CN") ?? string.Empty },
+                                IssuerDN = new VcspUtils.IssuerDN() { C = GPACertificateHelper.GetIssuerField("C") ?? string.Empty, O = GPACertificateHelper.GetIssuerField("O") ?? string.Empty, CN = GPACertificateHelper.GetIssuerField("CN") ?? string.Empty },
                                 IsNew = false,
                                 Type = CertificateType.TRUSTED_SIC
                             };
