@@ -43,6 +43,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
         [RelayCommand]
         private async Task RelayFaceLogin(object obj)
         {
+            var loCloseLoading = false;
+
             try
             {
                 // Build 10240 is the first Windows 10 release; older systems skip Windows Hello
@@ -59,6 +61,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         {
                             case global::Windows.Security.Credentials.UI.UserConsentVerificationResult.Verified:
                                 await GPAHelper.ShowLoadingAsync();
+                                loCloseLoading = true;
                                 await GPASessionService.Instance.LoadSession(false);
 
                                 // Without a navigation service or shared data, the identity fetch
@@ -98,6 +101,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                             // Runs even when no session was loaded, in which case
                                             // the token object keeps whatever values it already
                                             // held, or stays null.
+                                            loCloseLoading = false;
                                             LoginCommand.Execute(obj);
                                         }
                                     }
@@ -156,9 +160,10 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                 GPAHelper.EnableWindow();
                 GPAHelper.WindowFocus(true);
                 
-                // The loading overlay is closed here only when the refresh token is known to be
-                // expired; on other paths it stays open for the command that runs next.
-                if (GPASessionService.Instance.RefreshTokenExpired.HasValue == true && GPASessionService.Instance.RefreshTokenExpired.Value == true)
+                // The loading overlay is closed here when the refresh token is known to be
+                // expired or when no follow-up command took it over; otherwise it stays open for
+                // the command that runs next.
+                if (loCloseLoading || (GPASessionService.Instance.RefreshTokenExpired.HasValue == true && GPASessionService.Instance.RefreshTokenExpired.Value == true))
                 {
                     await GPAHelper.CloseLoadingAsync();
                 }
