@@ -207,9 +207,12 @@ namespace ValleVia.ViewModels.Controls.Auth.Logout
                 GPAVCSPHelper.Instance.UnregisterCertFromStore();
 
                 // Update UI state
-                GPAMainViewModel.SharedSystemtray.IsShowLogout = false;
-                // The tray is accessed without a null check here, unlike in Logout; a null tray
-                // throws, is caught below and the method returns false with LOGOUT never sent.
+                var systemtray = GPAMainViewModel.SharedSystemtray;
+                if (systemtray != null)
+                {
+                    systemtray.IsShowLogout = false;
+                }
+                // The tray update is skipped when no tray exists, as in Logout.
                 WeakReferenceMessenger.Default.Send(new GPAMessageViewModelService(GPAMVVMEnum.MessageType.LOGOUT, new object()));
 
                 if (IsLogoutBySystemTray == true)
