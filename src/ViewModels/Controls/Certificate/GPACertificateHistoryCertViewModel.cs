@@ -238,6 +238,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
             }
             finally
             {
+                await GPAHelper.CloseLoadingAsync();
             }
         }
 
