@@ -175,7 +175,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                         {
                             // Only the first entry of the certificate chain is used as the signing
                             // certificate. Credentials with no usable first entry are skipped.
-                            if (string.IsNullOrEmpty(credentialsCerrtData.Cert?.Certificates?[0] ?? string.Empty)) continue;
+                            if (string.IsNullOrEmpty(credentialsCerrtData.Cert?.Certificates?.FirstOrDefault() ?? string.Empty)) continue;
 
                             GPACertificateHelper certificateHelper = new GPACertificateHelper(credentialsCerrtData.Cert?.Certificates?[0]);
 
@@ -193,9 +193,9 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                 Version = certificateHelper.GetCertificateInfo()["Version"],
                                 IssuerDN = new VCSP.VcspUtils.IssuerDN
                                 {
-                                    C = certificateHelper.GetSubjectField("C") ?? string.Empty,
-                                    O = certificateHelper.GetSubjectField("O") ?? string.Empty,
-                                    CN = certificateHelper.GetSubjectField("CN") ?? string.Empty,
+                                    C = certificateHelper.GetIssuerField("C") ?? string.Empty,
+                                    O = certificateHelper.GetIssuerField("O") ?? string.Empty,
+                                    CN = certificateHelper.GetIssuerField("CN") ?? string.Empty,
                                 },
 
                                 IsNew = false,
