@@ -119,15 +119,16 @@ namespace ValleVia.ViewModels.Controls.Certificate
                         switch (status.ToUpper())
                         {
                             case STATUS_SIGN_SUCCESS:
-                                // On SUCCESS, a missing or empty link or an empty download is only
-                                // logged. No websocket reply or tray notice is sent for these
-                                // cases, only the finished broadcast.
+                                // On SUCCESS, a missing or empty link or an empty download is
+                                // logged and reported to the client as -1. No tray notice is shown
+                                // for these cases.
                                 if (doc.RootElement.TryGetProperty("link", out var linkDownloadElement))
                                 {
                                     linkDownload = linkDownloadElement.GetString()!;
                                     if (string.IsNullOrEmpty(linkDownload))
                                     {
                                         Logger.Error($"LINK DOWNLOAD FILE NULL OR EMPTY");
+                                        GPAWebsocketServer.Instance.WebSocketGovHandler.SendErrorSignGov(-1);
                                     }
                                     else
                                     {
@@ -138,6 +139,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                         if (bytes == null || bytes.Length == 0)
                                         {
                                             Logger.Error($"DOWNLOAD FAILED OR EMPTY FILE");
+                                            GPAWebsocketServer.Instance.WebSocketGovHandler.SendErrorSignGov(-1);
                                         }
                                         else
                                         {
@@ -157,6 +159,10 @@ namespace ValleVia.ViewModels.Controls.Certificate
                                             GPAHelper.ShowHintSystemtray(msg, BalloonIcon.Info, 5000);
                                         }
                                     }
+                                }
+                                else
+                                {
+                                    GPAWebsocketServer.Instance.WebSocketGovHandler.SendErrorSignGov(-1);
                                 }
                                 break;
                             case STATUS_SIGN_FAILED:
