@@ -235,6 +235,8 @@ namespace ValleVia.ViewModels.Controls.Certificate
         {
             await _trustedSICRequestLock.WaitAsync();
 
+            PipeServer.Payload.Request.Vcsp.VCSPKspRequest kspRequest = null;
+
             try
             {
                 string credentialId;
@@ -247,7 +249,7 @@ namespace ValleVia.ViewModels.Controls.Certificate
                     return;
                 }
 
-                var kspRequest = JsonConvert.DeserializeObject<
+                kspRequest = JsonConvert.DeserializeObject<
                     PipeServer.Payload.Request.Vcsp.VCSPKspRequest>(request);
 
                 if (kspRequest == null)
@@ -357,6 +359,24 @@ namespace ValleVia.ViewModels.Controls.Certificate
             catch (Exception ex)
             {
                 Logger.Error(ex);
+
+                if (kspRequest != null)
+                {
+                    try
+                    {
+                        await PipeServer.Handle.VCSP
+                            .VcspKspResponseSender
+                            .SendErrorAsync(
+                                clientId,
+                                kspRequest.RequestId,
+                                PipeServer.Handle.VCSP.VcspKspErrorCode.INTERNAL_ERROR,
+                                string.Empty);
+                    }
+                    catch (Exception exSend)
+                    {
+                        Logger.Error(exSend);
+                    }
+                }
             }
             finally
             {
