@@ -144,6 +144,7 @@ public partial class GPASingingHistoryCertViewModel : GPABaseViewModel, IRecipie
 
             // Load signing app
             var signingAppsDataResp = await API.GPAAPIManagement.Workflow.Instance.GetSigningAppListAsync();
+            await GPAHelper.CloseLoadingAsync();
             if (!signingAppsDataResp.IsSuccess)
             {
                 // With no connection the dialog is not opened at all. An expired refresh token
@@ -196,6 +197,7 @@ public partial class GPASingingHistoryCertViewModel : GPABaseViewModel, IRecipie
         catch (Exception ex)
         {
             Logger.Error(ex);
+            await GPAHelper.CloseLoadingAsync();
         }
     }
 
