@@ -331,9 +331,9 @@ namespace ValleVia.ViewModels.Controls.PlanBilling
                             AuthSharedDataModel.CurrentAccount = account;
                         }
                         IsPayAsSign = account.UserRoleLevel == GPAAuthEnum.UserRoleLevel.PERSONAL_PAY_AS_YOU_SIGN || account.UserRoleLevel == GPAAuthEnum.UserRoleLevel.ENTERPRISE_PAY_AS_YOU_SIGN;
-                        // The label texts change only after RefreshTotalMembers below runs
-                        // InitilizeText, so these notifications go out before the new account's
-                        // labels are set.
+                        // The label texts are set for the new account before these notifications
+                        // go out.
+                        InitilizeText();
                         OnPropertyChanged(nameof(EmailLabelText));
                         OnPropertyChanged(nameof(AddressLabelText));
                         OnPropertyChanged(nameof(AccountNameLabelText));
@@ -350,10 +350,9 @@ namespace ValleVia.ViewModels.Controls.PlanBilling
                             PlanBillingSharedDataModel.UpdatePagingBillings();
                             RefreshTotalMembers();
 
-                            // This subscribes to LanguageChanged again on every account switch
-                            // that has plan data, on top of the constructor's subscription, so
-                            // OnLanguageChanged can run once per subscription for a single
-                            // language change.
+                            // Any earlier subscription is removed first, so OnLanguageChanged
+                            // runs once for a single language change.
+                            GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
                             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
                         }
 
