@@ -407,6 +407,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
                     return;
                 }
 
+                if (base.GetErrors(nameof(TotalAmountText)).Cast<object>().Any())
+                {
+                    Logger.Error("INVALID AMOUNT " + TotalAmountText);
+                    return;
+                }
+
                 // The company account is built from the form only outside the business-create
                 // flow. In that flow the account was already filled in the constructor.
                 if (!ParentViewModel.IsOnlyBusinessCreateCompany)
