@@ -110,7 +110,7 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
                 if (IsPayAsYouSignPlan)
                 {
                     LabelTextCyclePrice =
-                        "PriceDataObj";
+                        GPALanguageService.Instance.GetValue("Price");
 
                     // When the amount is null the concatenation still yields the currency suffix
                     // alone.
