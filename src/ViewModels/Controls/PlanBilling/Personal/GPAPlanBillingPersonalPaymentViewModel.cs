@@ -16,6 +16,7 @@ using ValleVia.ViewModels.General;
 using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 
 #endregion #=============================================================================================================#
 
@@ -315,12 +316,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Personal
                     else
                     {
                         // For a regular plan change the deduction is the current
-                        // TotalDeductionAmount text, which starts as "25,000". It is parsed with
-                        // the current culture. Example: total 500,000 gives 475,000. A total under
+                        // TotalDeductionAmount text, which starts as "25,000". Both are parsed with
+                        // the invariant culture. Example: total 500,000 gives 475,000. A total under
                         // 25,000 is charged in full.
-                        if (decimal.TryParse(ParentViewModel.SelectedPlanInfo?.TotalAmount?.ToString(), out decimal totalAmount))
+                        if (decimal.TryParse(ParentViewModel.SelectedPlanInfo?.TotalAmount?.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal totalAmount))
                         {
-                            if (decimal.TryParse(TotalDeductionAmount, out decimal totalDuctionAmount))
+                            if (decimal.TryParse(TotalDeductionAmount, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal totalDuctionAmount))
                             {
                                 if (totalAmount < totalDuctionAmount)
                                 {
