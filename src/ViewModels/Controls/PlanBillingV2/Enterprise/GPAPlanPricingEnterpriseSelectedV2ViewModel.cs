@@ -236,6 +236,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
             ErrorMessageContactEmail = string.Empty;
 
             OnPropertyChanged(nameof(CanExecute));
+            CheckCanSubmit();
 
         }
         #endregion
@@ -800,6 +801,10 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
                 IsGettingInformation = false;
                 OnPropertyChanged(nameof(IsInformationReady));
                 RequiredFieldEnabled = true;
+                if (string.IsNullOrEmpty(CompanyName))
+                {
+                    IsEnableCompanyName = true;
+                }
                 CheckCanSubmit();
             }
         }
