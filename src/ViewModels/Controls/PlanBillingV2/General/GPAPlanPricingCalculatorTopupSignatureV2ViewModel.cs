@@ -271,11 +271,11 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                         PlanBillingSharedDataV2Model?.SelectedPlanInfo?.TotalAmountAPI = 0;
                         PlanBillingSharedDataV2Model?.SelectedPlanInfo?.TotalSignatures = "0";
                         // Choosing the custom option resets the quantity to the account minimum.
-                        // That runs OnQuantitySignatureChanged, which sets CanContinue back to
-                        // true straight after the assignment below. The quantity change is also
-                        // skipped when the minimum is already the current value.
-                        QuantitySignature = int.Parse(MinSig);
+                        // OnQuantitySignatureChanged is run explicitly so CanContinue is
+                        // re-evaluated even when the minimum is already the current value.
                         CanContinue = false;
+                        QuantitySignature = int.Parse(MinSig);
+                        OnQuantitySignatureChanged(QuantitySignature);
                     }
                     else
                     {
