@@ -668,8 +668,9 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
             _cts?.Cancel();
             _cts?.Dispose();
 
-            _cts = new CancellationTokenSource();
-            var token = _cts.Token;
+            var currentCts = new CancellationTokenSource();
+            _cts = currentCts;
+            var token = currentCts.Token;
 
             try
             {
@@ -737,7 +738,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                 // The source is cancelled before it is disposed so any loop still holding its
                 // token sees the cancellation. The field is then reset so Cancel and Dispose do
                 // not touch a disposed source.
-                if (_cts != null)
+                if (_cts != null && _cts == currentCts)
                 {
                     if (!_cts.IsCancellationRequested)
                         await _cts.CancelAsync();
