@@ -319,11 +319,13 @@ namespace ValleVia.ViewModels.Controls.Setting
                 IsOnSysNotify = GPAHelper.StringToBool(sysNotify, false);
             }
 
-            // Each load assigns false here. The first assignment moves these from null, so their
-            // handlers write the keys to the ini file and send a notification message on every
-            // construction.
-            IsOnCertNotify = false;
-            IsOnPaymentsNotify = false;
+            // Each load assigns the stored value, or false when the key is missing. The first
+            // assignment moves these from null, so their handlers write the keys to the ini file
+            // and send a notification message on every construction.
+            string certNotify = GPAIniService.Instance.GetValue("APP", "SYS NOTIFY CERT");
+            IsOnCertNotify = !string.IsNullOrEmpty(certNotify) && GPAHelper.StringToBool(certNotify, false);
+            string paymentsNotify = GPAIniService.Instance.GetValue("APP", "SYS NOTIFY PAYMENTS");
+            IsOnPaymentsNotify = !string.IsNullOrEmpty(paymentsNotify) && GPAHelper.StringToBool(paymentsNotify, false);
         }
 
         partial void OnIsOnWindowHelloIniChanged(bool value)
