@@ -155,7 +155,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                 GPABaseViewModel? sharedCurrentViewModel = GPAMainViewModel.SharedCurrentViewModel;
                 if (sharedCurrentViewModel is GPAMainCertViewModel mainCertViewModel)
                 {
-                    if (mainCertViewModel.CurrentScreenCert is GPATrustedSICWebviewViewModel)
+                    if (ReferenceEquals(mainCertViewModel.CurrentScreenCert, this))
                     {
                         // Only the two webview states trigger a reload. Any other state, including
                         // null, does nothing but still closes the loading indicator in the finally
@@ -275,7 +275,7 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                 GPABaseViewModel? sharedCurrentViewModel = GPAMainViewModel.SharedCurrentViewModel;
                 if (sharedCurrentViewModel is GPAMainCertViewModel mainCertViewModel)
                 {
-                    if (mainCertViewModel.CurrentScreenCert is GPATrustedSICWebviewViewModel)
+                    if (ReferenceEquals(mainCertViewModel.CurrentScreenCert, this))
                     {
                         switch (this.CertSharedDataModel?.TrustedSICShareDataModel?.TrustedSICCurrentState)
                         {
@@ -683,9 +683,9 @@ namespace ValleVia.ViewModels.Controls.TrustedSIC
                                                         Version = certHelper.GetCertificateInfo()["Version"],
                                                         IssuerDN = new VcspUtils.IssuerDN()
                                                         {
-                                                            C = certHelper.GetSubjectField("C") ?? string.Empty,
-                                                            O = certHelper.GetSubjectField("O") ?? string.Empty,
-                                                            CN = certHelper.GetSubjectField("CN") ?? string.Empty,
+                                                            C = certHelper.GetIssuerField("C") ?? string.Empty,
+                                                            O = certHelper.GetIssuerField("O") ?? string.Empty,
+                                                            CN = certHelper.GetIssuerField("CN") ?? string.Empty,
                                                         },
                                                         IsNew = false,
                                                         Type = CertificateType.TRUSTED_SIC
