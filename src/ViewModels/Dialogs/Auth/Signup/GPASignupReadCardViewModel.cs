@@ -185,6 +185,7 @@ namespace ValleVia.ViewModels.Dialogs.Auth.Signup
 
                         generalDialog.TextBlockTitle.Text = "GoPaperless Agent";
                         GPAKeycloakCheckCitizenPidDataResp checkCitizenId = await GPAOAuth2ReceiverV2.Instance.CheckVneidCitizenPidAsync(new GPAKeycloakCheckUserObj { CitizenPid = enteredId });
+                        GPALoadingViewModel.SharedLoading?.SafeClose();
 
                         if (checkCitizenId == null || !checkCitizenId.IsSuccess)
                         {
@@ -215,6 +216,8 @@ namespace ValleVia.ViewModels.Dialogs.Auth.Signup
             catch (Exception ex)
             {
                 Logger.Error($"{ex}");
+                GPALoadingViewModel.SharedLoading?.SafeClose();
+                GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgSystemError"], Hardcodet.Wpf.TaskbarNotification.BalloonIcon.Error);
             }
             finally
             {
