@@ -106,9 +106,8 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                 TotalAmountTarget = personalPackageVM.TargetPlanInfo?.TotalAmount;
                 // TotalAmount may contain thousands separators; commas are stripped before
                 // parsing, so "1,500,000" becomes 1500000 and, at 3000 per signature, rounds to
-                // 500 signatures. A null TargetPlanInfo or TotalAmount makes Replace throw here,
-                // and the constructor does not catch it.
-                TotalSignaturesCalculated = GPAHelper.CalculateSigRound(double.Parse(TotalAmountTarget.Replace(",", string.Empty)),
+                // 500 signatures. A null TargetPlanInfo or TotalAmount leaves the count null.
+                TotalSignaturesCalculated = TotalAmountTarget == null ? null : GPAHelper.CalculateSigRound(double.Parse(TotalAmountTarget.Replace(",", string.Empty)),
                                                                         DefaultAmountPerSignature);
                 personalPlanIniText(personalPackageVM);
             }
@@ -119,7 +118,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                 TotalAmountTarget = enterprisePackageVM.TargetPlanInfo?.TotalAmount;
                 // Same conversion as the personal branch: the target amount with commas removed,
                 // divided into signatures at DefaultAmountPerSignature through CalculateSigRound.
-                TotalSignaturesCalculated = GPAHelper.CalculateSigRound(double.Parse(TotalAmountTarget.Replace(",", string.Empty)),
+                TotalSignaturesCalculated = TotalAmountTarget == null ? null : GPAHelper.CalculateSigRound(double.Parse(TotalAmountTarget.Replace(",", string.Empty)),
                                                                         DefaultAmountPerSignature);
                 enterprisePlanIniText(enterprisePackageVM);
             }
@@ -127,8 +126,8 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
             // The first option is always preselected so TotalSignaturesWithExtra has a package to
             // add. First throws if the collection is empty.
             SelectedAmount = AmountOptions?.First() ?? null!;
-            // The handler is attached to the singleton language service and is not detached in
-            // Dispose, so the service keeps this instance reachable.
+            // The handler is attached to the singleton language service and is detached in
+            // Dispose.
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
         }
 
@@ -234,13 +233,14 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
         }
 
         /// <summary>
-        /// Nothing of its own is released here; base.Dispose runs in finally so it happens even if
-        /// cleanup is added above and fails.
+        /// Detaches the language handler; base.Dispose runs in finally so it happens even if
+        /// cleanup above fails.
         /// </summary>
         public override void Dispose()
         {
             try
             {
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
             }
             catch (Exception ex)
             {
