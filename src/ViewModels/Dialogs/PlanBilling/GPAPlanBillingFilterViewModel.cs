@@ -111,7 +111,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
             // it.
             Initilize();
 
-            // Subscribes to a singleton event that Dispose does not detach, so the singleton keeps
+            // Subscribes to a singleton event; Dispose detaches it so the singleton does not keep
             // a reference to this instance.
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
         }
@@ -135,6 +135,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
         {
             try
             {
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
             }
             catch (Exception ex)
             {
