@@ -229,7 +229,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBillingV2
         {
             try
             {
-
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
             }
             catch (Exception ex)
             {
