@@ -141,7 +141,7 @@ public partial class GPAPlanBillinglEditV2ViewModel : GPABaseDialogViewModel
                     // account fields receives the values.
                     if (ParentViewModel.AuthSharedDataModel.CurrentAccount.IsPersonalRole)
                     {
-                        ParentViewModel.AuthSharedDataModel.CurrentAccount.ContactAddress = Address;
+                        ParentViewModel.AuthSharedDataModel.CurrentAccount.CurrentAddress = Address;
                         ParentViewModel.AuthSharedDataModel.CurrentAccount.ContactEmail = Email;
                     }
                     else
