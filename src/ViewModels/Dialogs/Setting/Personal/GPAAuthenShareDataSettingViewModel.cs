@@ -63,9 +63,8 @@ namespace ValleVia.ViewModels.Dialogs.Setting.Personal
         {
             _navigationService = navigationService;
             _messageType = messageType;
-            // Starts while the chained constructors have not yet run their bodies, so
-            // AuthSharedDataModel is still null at this point; the update task reads it only after
-            // it is scheduled on the thread pool.
+            // Starts while the chained constructor has not yet run its body, so
+            // DialogAddCertSharedDataModel is still null at this point.
             StartCountdownAsync();
         }
 
@@ -74,9 +73,12 @@ namespace ValleVia.ViewModels.Dialogs.Setting.Personal
             DialogAddCertSharedDataModel = sharedDataModel;
         } 
         
-        public GPAAuthenShareDataSettingViewModel(GPANavigationService navigationService, GPAAuthSharedDataModel authSharedDataModel, MessageType messageType) : this(navigationService, messageType)
+        public GPAAuthenShareDataSettingViewModel(GPANavigationService navigationService, GPAAuthSharedDataModel authSharedDataModel, MessageType messageType)
         {
+            _navigationService = navigationService;
+            _messageType = messageType;
             AuthSharedDataModel = authSharedDataModel;
+            StartCountdownAsync();
         }
 
         [RelayCommand]
