@@ -138,7 +138,7 @@ namespace ValleVia.ViewModels.Windows
             => Application.Current.Dispatcher.Invoke(() => this.IsDialogOverlayVisible = show);
 
         private void OnHideLoadingViewRequested(bool show)
-            => Application.Current.Dispatcher.Invoke(() => this.IsDialogOverlayVisible = show);
+            => Application.Current.Dispatcher.Invoke(() => this.IsLoadingVisible = show);
 
         /// <summary>
         /// Mirrors the navigation service's current screen into this view model whenever the
@@ -1154,8 +1154,8 @@ namespace ValleVia.ViewModels.Windows
                             var payload = messageViewModelService.Payload;
                             if (payload is GPADialogAuthharedDataModel dialogAuthharedData)
                             {
-                                // The loading view opened here is not closed in this branch. It is
-                                // left to whatever runs next, such as the login reload.
+                                // The loading view opened here is left to the login reload that runs
+                                // next; it is closed here only when there is no login view to reload.
                                 await GPAHelper.ShowLoadingAsync();
                                 Logger.Debug($"ACCEPTED ENTERPRISE INVITAION " + dialogAuthharedData.SelectedEnterpriseInvitation?.InvitedBy);
                                 await GPAAPIManagement.Workflow.Instance.ActionInvitation(new()
@@ -1171,6 +1171,10 @@ namespace ValleVia.ViewModels.Windows
                                         // An empty account model makes the cached login view
                                         // reload so the newly joined company shows up.
                                         mainLoginVMCache.LoginCommand.Execute(new GPAAccountInfoModel());
+                                    }
+                                    else
+                                    {
+                                        await GPAHelper.CloseLoadingAsync();
                                     }
                                 }
                                 GPAHelper.WindowFocus(true);
