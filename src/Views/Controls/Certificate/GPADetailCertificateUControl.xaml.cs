@@ -22,6 +22,7 @@ namespace ValleVia.Views.Controls.Certificate
         #endregion
 
         private ToolTip? _activeTooltip;
+        private object? _originalTooltip;
 
         public GPADetailCertificateUControl()
         {
@@ -100,6 +101,7 @@ namespace ValleVia.Views.Controls.Certificate
             // Gán tooltip cho element hiện tại để hiển thị
             // Lưu ý: WPF cho phép 1 ToolTip object được gán nhiều lần cho nhiều element khác nhau nếu logic hợp lệ, 
             // nhưng để an toàn và cấu trúc rõ ràng, ta gán lại trước khi mở.
+            if (!ReferenceEquals(element.ToolTip, _activeTooltip)) _originalTooltip = element.ToolTip;
             element.ToolTip = _activeTooltip;
             _activeTooltip.IsOpen = true;
         }
@@ -113,6 +115,7 @@ namespace ValleVia.Views.Controls.Certificate
                 // style, so the "Copied" text and checkmark from a click never carry over to the
                 // next hover.
                 _activeTooltip.IsOpen = false;
+                if (sender is FrameworkElement leftElement && ReferenceEquals(leftElement.ToolTip, _activeTooltip)) leftElement.ToolTip = _originalTooltip;
             }
 
             // Reset biến để lần sau tạo lại nguyên bản (Import state)
@@ -131,7 +134,7 @@ namespace ValleVia.Views.Controls.Certificate
             {
                 Wpf.Ui.Controls.TextBlock tb => tb.Text,
                 System.Windows.Controls.ContentControl cc => cc.Content?.ToString() ?? "",
-                _ => element.ToolTip?.ToString() ?? ""
+                _ => (ReferenceEquals(element.ToolTip, _activeTooltip) ? _originalTooltip : element.ToolTip)?.ToString() ?? ""
             };
 
             // Empty or whitespace-only values are not copied, so the clipboard keeps its previous
