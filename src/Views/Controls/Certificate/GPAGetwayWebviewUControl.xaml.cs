@@ -39,6 +39,14 @@ namespace ValleVia.Views.Controls.Certificate
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
             GPALanguageService.LanguageCurrentCultureChanged += OnCultureNameChanged;
             GPAThemeManagerService.ThemeKindChanged += OnThemeKindChanged;
+            Unloaded += GPAGetwayWebviewUControl_Unloaded;
+        }
+
+        private void GPAGetwayWebviewUControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
+            GPALanguageService.LanguageCurrentCultureChanged -= OnCultureNameChanged;
+            GPAThemeManagerService.ThemeKindChanged -= OnThemeKindChanged;
         }
 
         private async void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -46,6 +54,12 @@ namespace ValleVia.Views.Controls.Certificate
 
             try
             {
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
+                GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
+                GPALanguageService.LanguageCurrentCultureChanged -= OnCultureNameChanged;
+                GPALanguageService.LanguageCurrentCultureChanged += OnCultureNameChanged;
+                GPAThemeManagerService.ThemeKindChanged -= OnThemeKindChanged;
+                GPAThemeManagerService.ThemeKindChanged += OnThemeKindChanged;
                 // A WPF element can have only one logical parent. The shared WebView2 has to be
                 // detached from its previous panel before Children.Add, or Add throws.
                 if (WebWiewGetway?.Parent is Panel oldParent)
@@ -320,7 +334,7 @@ namespace ValleVia.Views.Controls.Certificate
             var builder = new UriBuilder(uri)
             {
                 Query = query.ToString(),
-                Port = -1
+                Port = uri.IsDefaultPort ? -1 : uri.Port
             };
 
             WebWiewGetway.CoreWebView2.Navigate(builder.ToString());
