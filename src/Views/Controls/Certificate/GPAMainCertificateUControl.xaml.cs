@@ -107,10 +107,10 @@ namespace ValleVia.Views.Controls.Certificate
                     item.IsActive = false;
                 }
 
-                // Matching compares TargetPageType with the event-args type; when nothing matches,
+                // Matching compares TargetPageType with the navigated page type; when nothing matches,
                 // every menu item stays inactive.
                 NavigationViewItem matchedMenuItem = navigationView.MenuItems.OfType<NavigationViewItem>()
-                                                .FirstOrDefault(i => i.TargetPageType == args.GetType());
+                                                .FirstOrDefault(i => args.Page != null && i.TargetPageType == args.Page.GetType());
 
                 if (matchedMenuItem != null)
                 {
