@@ -16,7 +16,7 @@ namespace ValleVia.Views.Controls.Certificate
 
         /// <summary>
         /// Clears every menu item, then activates the one whose TargetPageType equals the
-        /// event-args type; with no match none stays active.
+        /// navigated page's type; with no match none stays active.
         /// </summary>
         private void NavViewHistoryCert_Navigated(NavigationView sender, NavigatedEventArgs args)
         {
@@ -36,7 +36,7 @@ namespace ValleVia.Views.Controls.Certificate
                 }
 
                 NavigationViewItem matchedMenuItem = navigationView.MenuItems.OfType<NavigationViewItem>()
-                                                .FirstOrDefault(i => i.TargetPageType == args.GetType());
+                                                .FirstOrDefault(i => args.Page != null && i.TargetPageType == args.Page.GetType());
 
                 if (matchedMenuItem != null)
                 {
