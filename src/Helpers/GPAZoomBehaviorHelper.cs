@@ -222,17 +222,25 @@ public static class GPAZoomBehaviorHelper
         // Stop animations and reset
         if (fe.LayoutTransform is ScaleTransform st)
         {
-            // Passing null drops the animation clock, so the property goes back to its base value
-            // and later direct assignments are no longer overridden.
+            // Passing null drops the animation clock, so later direct assignments are no longer
+            // overridden; the scale it held is kept as the base value.
+            var x = st.ScaleX;
+            var y = st.ScaleY;
             st.BeginAnimation(ScaleTransform.ScaleXProperty, null);
             st.BeginAnimation(ScaleTransform.ScaleYProperty, null);
+            st.ScaleX = x;
+            st.ScaleY = y;
         }
         else if (fe.LayoutTransform is TransformGroup tg)
         {
             foreach (var scale in tg.Children.OfType<ScaleTransform>())
             {
+                var x = scale.ScaleX;
+                var y = scale.ScaleY;
                 scale.BeginAnimation(ScaleTransform.ScaleXProperty, null);
                 scale.BeginAnimation(ScaleTransform.ScaleYProperty, null);
+                scale.ScaleX = x;
+                scale.ScaleY = y;
             }
         }
 
