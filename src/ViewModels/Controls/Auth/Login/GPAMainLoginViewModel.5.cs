@@ -78,10 +78,9 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
 
                         foreach (var item in data.CredentialInfos)
                         {
-                            // Credentials whose first certificate is missing or empty are skipped.
-                            // An empty Certificates array would still throw on [0] and end in the
-                            // outer catch.
-                            if (string.IsNullOrEmpty(item.Cert?.Certificates?[0] ?? string.Empty)) continue;
+                            // Credentials whose first certificate is missing or empty are skipped,
+                            // an empty Certificates array too.
+                            if (string.IsNullOrEmpty(item.Cert?.Certificates?.FirstOrDefault() ?? string.Empty)) continue;
                             GPACertificateHelper GPACertificateHelper = new GPACertificateHelper(item.Cert?.Certificates?[0]);
                             var tmpCertModel = new GPACertInfoModel
                             {
