@@ -288,7 +288,7 @@ namespace ValleVia.Views.Controls.TrustedSIC
             var uriBuilder = new UriBuilder(uri)
             {
                 Query = queryParams.ToString(),
-                Port = -1
+                Port = uri.IsDefaultPort ? -1 : uri.Port
             };
 
             WebWiewTrustedSIC.CoreWebView2.Navigate(uriBuilder.ToString());
