@@ -15,6 +15,7 @@ using ValleVia.Views.Controls.Auth;
 using Hardcodet.Wpf.TaskbarNotification;
 using log4net;
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -260,14 +261,13 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Enterprise
                     }
                     else
                     {
-                        if (decimal.TryParse(ParentViewModel.SelectedPlanInfo?.TotalAmount?.ToString(), out decimal selectedAmount))
+                        if (decimal.TryParse(ParentViewModel.SelectedPlanInfo?.TotalAmount?.ToString(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal selectedAmount))
                         {
-                            if (decimal.TryParse(TotalDeductionAmount, out decimal deductionAmount))
+                            if (decimal.TryParse(TotalDeductionAmount, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal deductionAmount))
                             {
                                 // With no switch flag set, the deduction is the field's initial
-                                // "25,000". It parses only where the current culture accepts a
-                                // comma as a group separator. If it fails to parse, the amount due
-                                // stays 0.
+                                // "25,000", parsed with the invariant culture like the plan total.
+                                // If it fails to parse, the amount due stays 0.
                                 finalAmount = selectedAmount < deductionAmount ? selectedAmount : selectedAmount - deductionAmount;
                             }
                         }
