@@ -342,6 +342,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Enterprise
                     return;
                 }
 
+                if (base.GetErrors(nameof(TotalAmountText)).Cast<object>().Any())
+                {
+                    Logger.Error("INVALID AMOUNT " + TotalAmountText);
+                    return;
+                }
+
                 // The signature count and amount are copied into the shared model before
                 // navigating, because the payment screen is built from that model.
                 PlanBillingSharedDataModel.PlanInfo.SignaturesCalculated = SignatureCount;

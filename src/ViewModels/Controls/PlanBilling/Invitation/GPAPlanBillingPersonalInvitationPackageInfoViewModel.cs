@@ -302,6 +302,12 @@ public partial class GPAPlanBillingPersonalInvitationPackageInfoViewModel : GPAB
                     return;
                 }
 
+                if (base.GetErrors(nameof(TotalAmountText)).Cast<object>().Any())
+                {
+                    Logger.Error("INVALID AMOUNT " + TotalAmountText);
+                    return;
+                }
+
                 // Good to go
 
                 AuthSharedDataModel = new()

@@ -290,6 +290,12 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Personal
                     return;
                 }
 
+                if (base.GetErrors(nameof(TotalAmountText)).Cast<object>().Any())
+                {
+                    Logger.Error("INVALID AMOUNT " + TotalAmountText);
+                    return;
+                }
+
                 // Update PlanInfo
                 PlanBillingSharedDataModel.PlanInfo.SignaturesCalculated = SignatureCount;
                 PlanBillingSharedDataModel.PlanInfo.AmountCalculated = FormattedTotalAmount;
