@@ -527,6 +527,10 @@ public partial class GPACreateCompanyViewModel : GPABaseDialogViewModel
         finally
         {
             IsGettingInformation = false;
+            if (string.IsNullOrEmpty(CompanyName))
+            {
+                IsEnableCompanyName = true;
+            }
             OnPropertyChanged(nameof(IsInformationReady));
             OnPropertyChanged(nameof(IsAllowSubmit));
             OnPropertyChanged(nameof(CanExecute));
