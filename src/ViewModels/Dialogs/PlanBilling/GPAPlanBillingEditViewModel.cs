@@ -124,7 +124,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                 if (ParentViewModel.AuthSharedDataModel != null &&
                     ParentViewModel.AuthSharedDataModel.CurrentAccount != null)
                 {
-                    // Personal accounts prefill from PersonalName, PersonalNumber, CurrentAddress
+                    // Personal accounts prefill from PersonalName, PersonalNumber, ContactAddress
                     // and ContactEmail; other accounts use CompanyName, TaxCode, InvoiceAddress
                     // and InvoiceEmail.
                     if (ParentViewModel.AuthSharedDataModel.CurrentAccount.IsPersonalRole)
@@ -133,7 +133,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                         // are already marked touched once the constructor finishes.
                         AccountName = ParentViewModel.AuthSharedDataModel.CurrentAccount.PersonalName;
                         DocumentNumber = ParentViewModel.AuthSharedDataModel?.CurrentAccount?.PersonalNumber;
-                        Address = ParentViewModel.AuthSharedDataModel?.CurrentAccount?.CurrentAddress;
+                        Address = ParentViewModel.AuthSharedDataModel?.CurrentAccount?.ContactAddress;
                         Email = ParentViewModel.AuthSharedDataModel?.CurrentAccount?.ContactEmail;
                     }
                     else
@@ -234,9 +234,8 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                 {
                     if (ParentViewModel.AuthSharedDataModel.CurrentAccount != null)
                     {
-                        // For personal accounts the address is written to ContactAddress, but it
-                        // was prefilled from CurrentAddress, so the edited value goes to a
-                        // different property than the one it was read from.
+                        // For personal accounts the address is written back to ContactAddress,
+                        // the property it was prefilled from.
                         if (ParentViewModel.AuthSharedDataModel.CurrentAccount.IsPersonalRole)
                         {
                             ParentViewModel.AuthSharedDataModel.CurrentAccount.ContactAddress = Address;
