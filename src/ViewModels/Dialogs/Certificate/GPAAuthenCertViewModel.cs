@@ -285,6 +285,7 @@ namespace ValleVia.ViewModels.Dialogs.Certificate
         {
             try
             {
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
                 if (_cts != null)
                 {
                     Logger.Debug($">>> DISPOSING CANCELING COUNTDOWN...");

@@ -148,7 +148,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
                 PlanBillingSharedDataModel = ParentViewModel.PlanBillingSharedDataModel;
             }
 
-            // Subscribes to a singleton event that Dispose does not detach, so the singleton keeps
+            // Subscribes to a singleton event; Dispose detaches it so the singleton does not keep
             // a reference to this instance.
             GPALanguageService.Instance.LanguageChanged += OnLanguageChanged;
         }
@@ -276,7 +276,7 @@ namespace ValleVia.ViewModels.Dialogs.PlanBilling
         {
             try
             {
-
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
             }
             catch (Exception ex)
             {

@@ -209,6 +209,7 @@ public partial class GPAPlanBillingTopupV2ViewModel : GPABaseDialogViewModel
     {
         try
         {
+            GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
         }
         catch (Exception ex)
         {

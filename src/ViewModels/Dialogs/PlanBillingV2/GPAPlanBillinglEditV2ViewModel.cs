@@ -172,6 +172,7 @@ public partial class GPAPlanBillinglEditV2ViewModel : GPABaseDialogViewModel
     {
         try
         {
+            GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
         }
         catch (Exception e)
         {

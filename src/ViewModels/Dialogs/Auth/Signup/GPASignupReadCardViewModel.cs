@@ -232,7 +232,7 @@ namespace ValleVia.ViewModels.Dialogs.Auth.Signup
         {
             try
             {
-
+                GPALanguageService.Instance.LanguageChanged -= OnLanguageChanged;
             }
             catch (Exception ex)
             {
