@@ -183,7 +183,9 @@ public class NavigationView : System.Windows.Controls.Control
             other.IsActive = ReferenceEquals(other, item);
         SelectedItem = item;
         RaiseEvent(new RoutedEventArgs(SelectionChangedEvent, this));
-        RaiseEvent(new NavigatedEventArgs(NavigatedEvent, this, item.TargetPageType));
+        // As in the library, only an item with a page navigates; Page is that page.
+        if (item.TargetPageType != null)
+            RaiseEvent(new NavigatedEventArgs(NavigatedEvent, this, Activator.CreateInstance(item.TargetPageType)));
     }
 }
 
