@@ -187,15 +187,19 @@ public class ApiClientTests
     public async Task AFailedStatusIsAFailureExceptTheWorkflowsCode4539()
     {
         await ServeAsync(("/tax-info/get-tax-info", 500, "{\"error_code\":\"9\"}", null),
-            ("/workflow/credentials-list", 400, "{\"error_code\":\"4539\",\"credentialIDs\":[]}", null));
+            ("/workflow/credentials-list", 400, "{\"error_code\":\"4539\",\"credentialIDs\":[]}", null),
+            ("/getway/upload", 502, "<html>Bad Gateway</html>", null));
 
         var failed = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowCredentialsCertDataResp>(LocalServer.BaseUrl + "/tax-info/get-tax-info");
         var noCertificate = await GPAAPIManagement.Workflow.Instance.GetCredentialListAsync();
+        // A status whose body is a page, not JSON, is still the server's own status.
+        var htmlPage = await GPAConnectionNormal.Instance.CallApiAsync<GPAWorkflowCredentialsCertDataResp>(LocalServer.BaseUrl + "/getway/upload");
 
         Assert.False(failed.IsSuccess);
         Assert.Equal(System.Net.HttpStatusCode.InternalServerError, failed.StatusCode);
         Assert.Equal("9", failed.Data!.ErrorCode);
         Assert.True(noCertificate.IsSuccess);
+        Assert.Equal((System.Net.HttpStatusCode.BadGateway, null), (htmlPage.StatusCode, htmlPage.Data));
     }
 
     [Fact]
@@ -234,6 +238,8 @@ public class ApiClientTests
         var renewal = LocalServer.Single("/keycloak/token");
         Assert.Contains("grant_type=refresh_token", renewal.Body);
         Assert.DoesNotContain(LocalServer.Requests, r => r.PathAndQuery.StartsWith("/tax-info"));
+        // The certificate list, which answers with no body here, tells its caller the same.
+        Assert.True((await GPAAPIManagement.Workflow.Instance.GetCredentialListAsync()).IsExpiredRefreshToken);
     }
 
     [Fact]

@@ -59,6 +59,19 @@ public class LocalServersTests
         Assert.Contains("\"requestId\":\"r-2\"", busy);
         Assert.Contains("\"code\":1001", busy);
 
+        // A client that never writes does not hold the pipe: once the first leaves, the next is served.
+        using var silent = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+        await silent.ConnectAsync(5000);
+        first.Dispose();
+        while (server.GetConnectedClients().Count > 0)
+            await Task.Delay(50);
+        var next = new TaskCompletionSource<string>();
+        server.MessageReceived += (_, message) => { next.TrySetResult(message); return Task.CompletedTask; };
+        using var third = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+        await third.ConnectAsync(5000);
+        await WriteFrameAsync(third, "{\"RequestId\":\"r-3\"}");
+        Assert.Contains("r-3", await next.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+
         await server.StopAsync();
     }
 

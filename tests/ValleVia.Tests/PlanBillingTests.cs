@@ -43,5 +43,9 @@ public class PlanBillingTests
         // The extra package chosen in the dialog's list is added to the converted signatures.
         dialog.SelectedAmount = dialog.AmountOptions[1];
         Assert.Equal(566, dialog.TotalSignaturesWithExtra);
+
+        // With no balance given the dialog still opens, with nothing converted.
+        packages.TargetPlanInfo.TotalAmount = null;
+        Assert.Null(new GPAPlanBillingConfirmChangePlanViewModel(new GPANavigationService(), packages).TotalSignaturesCalculated);
     }
 }

@@ -41,6 +41,11 @@ public class PlanPricingTests
         Assert.Equal(30000m, personal.PlanBillingSharedDataV2Model!.SelectedPlanInfo.TotalAmountAPI);
         Assert.Equal("20", personal.PlanBillingSharedDataV2Model.SelectedPlanInfo.TotalSignatures);
 
+        // The custom choice starts at the minimum, priced, and lets the buyer go on.
+        personal.InitializeAmountSignatureOptions();
+        personal.SelectedAmountSignatureOption = personal.AmountSignatureOpttions.Single(o => o.IsCustomize);
+        Assert.Equal((10, true, 15000m), (personal.QuantitySignature, personal.CanContinue, personal.PlanBillingSharedDataV2Model.SelectedPlanInfo.TotalAmountAPI));
+
         var enterprise = Calculator(GPAAuthEnum.UserRole.ENTERPRISE);
         enterprise.QuantitySignature = 50;
         Assert.Equal(false, enterprise.CanContinue);

@@ -32,6 +32,8 @@ public class SignInTests
         // The redirect repeats the language the login page was opened with.
         Assert.Contains("redirect_uri=http://127.0.0.1", form);
         Assert.Matches("callback-deep-link-hosted\\?lang=(en|vi)", form);
+        // The page the browser gets back says so, also where no logo is installed beside the program.
+        Assert.Contains(GPALanguageService.Instance.GetValue("WebLoginSuccessTitle"), GPAHtmlPageBuilder.BuildSuccessPage());
     }
 
     [Fact]
