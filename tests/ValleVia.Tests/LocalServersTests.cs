@@ -63,8 +63,7 @@ public class LocalServersTests
         using var silent = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
         await silent.ConnectAsync(5000);
         first.Dispose();
-        while (server.GetConnectedClients().Count > 0)
-            await Task.Delay(50);
+        Assert.True(SpinWait.SpinUntil(() => server.GetConnectedClients().Count == 0, 5000));
         var next = new TaskCompletionSource<string>();
         server.MessageReceived += (_, message) => { next.TrySetResult(message); return Task.CompletedTask; };
         using var third = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
