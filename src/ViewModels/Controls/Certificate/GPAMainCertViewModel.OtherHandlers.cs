@@ -35,8 +35,8 @@ public partial class GPAMainCertViewModel
     // Kept out of the build: the first commit's second message handler, its backup pipe handler and
     // its password-dialog cancel of a TrustedSIC signing, written against another program's
     // router, activation, IPC and dialog classes, which exist nowhere here. The certificate screen
-    // handles its messages in .6.cs, the pipe in PipeServer_MessageReceived and the cancel in
-    // PerformTrustedSICCancelAsync (.4.cs).
+    // handles its messages in .Messages.cs, the pipe in PipeServer_MessageReceived and the cancel in
+    // PerformTrustedSICCancelAsync (.TrustedSICSigning.cs).
 
     /// <summary>
     /// This is async void because it is a message handler. Only some cases catch their own
