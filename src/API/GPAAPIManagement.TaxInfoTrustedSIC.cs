@@ -391,16 +391,13 @@ namespace ValleVia.API
                             ExpiresIn = 300
                         };
 
-                        // The stored theme setting and the selected theme are read but not used.
                         // Only the effective theme picks the template.
-                        var currentAppTheme = Services.GPAIniService.Instance.GetValue("APP", "THEME");
-                        var selectedTheme = Services.GPAThemeManagerService.CurrentThemeKind;
                         var actualTheme = Services.GPAThemeManagerService.EffectiveThemeKind;
                         // Only the light theme gets a fixed UI template id. Dark and any other
                         // theme send an empty id.
                         var templateUIID = actualTheme switch
                         {
-                            GPAGUIEnum.ThemeKind.LIGHT => "247c384e-bb5f-4b11-b3b3-9003ad801727",
+                            GPAGUIEnum.ThemeKind.LIGHT => Constants.GPAAPIConstants.TrustedSICEndpoints.LIGHT_THEME_ID,
                             GPAGUIEnum.ThemeKind.DARK => string.Empty,
                             _ => string.Empty
                         };

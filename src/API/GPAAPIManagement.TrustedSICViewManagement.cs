@@ -68,15 +68,13 @@ namespace ValleVia.API
                         }
                     };
 
-                    var theme = GPAIniService.Instance.GetValue("APP", "THEME");
-                    var currentTheme = GPAThemeManagerService.CurrentThemeKind;
-                    var theme2 = GPAThemeManagerService.EffectiveThemeKind;
+                    var effectiveTheme = GPAThemeManagerService.EffectiveThemeKind;
                     // Only the effective light theme sends a template id; any other theme sends an
                     // empty string. The effective kind is used rather than the saved INI value or
                     // the current kind.
-                    request.View.TemplateGUIId = theme2 switch
+                    request.View.TemplateGUIId = effectiveTheme switch
                     {
-                        ThemeKind.LIGHT => "247c384e-bb5f-4b11-b3b3-9003ad801727",
+                        ThemeKind.LIGHT => Constants.GPAAPIConstants.TrustedSICEndpoints.LIGHT_THEME_ID,
                         _ => string.Empty,
                     };
 
