@@ -86,7 +86,7 @@ public partial class GPAAPIManagement
               certificateDataResp.TotalRecords = long.Parse(totalRecords);
           }
           else
-            GPAAPIManagement.Logger.Error((object) "NOT FOUND HEADER RESP KEY x-total-records");
+            GPAAPIManagement.Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
           result.Data.IsSuccess = true;
           return result.Data;
         }
@@ -141,7 +141,7 @@ public partial class GPAAPIManagement
               workflowConsumeHistoryDataResp.TotalRecords = long.Parse(totalRecords);
           }
           else
-            GPAAPIManagement.Logger.Error((object) "NOT FOUND HEADER RESP KEY x-total-records");
+            GPAAPIManagement.Logger.Error("NOT FOUND HEADER RESP KEY x-total-records");
           result.Data.IsSuccess = true;
           return result.Data;
         }

@@ -45,7 +45,7 @@ namespace ValleVia.Converters
                     {
                         BillingMode.MONTHLY => (decimal)plan.SignaturesPerMonth,
                         BillingMode.YEARLY => (decimal)plan.SignaturesPerYear,
-                        BillingMode.ON_DEMAND => (decimal)plan.OnDemand,
+                        BillingMode.ON_DEMAND => plan.OnDemand,
                         _ => 0m
                     };
 

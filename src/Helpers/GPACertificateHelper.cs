@@ -144,7 +144,7 @@ namespace ValleVia.Helpers
 
         public Dictionary<string, string> GetCertificateInfo()
         {
-            var basicInfo = new Dictionary<string, string>
+            var result = new Dictionary<string, string>
             {
                 ["Subject"] = Subject ?? string.Empty,
                 ["Issuer"] = Issuer ?? string.Empty,
@@ -161,7 +161,6 @@ namespace ValleVia.Helpers
 
             // Prefixed keys such as Subject.CN and Issuer.CN keep the two parsed names from
             // overwriting each other or the basic entries.
-            var result = basicInfo;
 
             // Merge detailed Subject and Issuer info with prefixes
             var subjectInfo = GetSubjectInfo();

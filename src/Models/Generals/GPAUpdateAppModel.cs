@@ -17,7 +17,7 @@ namespace ValleVia.Models.Generals
         private string _sizeText = string.Empty;
 
         // Giá trị phần trăm
-        public double Percentage => TotalBytes > 0 ? Math.Round((double)(BytesReceived * 100d / TotalBytes), 2) : 0;
+        public double Percentage => TotalBytes > 0 ? Math.Round(BytesReceived * 100d / TotalBytes, 2) : 0;
 
         /// <summary>
         /// Either byte count also notifies Percentage, which is computed: 512 of 2048 gives 25, 1

@@ -837,8 +837,7 @@ namespace ValleVia.ViewModels.Windows
                         }
                     }
 
-                    var resp2 = await GPAAPIManagement.TrustedBillings.Instance.GetCustomerAysnc(taxCode, idNumber);
-                    var trustedBillingsCurstomerInfo = resp2;
+                    var trustedBillingsCurstomerInfo = await GPAAPIManagement.TrustedBillings.Instance.GetCustomerAysnc(taxCode, idNumber);
 
                     if (trustedBillingsCurstomerInfo is null || !trustedBillingsCurstomerInfo.IsSuccess)
                     {
@@ -864,8 +863,7 @@ namespace ValleVia.ViewModels.Windows
 
                     if (!string.IsNullOrEmpty(trustedBillingsCustomerId))
                     {
-                        var resp3 = await GPAAPIManagement.TrustedBillings.Instance.GetCurrentPlanAysnc(trustedBillingsCustomerId);
-                        trustedBillingsPcm = resp3;
+                        trustedBillingsPcm = await GPAAPIManagement.TrustedBillings.Instance.GetCurrentPlanAysnc(trustedBillingsCustomerId);
                         if (trustedBillingsPcm is null)
                         {
                             Logger.Error($"CAN'T GET TB CURRENT PLAN CAUSE RESP IS NULL");

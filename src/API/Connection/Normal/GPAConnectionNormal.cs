@@ -341,9 +341,7 @@ namespace ValleVia.API.Connection.Normal
                             };
                         }
 
-                        var result1 = await GPAOAuth2ReceiverV2.Instance.GetTokenByRefreshTokenAsync(refreshToken);
-
-                        var result = result1;
+                        var result = await GPAOAuth2ReceiverV2.Instance.GetTokenByRefreshTokenAsync(refreshToken);
 
                         // The refresh call signals failure by returning a GPAConnectionNormalResp.
                         // Any other result counts as a refreshed session, and the loop re-reads

@@ -322,7 +322,7 @@ namespace ValleVia.ViewModels.Dialogs.Certificate
                     // An ActionName that cannot be parsed, case-insensitively, falls back to enum
                     // value 0. Only ADD sets the titles, so any other action leaves them
                     // as they were.
-                    CertificateAction actionType = (CertificateAction)(Enum.TryParse<CertificateAction>(DialogAddCertSharedDataModel.ActionName, true, out var result) ? result : 0);
+                    CertificateAction actionType = Enum.TryParse<CertificateAction>(DialogAddCertSharedDataModel.ActionName, true, out var result) ? result : 0;
                     switch (actionType)
                     {
                         case CertificateAction.ADD:

@@ -44,7 +44,7 @@ namespace ValleVia.Views.Controls.Setting
                 if (sender == null)
                     return;
 
-                NavigationView navigationView = (NavigationView)sender;
+                NavigationView navigationView = sender;
                 // A null page gives a null type, so any item whose TargetPageType is null would be
                 // marked active.
                 Type? pageType = args.Page?.GetType();

@@ -55,7 +55,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 // is sent as profile -1.
                                 var pResult = await GPAAPIManagement.Workflow.Instance.SwitchAccountAsync(new GPAWorkflowAccountSwitchDataReq()
                                 {
-                                    ProfileId = (long)(pGPAAccountInfoModelUpdate.AccountId ?? -1),
+                                    ProfileId = pGPAAccountInfoModelUpdate.AccountId ?? -1,
 
                                 });
                                 if (!pResult.IsSuccess)
@@ -130,7 +130,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                     }
                                     var pResultRollback = await GPAAPIManagement.Workflow.Instance.SwitchAccountAsync(new GPAWorkflowAccountSwitchDataReq()
                                     {
-                                        ProfileId = (long)(pCurrentProfileAccount?.AccountId ?? -1),
+                                        ProfileId = pCurrentProfileAccount?.AccountId ?? -1,
                                         IsShowLoading = true,
 
                                     });
@@ -237,9 +237,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                             pLogoutVM.LogoutWithoutFormCommand.Execute(null);
                             pLogoutVM = null;
                         }
-                        if (pMessageViewModelService.Payload is GPAServiceEnum.DeeplinkCodeAction pAction)
+                        if (pMessageViewModelService.Payload is GPAServiceEnum.DeeplinkCodeAction pDeeplinkAction)
                         {
-                            var pDeeplinkAction = pAction;
                             if (pDeeplinkAction == GPAServiceEnum.DeeplinkCodeAction.LOGIN_REQUIRED)
                             {
                                 // When the login screen is already the current view, there is no

@@ -42,8 +42,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     AppModelBase.Notifications = new System.Collections.ObjectModel.ObservableCollection<GPANotificationModel>();
                 }
 
-                var response = await ValleVia.API.GPAAPIManagement.TrustedSIC.Instance.GetCredentialsAysnc(isShowLoading);
-                var data = response;
+                var data = await ValleVia.API.GPAAPIManagement.TrustedSIC.Instance.GetCredentialsAysnc(isShowLoading);
                 if (!data.IsSuccess)
                 {
                     // No failure hint is shown when the refresh token has expired, and the result
@@ -69,8 +68,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         // later shows in both the full list and the filtered list.
                         ObservableCollection<GPACertInfoModel> GPAListCertInfoModel = new ObservableCollection<GPACertInfoModel>();
                         ObservableCollection<GPACertInfoModel> GPAListCertCertInfoModel = new ObservableCollection<GPACertInfoModel>();
-                        var serverTime = await GPAHelper.GetServerTimeAndParseGMT7(GPAHelperEnum.DateTimePattern.DateMonthYearFull, GPAHelperEnum.DateTimeDelimiter.Slash);
-                        string serverDateTime = serverTime;
+                        string serverDateTime = await GPAHelper.GetServerTimeAndParseGMT7(GPAHelperEnum.DateTimePattern.DateMonthYearFull, GPAHelperEnum.DateTimeDelimiter.Slash);
                         if (!string.IsNullOrEmpty(serverDateTime))
                         {
                             Logger.Debug($"SERVER DT CHECK EXP CERT {serverDateTime}");
@@ -142,10 +140,9 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         // server-time call is made here, so this value can differ from
                         // serverDateTime used for the expiry checks.
                         DateTime? localDt = DateTime.Now;
-                        var temps = await GPAHelper.GetServerTimeAndParseGMT7(
+                        string localDtString = await GPAHelper.GetServerTimeAndParseGMT7(
                             GPAHelperEnum.DateTimePattern.DateMonthYearFull,
                             GPAHelperEnum.DateTimeDelimiter.Slash);
-                        string localDtString = temps;
                         if (!string.IsNullOrEmpty(localDtString))
                         {
                             // If Parse returns null, localDt becomes null and localDt.Value below
