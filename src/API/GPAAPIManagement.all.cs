@@ -92,11 +92,11 @@ public partial class GPAAPIManagement
         }
         // On failure the result carries the session-expiry and connection flags so the caller can
         // tell a lost session from a lost connection.
-        GPAWorkflowHistoryCertificateDataResp certificateDataResp1 = new GPAWorkflowHistoryCertificateDataResp();
-        certificateDataResp1.IsSuccess = false;
-        certificateDataResp1.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
-        certificateDataResp1.IsDisconnectedInternet = result.IsDisconnectedInternet;
-        return certificateDataResp1;
+        GPAWorkflowHistoryCertificateDataResp failureResp = new GPAWorkflowHistoryCertificateDataResp();
+        failureResp.IsSuccess = false;
+        failureResp.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
+        failureResp.IsDisconnectedInternet = result.IsDisconnectedInternet;
+        return failureResp;
       }
       catch (Exception ex)
       {
@@ -146,11 +146,11 @@ public partial class GPAAPIManagement
           return result.Data;
         }
         // Same failure mapping as for certificate transactions.
-        GPAWorkflowConsumeHistoryDataResp workflowConsumeHistoryDataResp1 = new GPAWorkflowConsumeHistoryDataResp();
-        workflowConsumeHistoryDataResp1.IsSuccess = false;
-        workflowConsumeHistoryDataResp1.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
-        workflowConsumeHistoryDataResp1.IsDisconnectedInternet = result.IsDisconnectedInternet;
-        return workflowConsumeHistoryDataResp1;
+        GPAWorkflowConsumeHistoryDataResp failureResp = new GPAWorkflowConsumeHistoryDataResp();
+        failureResp.IsSuccess = false;
+        failureResp.IsExpiredRefreshToken = result.IsExpiredRefreshToken;
+        failureResp.IsDisconnectedInternet = result.IsDisconnectedInternet;
+        return failureResp;
       }
       catch (Exception ex)
       {

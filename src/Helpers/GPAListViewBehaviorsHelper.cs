@@ -259,8 +259,8 @@ namespace ValleVia.Helpers
                 return;
 
             // If the clicked element is inside a ButtonBase, do not trigger click command.
-            var isButton = FindParent<ButtonBase>(dep);
-            if (isButton is not null)
+            var parentButton = FindParent<ButtonBase>(dep);
+            if (parentButton is not null)
                 return;
 
             var listViewItem = FindParent<Wpf.Ui.Controls.ListViewItem>(dep);

@@ -500,7 +500,7 @@ namespace ValleVia.API.Connection.Normal
                     // A null response maps to BadRequest with empty headers. A successful response
                     // that falls through after a JsonException also lands here, with IsSuccess
                     // false.
-                    var result2 = new GPAConnectionNormalResult<TResponse>
+                    var failureResult = new GPAConnectionNormalResult<TResponse>
                     {
                         IsSuccess = false,
                         StatusCode = response?.StatusCode ?? HttpStatusCode.BadRequest,
@@ -513,7 +513,7 @@ namespace ValleVia.API.Connection.Normal
                     {
                         try
                         {
-                            result2.Data = JsonConvert.DeserializeObject<TResponse>(resultError);
+                            failureResult.Data = JsonConvert.DeserializeObject<TResponse>(resultError);
                         }
                         catch (JsonException ex)
                         {
@@ -521,7 +521,7 @@ namespace ValleVia.API.Connection.Normal
                         }
                     }
 
-                    return result2;
+                    return failureResult;
                 }
                 catch (Exception ex)
                 {

@@ -131,13 +131,13 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
             };
             // "All" is compared against the localized text for the current language. A selection
             // saved under the other language will not match it and is sent as a real value.
-            var isAll = GPALanguagesHelper.Instance.Text["All"];
+            var allText = GPALanguagesHelper.Instance.Text["All"];
 
             // A CAName equal to the localized "All" becomes an empty string, and the empty string
             // asks the search for every issuer. The other fields below follow the same rule.
             if (!string.IsNullOrEmpty(workflowHistoryData.CAName))
             {
-                if (workflowHistoryData.CAName.Equals(isAll))
+                if (workflowHistoryData.CAName.Equals(allText))
                 {
                     // cause if name is All that mean will search all with empty string param
                     workflowHistoryData.CAName = string.Empty;
@@ -146,7 +146,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
 
             if (!string.IsNullOrEmpty(workflowHistoryData.CertificateAuthorityName))
             {
-                if (workflowHistoryData.CertificateAuthorityName.Equals(isAll))
+                if (workflowHistoryData.CertificateAuthorityName.Equals(allText))
                 {
                     // cause if name is All that mean will search all with empty string param
                     workflowHistoryData.CertificateAuthorityName = string.Empty;
@@ -155,7 +155,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
 
             if (!string.IsNullOrEmpty(workflowHistoryData.SigningAppName))
             {
-                if (workflowHistoryData.SigningAppName.Equals(isAll))
+                if (workflowHistoryData.SigningAppName.Equals(allText))
                 {
                     // cause if name is All that mean will search all with empty string param
                     workflowHistoryData.SigningAppName = string.Empty;
@@ -177,7 +177,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
                     {
                         if (!string.IsNullOrEmpty(workflowHistoryData.Status?.Name))
                         {
-                            if (workflowHistoryData.Status.Name.Equals(isAll))
+                            if (workflowHistoryData.Status.Name.Equals(allText))
                             {
                                 // cause if name is All that mean will search all with empty string param
                                 workflowHistoryData.Status.Name = string.Empty;
@@ -199,7 +199,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
                     {
                         if (!string.IsNullOrEmpty(workflowHistoryData.Status?.Name))
                         {
-                            if (workflowHistoryData.Status.Name.Equals(isAll))
+                            if (workflowHistoryData.Status.Name.Equals(allText))
                             {
                                 // cause if name is All that mean will search all with empty string param
                                 workflowHistoryData.Status.Name = string.Empty;
@@ -252,7 +252,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
 
             // Update the text variable for the combo box filter certificate
             // Refresh the CertificatesByHUBCA ComboBox text to adapt to culture name changes
-            var isAll = GPALanguagesHelper.Instance.Text["All"];
+            var allText = GPALanguagesHelper.Instance.Text["All"];
             // Items tagged "ALL" get the localized "All" text, which keeps them equal to the text
             // that ApplyFilter compares against.
             if (DialogAddCertSharedDataModel?.CertSharedDataModel?.CertificatesByHUBCA != null && DialogAddCertSharedDataModel?.CertSharedDataModel?.CertificatesByHUBCA.Count > 0)
@@ -263,7 +263,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
                     {
                         if (certificateInfo.Tag.Equals("ALL"))
                         {
-                            certificateInfo.CertProvider = isAll;
+                            certificateInfo.CertProvider = allText;
                         }
                     }
                 }
@@ -278,7 +278,7 @@ public partial class GPAFilterHistoryCertViewModel : GPABaseDialogViewModel
                     {
                         if (certificateInfo.Tag.Equals("ALL"))
                         {
-                            certificateInfo.SigningAppName = isAll;
+                            certificateInfo.SigningAppName = allText;
                         }
                     }
                 }

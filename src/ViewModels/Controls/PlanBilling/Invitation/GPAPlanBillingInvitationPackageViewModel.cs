@@ -168,8 +168,8 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
         /// </summary>
         public GPAPlanBillingInvitationPackageViewModel()
         {
-            UpdateTextMonthly();
-            UpdateTextYearly();
+            UpdateTextPersonal();
+            UpdateTextEnterprise();
         }
 
         /// <summary>
@@ -190,8 +190,8 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
 
             // The price texts are filled in the constructor, before the view binds, and are not
             // refreshed afterwards.
-            UpdateTextMonthly();
-            UpdateTextYearly();
+            UpdateTextPersonal();
+            UpdateTextEnterprise();
 
             GPAHelper.WindowFocus();
         }
@@ -290,7 +290,7 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
                         // This case does not assign PlanType, so SelectedPlanInfo keeps the
                         // PlanType from the last selection, or the model's default on first use.
                         // Its amount and signature count come from the Year properties, which
-                        // UpdateTextMonthly fills from the PAY_AS_SIGN_YEARLY descriptions.
+                        // UpdateTextPersonal fills from the PAY_AS_SIGN_YEARLY descriptions.
                         case GPAPlanBillingEnum.PlanPackageType.PERSONAL_PAY_AS_YOU_SIGN:
                             {
                                 SelectedPlanInfo.TotalAmount = PayAsSignTotalAmountYear;
@@ -435,7 +435,7 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
                             }
                         // This case does not assign PlanType either. Its amount and signatures
                         // come from PayAsSignTotalAmount and PayAsSignTotalSignatures, which
-                        // UpdateTextYearly fills from the enterprise PAY_AS_SIGN_MONTHLY
+                        // UpdateTextEnterprise fills from the enterprise PAY_AS_SIGN_MONTHLY
                         // descriptions, separate from the personal pay-as-sign fields.
                         case GPAPlanBillingEnum.PlanPackageType.ENTERPRISE_PAY_AS_YOU_SIGN:
                             {
@@ -488,12 +488,11 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
         #region METHODS
 
         /// <summary>
-        /// Despite its name, this fills every personal package string, both monthly and yearly
-        /// values, from the PlanPricingPersonal descriptions. The detail page gets these strings
+        /// Fills every personal package string, both monthly and yearly values, from the PlanPricingPersonal descriptions. The detail page gets these strings
         /// unchanged through SelectedPlanInfo, so prices and counts stay preformatted text and are
         /// never parsed here.
         /// </summary>
-        private void UpdateTextMonthly()
+        private void UpdateTextPersonal()
         {
             /* PERSONAL */
 
@@ -520,11 +519,10 @@ namespace ValleVia.ViewModels.Controls.PlanBilling.Invitation
         }
 
         /// <summary>
-        /// Despite its name, this fills every enterprise package string, both monthly and yearly,
-        /// from the PlanPricingEnterprise descriptions. The two methods write disjoint properties,
+        /// Fills every enterprise package string, both monthly and yearly, from the PlanPricingEnterprise descriptions. The two methods write disjoint properties,
         /// so their call order does not matter.
         /// </summary>
-        private void UpdateTextYearly()
+        private void UpdateTextEnterprise()
         {
             /* ENTERPRISE */
 

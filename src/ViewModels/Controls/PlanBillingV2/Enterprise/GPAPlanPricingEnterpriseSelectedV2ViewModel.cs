@@ -1018,11 +1018,11 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.Enterprise
 
         partial void OnReferralCodeChanged(string? value)
         {
-            // The local is true when a code is present. Only a non-empty code is copied to the
-            // selected plan, so clearing the field keeps the previous code there.
-            bool isReferralCodeEmpty = !string.IsNullOrEmpty(value);
+            // Only a non-empty code is copied to the selected plan, so clearing the field keeps the
+            // previous code there.
+            bool hasReferralCode = !string.IsNullOrEmpty(value);
 
-            if (isReferralCodeEmpty)
+            if (hasReferralCode)
             {
                 if (PlanBillingSharedDataV2Model?.SelectedPlanInfo is { } selectedPlanInfo)
                 {
