@@ -66,8 +66,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                     {
                         // The same model instances go into both collections, so setting IsNew
                         // later shows in both the full list and the filtered list.
-                        ObservableCollection<GPACertInfoModel> GPAListCertInfoModel = new ObservableCollection<GPACertInfoModel>();
-                        ObservableCollection<GPACertInfoModel> GPAListCertCertInfoModel = new ObservableCollection<GPACertInfoModel>();
+                        ObservableCollection<GPACertInfoModel> certificates = new ObservableCollection<GPACertInfoModel>();
+                        ObservableCollection<GPACertInfoModel> filteredCertificates = new ObservableCollection<GPACertInfoModel>();
                         string serverDateTime = await GPAHelper.GetServerTimeAndParseGMT7(GPAHelperEnum.DateTimePattern.DateMonthYearFull, GPAHelperEnum.DateTimeDelimiter.Slash);
                         if (!string.IsNullOrEmpty(serverDateTime))
                         {
@@ -131,8 +131,8 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                                 }
                             }
 
-                            GPAListCertCertInfoModel.Add(tmpCertModel);
-                            GPAListCertInfoModel.Add(tmpCertModel);
+                            filteredCertificates.Add(tmpCertModel);
+                            certificates.Add(tmpCertModel);
                         }
 
                         // The reference time starts as local machine time and is replaced by
@@ -160,7 +160,7 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         // 09/05/2024 09:00:00, so a certificate valid from 09/05/2024 12:00:00 is
                         // marked new.
                         DateTime threshold = localDt.Value.AddHours(-24);
-                        var newOnes = GPAListCertCertInfoModel
+                        var newOnes = filteredCertificates
                                                 .Where(cert => cert.IssuedTo != null
                                                       && (GPADateTimeHelper.Parse(
                                                             cert.ValidFrom,
@@ -181,12 +181,12 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         {
                             if (CertSharedDataModel != null)
                             {
-                                CertSharedDataModel.Certificates = GPAListCertInfoModel;
+                                CertSharedDataModel.Certificates = certificates;
                             }
                         }
                         else
                         {
-                            CertSharedDataModel?.Certificates.AddRange(GPAListCertInfoModel);
+                            CertSharedDataModel?.Certificates.AddRange(certificates);
                         }
 
                         // Same replace-or-append rule as for Certificates, applied to the filtered
@@ -195,12 +195,12 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         {
                             if (CertSharedDataModel != null)
                             {
-                                CertSharedDataModel.FilteredCertificates = GPAListCertCertInfoModel;
+                                CertSharedDataModel.FilteredCertificates = filteredCertificates;
                             }
                         }
                         else
                         {
-                            CertSharedDataModel?.FilteredCertificates.AddRange(GPAListCertCertInfoModel);
+                            CertSharedDataModel?.FilteredCertificates.AddRange(filteredCertificates);
                         }
 
                         var vcspConfig = GPAVCSPHelper.Instance.LoadConfig();
@@ -208,11 +208,11 @@ namespace ValleVia.ViewModels.Controls.Auth.Login
                         // than as an empty list.
                         if (vcspConfig == null || vcspConfig.certStorage == null || vcspConfig.certStorage.Count == 0)
                         {
-                            GPAVCSPHelper.Instance.RegisterCertToStore(GPAListCertInfoModel.ToList(), null);
+                            GPAVCSPHelper.Instance.RegisterCertToStore(certificates.ToList(), null);
                         }
                         else
                         {
-                            GPAVCSPHelper.Instance.RegisterCertToStore(GPAListCertInfoModel.ToList(), vcspConfig.certStorage);
+                            GPAVCSPHelper.Instance.RegisterCertToStore(certificates.ToList(), vcspConfig.certStorage);
                         }
 
                         return true;
