@@ -221,7 +221,7 @@ namespace ValleVia.API
                             // This service code is treated as a success with an empty result.
                             // Callers can then carry on without a customer instead of reporting an
                             // error.
-                            if (resp.Data.Code.Equals("412601013"))
+                            if (resp.Data.Code.Equals(Constants.GPAAPIConstants.TrustedBillingsEndpoints.ERROR_CODE_NOT_FOUND_CUSTOMER_BY_TAX_ID))
                             {
                                 // Customer not found -> Bypass
                                 return new Response.Normal.TrustedBillings.GPATrustedBillingCustomerDataResp

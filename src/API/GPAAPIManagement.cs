@@ -247,7 +247,7 @@ namespace ValleVia.API
                     // Error code "4539" is treated as success and the server's own body is
                     // returned with IsSuccess set. A failure with no body falls through to the
                     // failure result below, which carries the token and connectivity flags.
-                    if (!result.IsSuccess && result.Data != null && "4539".Equals(result.Data.ErrorCode))
+                    if (!result.IsSuccess && result.Data != null && WorkflowEndpoints.ERROR_CODE_LIST_CERT_EMPTY.Equals(result.Data.ErrorCode))
                     {
                         result.Data.IsSuccess = true;
                         return result.Data;

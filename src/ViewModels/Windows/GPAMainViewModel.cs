@@ -1536,9 +1536,9 @@ namespace ValleVia.ViewModels.Windows
                                                         // failure gets the generic text.
                                                         switch (errorCode)
                                                         {
-                                                            case "295":
-                                                            case "273":
-                                                            case "1102633":
+                                                            case ERROR_CODE_NOT_CONFIG_DATA_ERROR:
+                                                            case ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE:
+                                                            case ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE_I:
                                                                 GPAHelper.ShowHintSystemtray(ErrorMsg, BalloonIcon.Error, 10000);
                                                                 break;
                                                             default:

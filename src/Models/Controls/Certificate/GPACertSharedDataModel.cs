@@ -327,7 +327,7 @@ namespace ValleVia.Models.Controls.Certificate
                 // A personal role counts as low balance below 100000 and any other role below
                 // 1000000. Exactly 0 is reported as ZERO before the threshold check, while a
                 // negative balance such as the initial -1 falls into LOW.
-                var thresholdLimit = IsPersonalRole ? 100000L : 1000000L;
+                var thresholdLimit = IsPersonalRole ? GPAConstants.WARNING_BLANCE_PERSONAL : GPAConstants.WARNING_BLANCE_ENTERPRISE;
                 if (balanceReference == 0L)
                 {
                     BalancecLeftTextColor = (Brush)Application.Current.Resources["GPAStatusErrorBrush"];

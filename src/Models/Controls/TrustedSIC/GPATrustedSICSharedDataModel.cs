@@ -111,13 +111,13 @@ public partial class GPATrustedSICSharedDataModel: ObservableObject
             }
             else if (Alorithm.Contains("ECD"))
             {
-                return "1.2.840.10045.4";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.SIGN_ALGO_ECDSA;
             }
             else if (Alorithm.Contains("RSA"))
             {
-                return "1.2.840.113549.1.1.1";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.SIGN_ALGO_RSA;
             }
-            else return "1.2.840.10045.4";
+            else return Constants.GPAAPIConstants.TrustedSICEndpoints.SIGN_ALGO_ECDSA;
         }
     }
 
@@ -131,25 +131,25 @@ public partial class GPATrustedSICSharedDataModel: ObservableObject
             }
             else if (HashAlorithm.Contains("256"))
             {
-                return "2.16.840.1.101.3.4.2.1";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA256;
             }
             else if (HashAlorithm.Contains("SHA1") || HashAlorithm.Contains("SHA-1"))
             {
-                return "1.3.14.3.2.26";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA1;
             }
             else if (HashAlorithm.Contains("224"))
             {
-                return "2.16.840.1.101.3.4.2.4";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA224;
             }
             else if (HashAlorithm.Contains("384"))
             {
-                return "2.16.840.1.101.3.4.2.2";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA384;
             }
             else if (HashAlorithm.Contains("512"))
             {
-                return "2.16.840.1.101.3.4.2.3";
+                return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA512;
             }
-            else return "2.16.840.1.101.3.4.2.1";
+            else return Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA256;
         }
     }
 }

@@ -174,7 +174,7 @@ namespace ValleVia.ViewModels.Dialogs.Certificate
                         {
                             // This error code is shown with the user-denied text rather than the
                             // server's message.
-                            if ("4528".Equals(finishRegisterCertResp.ErrorCode))
+                            if (GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_ADD_CERT_DENIED.Equals(finishRegisterCertResp.ErrorCode))
                             {
                                 msgErr = GPALanguagesHelper.Instance.Text["MsgBoxAddCertUserDenied"];
                             }

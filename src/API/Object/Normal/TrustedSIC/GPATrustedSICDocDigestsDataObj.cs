@@ -19,6 +19,6 @@ namespace ValleVia.API.Object.Normal.TrustedSIC
         /// default is "2.16.840.1.101.3.4.2.1" (SHA-256)
         /// </summary>
         [JsonProperty("hashAlgorithmOID")]
-        public string? HashAlgorithmOID { get; set; } = "2.16.840.1.101.3.4.2.1";
+        public string? HashAlgorithmOID { get; set; } = Constants.GPAAPIConstants.TrustedSICEndpoints.HASH_ALGO_SHA256;
     }
 }

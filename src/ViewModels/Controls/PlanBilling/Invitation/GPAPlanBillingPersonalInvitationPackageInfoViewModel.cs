@@ -89,10 +89,10 @@ public partial class GPAPlanBillingPersonalInvitationPackageInfoViewModel : GPAB
     [ObservableProperty]
     private ObservableCollection<GPAAmountOption> _amountOptions = new()
     {
-        new GPAAmountOption(100000, 3000),
-        new GPAAmountOption(200000, 3000),
-        new GPAAmountOption(500000, 3000),
-        new GPAAmountOption(1000000, 3000)
+        new GPAAmountOption(100000, DefaultAmountPerSignature),
+        new GPAAmountOption(200000, DefaultAmountPerSignature),
+        new GPAAmountOption(500000, DefaultAmountPerSignature),
+        new GPAAmountOption(1000000, DefaultAmountPerSignature)
     };
 
     [ObservableProperty]

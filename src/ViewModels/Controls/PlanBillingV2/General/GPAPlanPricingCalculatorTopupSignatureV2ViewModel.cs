@@ -118,18 +118,18 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
             // input length limits here are not recalculated if the account changes later.
             if (PlanBillingSharedDataV2Model.AuthSharedDataModel?.CurrentAccount?.IsPersonalRole == true)
             {
-                MinSig = "10";
-                MinAmount = long.Parse("500000");
+                MinSig = Constants.GPAConstants.MIN_SIGNATURE_10;
+                MinAmount = long.Parse(Constants.GPAConstants.MIN_AMOUNT_500K);
                 MinLenTxtAmount = MIN_LEN_TXT_AMOUNT_PERSONAL;
             }
             else
             {
-                MinSig = "100";
-                MinAmount = long.Parse("1000000");
+                MinSig = Constants.GPAConstants.MIN_SIGNATURE_100;
+                MinAmount = long.Parse(Constants.GPAConstants.MIN_AMOUNT_1M);
                 MinLenTxtAmount = MIN_LEN_TXT_AMOUNT_ENTERPRISEL;
             }
 
-            MaxAmount = long.Parse("450000000");
+            MaxAmount = long.Parse(Constants.GPAConstants.MAX_AMOUNT_450M);
             MaxLenTxtAmount = MAX_LEN_TXT_AMOUNT;
             // This must run after MinAmount and MaxAmount are set, because the placeholder text
             // shows both.
@@ -466,7 +466,7 @@ namespace ValleVia.ViewModels.Controls.PlanBillingV2.General
                     var accountInfo = PlanBillingSharedDataV2Model?.AuthSharedDataModel?.CurrentAccount;
                     // The minimums must stay equal to the MinAmount values set in the constructor,
                     // because the placeholder text shows those values.
-                    if (accountInfo != null && ((accountInfo.IsPersonalRole && amountNumber < long.Parse("500000")) || (!accountInfo.IsPersonalRole && amountNumber < long.Parse("1000000"))))
+                    if (accountInfo != null && ((accountInfo.IsPersonalRole && amountNumber < long.Parse(Constants.GPAConstants.MIN_AMOUNT_500K)) || (!accountInfo.IsPersonalRole && amountNumber < long.Parse(Constants.GPAConstants.MIN_AMOUNT_1M))))
                     {
                         CanContinue = false;
                         IsWarningMinAmount = true;

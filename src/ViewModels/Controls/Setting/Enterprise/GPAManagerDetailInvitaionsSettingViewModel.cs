@@ -252,9 +252,9 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
                             // For these codes a generic localized message is shown instead of the
                             // server's text. Any other code shows the server message, or the
                             // generic one when the server message is null.
-                            case "533":
-                            case "273":
-                            case "1102633":
+                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_INVALID_SESSTION_ROLE:
+                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE:
+                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE_I:
                                 GPAHelper.ShowHintSystemtray(GPALanguagesHelper.Instance.Text["MsgBoxSendInvitaionFailed"], BalloonIcon.Error, 5000);
                                 break;
                             default:
@@ -564,9 +564,9 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
                                             // localized message. Unknown codes show the server
                                             // message for TIMEOUT_SHOW_HINT (10 seconds) instead
                                             // of 5.
-                                            case "533":
-                                            case "273":
-                                            case "1102633":
+                                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_INVALID_SESSTION_ROLE:
+                                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE:
+                                            case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE_I:
                                                 GPAHelper.ShowHintSystemtray(
                                                     GPALanguagesHelper.Instance.Text["DeleteInvitationFailed"],
                                                     BalloonIcon.Error, 5000);
@@ -649,9 +649,9 @@ namespace ValleVia.ViewModels.Controls.Setting.Enterprise
                                                 // Sending uses code 295 where resend and delete use
                                                 // 533. Codes not listed here show the server's
                                                 // message.
-                                                case "295":
-                                                case "273":
-                                                case "1102633":
+                                                case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR:
+                                                case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE:
+                                                case Constants.GPAAPIConstants.WorkflowEndpoints.ERROR_CODE_NOT_CONFIG_DATA_ERROR_CODE_I:
                                                     GPAHelper.ShowHintSystemtray(
                                                         GPALanguagesHelper.Instance.Text["MsgBoxSendInvitaionFailed"] ?? "",
                                                         BalloonIcon.Error, 5000);
