@@ -1313,7 +1313,6 @@ namespace ValleVia.ViewModels.Windows
                                         // NAVI TO BUY NEW PLAN
                                         await GPAHelper.ShowLoadingAsync();
 
-                                        // Check TB step 2
                                         var workflowResp = await GPAAPIManagement.Workflow.Instance.SwitchAccountAsync(new()
                                         {
                                             ProfileId = accMD.AccountId ?? -1
@@ -1383,7 +1382,6 @@ namespace ValleVia.ViewModels.Windows
                                         needSwitchRole = modelpbs.NeedShowSwitchRole ?? false;
                                         enterpriseIndustryType = modelpbs.EnterpriseIndustry;
 
-                                        // Check TB step 2
                                         var workflowResp = await GPAAPIManagement.Workflow.Instance.SwitchAccountAsync(new()
                                         {
                                             ProfileId = modelpbs.AuthSharedDataModel?.CurrentAccount?.AccountId ?? -1
