@@ -67,7 +67,7 @@ public static class GPAScrollViewerZoomHelper
     {
         if (sender is not ScrollViewer sv) return;
 
-        if (sv.Content is FrameworkElement fe && fe.RenderTransform is ScaleTransform st)
+        if (sv.Content is FrameworkElement fe && fe.LayoutTransform is ScaleTransform st)
         {
             // Passing null clears any running reset animation so it does not continue after
             // unload.
@@ -84,24 +84,24 @@ public static class GPAScrollViewerZoomHelper
     {
         // An existing ScaleTransform is reused, while other transforms are kept inside a group
         // with the scale placed last.
-        if (fe.RenderTransform is ScaleTransform) return;
+        if (fe.LayoutTransform is ScaleTransform) return;
 
-        if (fe.RenderTransform is TransformGroup group)
+        if (fe.LayoutTransform is TransformGroup group)
         {
             var st = group.Children.OfType<ScaleTransform>().FirstOrDefault();
             if (st == null)
                 group.Children.Add(new ScaleTransform(1, 1));
         }
-        else if (fe.RenderTransform == null || fe.RenderTransform == Transform.Identity)
+        else if (fe.LayoutTransform == null || fe.LayoutTransform == Transform.Identity)
         {
-            fe.RenderTransform = new ScaleTransform(1, 1);
+            fe.LayoutTransform = new ScaleTransform(1, 1);
         }
         else
         {
             var g = new TransformGroup();
-            g.Children.Add(fe.RenderTransform);
+            g.Children.Add(fe.LayoutTransform);
             g.Children.Add(new ScaleTransform(1, 1));
-            fe.RenderTransform = g;
+            fe.LayoutTransform = g;
         }
 
         // Scaling from the top-left corner keeps the content's origin fixed while its size
@@ -111,7 +111,7 @@ public static class GPAScrollViewerZoomHelper
 
     private static ScaleTransform GetScale(FrameworkElement fe)
     {
-        return fe.RenderTransform switch
+        return fe.LayoutTransform switch
         {
             ScaleTransform st => st,
             TransformGroup g => g.Children.OfType<ScaleTransform>().First(),

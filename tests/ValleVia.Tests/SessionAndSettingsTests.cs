@@ -78,6 +78,16 @@ public class SessionAndSettingsTests
         new GPAManagerDeleteMemberSettingViewModel(new GPANavigationService(), shared).DeleteMemberConfirmCommand.Execute(null);
 
         Assert.DoesNotContain(member, members.PagedMembers);
+
+        // A keyword that leaves no member on the first page refreshes the counter and the pager.
+        shared.ManageMembers = new(Enumerable.Range(1, 6).Select(i => new GPASettingManageMemberInfoModel { MemberId = i, FullName = "An" }));
+        shared.ApplyFilterMember();
+        var raised = new List<string?>();
+        shared.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+        shared.NextPageMemberCommand.CanExecuteChanged += (_, _) => raised.Add("Next");
+        shared.SearchKeywordMember = "Binh";
+        Assert.Contains(nameof(shared.TotalItemsMember), raised);
+        Assert.Contains("Next", raised);
     }
 
     [Fact]

@@ -1,7 +1,11 @@
 using System.Net;
+using CommunityToolkit.Mvvm.Messaging;
 using ValleVia.API;
 using ValleVia.API.Request.Normal.Workflow;
 using ValleVia.Configurations.OAuth;
+using ValleVia.Enums;
+using ValleVia.Models.Controls.PlanBilling;
+using ValleVia.ViewModels.Dialogs.Auth;
 using static ValleVia.Constants.GPAAPIConstants.WorkflowEndpoints;
 using ValleVia.Services;
 
@@ -66,15 +70,27 @@ public class SignInTests
             : (200, "{}", null));
         await ApiClientTests.SignInAsync(LocalServer.Jwt(DateTimeOffset.UtcNow.AddYears(50)));
         var workflow = GPAAPIManagement.Workflow.Instance;
+        // The company dialog's confirm hands the request on to the main window.
+        var dialog = new GPACreateCompanyViewModel(new GPANavigationService(), GPAMVVMEnum.MessageType.NONE)
+        {
+            TaxCode = "0101234567", CompanyName = "Acme", ContactAddress = "1 Road", InvoiceAddress = "1 Road", InvoiceEmail = "a@acme.vn"
+        };
+        var mainWindow = new object();
+        GPAWorkflowCreateCompanyDataReq? company = null;
+        WeakReferenceMessenger.Default.Register<GPAMessageViewModelService>(mainWindow, (_, m) => company = (m.Payload as GPAPlanBillingSharedDataV2Model)?.WorkflowCreateCompanyDataReq);
+        dialog.CreateCompanyConfirmCommand.Execute(null);
+        WeakReferenceMessenger.Default.UnregisterAll(mainWindow);
 
         Assert.True((await workflow.SwitchAccountAsync(new GPAWorkflowAccountSwitchDataReq { ProfileId = 42 })).IsSuccess);
-        Assert.True((await workflow.CreateCompany(new GPAWorkflowCreateCompanyDataReq { EnterpriseName = "Acme" }))!.IsSuccess);
+        Assert.True((await workflow.CreateCompany(company!))!.IsSuccess);
         Assert.True((await workflow.GetEnterpriseInvitationPendingList("inv-7"))!.IsSuccess);
         await workflow.ActionInvitation(new() { InvitationActionType = RequestActionInvitationType.ACCEPT, InvitationToken = "t-1" });
         await workflow.ActionInvitation(new() { InvitationActionType = RequestActionInvitationType.REJECT, InvitationToken = "t-2" });
 
         Assert.Contains("\"profile_id\":42", LocalServer.Single("/workflow/account-switch").Body);
         Assert.Contains("\"enterprise_name\":\"Acme\"", LocalServer.Single("/workflow/create-company").Body);
+        // The new account's password is not the company's public tax code.
+        Assert.DoesNotContain("\"user_password\":\"0101234567\"", LocalServer.Single("/workflow/create-company").Body);
         Assert.Equal("GET", LocalServer.Single("/workflow/get-invitaion-pending/inv-7").Method);
         Assert.Contains("\"invitation_token\":\"t-1\"", LocalServer.Single("/workflow/accept-invitation").Body);
         Assert.Contains("\"invitation_token\":\"t-2\"", LocalServer.Single("/workflow/reject-invitation").Body);

@@ -392,6 +392,8 @@ namespace ValleVia.Models.Controls.Certificate
             {
                 CurrentPage = 1;
                 PagedCertificates.Clear();
+                PrevPageCommand.NotifyCanExecuteChanged();
+                NextPageCommand.NotifyCanExecuteChanged();
                 return;
             }
 

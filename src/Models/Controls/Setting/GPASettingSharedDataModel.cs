@@ -224,14 +224,14 @@ namespace ValleVia.Models.Controls.Setting
                     item.NumericalOrder = startIndexNumOrd++;
                     PagedMembers?.Add(item);
                 }
-                // These values depend on the filtered count, which is not an observable property,
-                // so they are raised by hand after every rebuild.
-                OnPropertyChanged(nameof(StartItemMember));
-                OnPropertyChanged(nameof(EndItemMember));
-                OnPropertyChanged(nameof(TotalItemsMember));
-                PrevPageMemberCommand.NotifyCanExecuteChanged();
-                NextPageMemberCommand.NotifyCanExecuteChanged();
             }
+            // These values depend on the filtered count, which is not an observable property,
+            // so they are raised by hand after every rebuild, an empty one too.
+            OnPropertyChanged(nameof(StartItemMember));
+            OnPropertyChanged(nameof(EndItemMember));
+            OnPropertyChanged(nameof(TotalItemsMember));
+            PrevPageMemberCommand.NotifyCanExecuteChanged();
+            NextPageMemberCommand.NotifyCanExecuteChanged();
         }
 
         partial void OnSearchKeywordMemberChanged(string? value)

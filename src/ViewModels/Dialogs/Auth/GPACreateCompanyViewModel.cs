@@ -339,7 +339,7 @@ public partial class GPACreateCompanyViewModel : GPABaseDialogViewModel
             {
                 TaxCode = TaxCode,
                 UserEmail = string.IsNullOrEmpty(ContactEmail) ? InvoiceEmail : ContactEmail,
-                UserPassword = TaxCode,
+                UserPassword = Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(24)),
                 UserFirstName = givenName,
                 UserLastName = $"{middleName} {surName}",
                 EnterpriseName = CompanyName,
